@@ -1,0 +1,63 @@
+using System;
+
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using System.Windows.Forms;
+
+using IIENetModule.PIEHostGenRequests;
+using IIENetModule.PIEHostGenResponses;
+
+
+namespace IIENetModule.Serialization
+{
+    class IIEGenerateXmlSerializer
+    {
+
+        public IIENetModule.PIEHostGenRequests.HostRequests 
+            DeserializeHostRequest(string XmlData)
+        {
+            try
+            {
+                TextReader pieReader = new StringReader(XmlData);
+                XmlReader pieXmlReader = XmlReader.Create(pieReader);
+
+                IIENetModule.PIEHostGenRequests.HostRequests response = new IIENetModule.PIEHostGenRequests.HostRequests();
+
+                XmlSerializer pieSerializer = new XmlSerializer(typeof(IIENetModule.PIEHostRequests.HostRequests));
+                response = (IIENetModule.PIEHostGenRequests.HostRequests)pieSerializer.Deserialize(pieXmlReader);
+                return response;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The following error occurred during Deserialization.\n" +
+                    ex.Message);
+                return null;
+            }
+        }
+
+        public IIENetModule.PIEHostGenResponses.HostResponses 
+            DeserializeHostResponse(string XmlData)
+        {
+            try
+            {
+                TextReader pieReader = new StringReader(XmlData);
+                XmlReader pieXmlReader = XmlReader.Create(pieReader);
+
+                IIENetModule.PIEHostGenResponses.HostResponses response = new IIENetModule.PIEHostGenResponses.HostResponses();
+
+                XmlSerializer pieSerializer =
+                    new XmlSerializer(typeof(IIENetModule.PIEHostResponses.HostResponses));
+                response = (IIENetModule.PIEHostGenResponses.HostResponses)pieSerializer.Deserialize(pieXmlReader);
+                return response;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The following error occurred during Deserialization.\n" +
+                    ex.Message);
+                return null;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Evsanor.IIEditor.Framework.Scoring
+{
+    public class ScoringModelBase
+    {
+    }
+}
