@@ -12,5 +12,10 @@ namespace Evsanor.IIEditor.Framework
             Level = level;
             Message = messageString;
         }
+
+        public ErrorReport(string componentName, string messageString)
+            : this(componentName, messageString, ERROR_LEVEL.Unknown)
+        {
+        }
     }
 }

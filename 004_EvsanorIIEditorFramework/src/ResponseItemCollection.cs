@@ -1,0 +1,120 @@
+/*
+ * The answer choices of a component. Items added from text get the next free two-digit ID
+ * ("01", "02", ...), which the components use as control names and state tokens.
+ */
+using System;
+using System.Collections;
+using System.ComponentModel;
+
+namespace Evsanor.IIEditor.Framework
+{
+	[Serializable]
+	public class ResponseItemCollection : CollectionBase
+	{
+		[NonSerialized] private CollectionChangeEventHandler _callback;
+
+		public void SetCallback(CollectionChangeEventHandler callback)
+		{
+			this._callback = callback;
+		}
+
+		public ResponseItem this[int index]
+		{
+			get { return (ResponseItem)List[index]; }
+			set { List[index] = value; }
+		}
+
+		public int Add(ResponseItem value)
+		{
+			return List.Add(value);
+		}
+
+		public void AddRange(string[] answers)
+		{
+			foreach (string answer in answers)
+			{
+				ResponseItem item = new ResponseItem(answer);
+				item.ID = NextID();
+				List.Add(item);
+			}
+		}
+
+		public void AddRange(ResponseItem[] items)
+		{
+			foreach (ResponseItem item in items)
+			{
+				item.ID = NextID();
+				List.Add(item);
+			}
+		}
+
+		public ResponseItem FindByID(string id)
+		{
+			foreach (ResponseItem item in List)
+			{
+				if (item.ID == id)
+					return item;
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Reports every ID that more than one item carries.
+		/// </summary>
+		public bool Validate(ArrayList errors)
+		{
+			bool valid = true;
+			Hashtable ids = new Hashtable();
+			foreach (ResponseItem item in List)
+			{
+				if (ids.ContainsKey(item.ID))
+				{
+					errors.Add(new ErrorReport("Responses", string.Format("The ID {0} is used by more than one response", item.ID), ERROR_LEVEL.Error));
+					valid = false;
+				}
+				ids[item.ID] = item;
+			}
+			return valid;
+		}
+
+		/// <summary>
+		/// The answers joined by commas, as they are written in a source text.
+		/// </summary>
+		public override string ToString()
+		{
+			string[] answers = new string[Count];
+			for (int i = 0; i < Count; i++)
+				answers[i] = this[i].ToString();
+			return string.Join(",", answers);
+		}
+
+		private string NextID()
+		{
+			int number = Count + 1;
+			while (FindByID(number.ToString("00")) != null)
+				number++;
+			return number.ToString("00");
+		}
+
+		protected override void OnInsertComplete(int index, object value)
+		{
+			FireChanged(CollectionChangeAction.Add);
+		}
+
+		protected override void OnRemoveComplete(int index, object value)
+		{
+			FireChanged(CollectionChangeAction.Remove);
+		}
+
+		protected override void OnSetComplete(int index, object oldValue, object newValue)
+		{
+			FireChanged(CollectionChangeAction.Refresh);
+		}
+
+		private void FireChanged(CollectionChangeAction action)
+		{
+			if (_callback != null)
+				_callback(this, new CollectionChangeEventArgs(action, null));
+		}
+	}
+}
