@@ -64,6 +64,7 @@ namespace IIEditor.Tests
 			Assert.Equal(1m, model.Evaluate(Info(0, 5, false), "A,C,B", "A,B,C"));
 			Assert.Equal(0m, model.Evaluate(Info(0, 5, false), "C,B,A", "A,B,C"));
 			Assert.Equal(1m, model.Evaluate(Info(0, 1, false), "A,B,C", "A,B,C"));
+			Assert.Equal(1m, model.Evaluate(Info(1, 5, false), "C,B,A", "A,B,C"));
 		}
 
 		[Fact]
@@ -81,6 +82,7 @@ namespace IIEditor.Tests
 			Assert.Equal(1m, model.Evaluate(Info(0, 5, false, spots), "1:kitten*2:cat", ""));
 			Assert.Equal(5m, model.Evaluate(Info(0, 9, true, spots), "1:kitten*2:dog", ""));
 			Assert.Equal(3m, model.Evaluate(Info(0, 3, true, spots), "1:cat*2:dog", ""));
+			Assert.Equal(1m, model.Evaluate(Info(1, 5, false, spots), "1:dog", ""));
 		}
 
 		[Fact]
@@ -91,6 +93,7 @@ namespace IIEditor.Tests
 			Assert.Equal(1m, model.Evaluate(Info(0, 9, false), "London", "london[uk,england]"));
 			Assert.Equal(1m, model.Evaluate(Info(0, 9, false), "England.", "london[uk,england]"));
 			Assert.Equal(2m, model.Evaluate(Info(0, 2, false), "a b c", "a*b*c"));
+			Assert.Equal(1m, model.Evaluate(Info(1, 9, false), "madrid", "paris"));
 
 			ResponseItemCollection alternatives = new ResponseItemCollection();
 			alternatives.Add(Weighted("1", "london", 3));
