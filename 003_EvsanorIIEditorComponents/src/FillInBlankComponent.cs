@@ -694,7 +694,7 @@ namespace Evsanor.IIEditor.Components
 			catch (Exception x)
 			{
 				garbage = new object [0];
-				_Parent.LogError(0, "FIB - GetCandidateScore: "+x.Message, "", "", "", 0, out garbage);
+				_Parent.LogError(0, "FIB - GetCandidateScore: "+x.Message, "", "", "", 0, ref garbage);
 			}
 			return score;
 		}

@@ -14,7 +14,7 @@ namespace Evsanor.IIEditor.Components
     /// <summary>
     /// Summary description for FormattedTextComponent.
     /// </summary>
-    [TypeConverter(typeof(ComponentConverter))]
+    [TypeConverter(typeof(Framework.Serialization.ComponentConverter))]
     [Designer(typeof(TextComponentDesigner))]
     [SerializableProperties("Rtf")]
     public class FormattedTextComponent : ComponentBase, ITextComponent

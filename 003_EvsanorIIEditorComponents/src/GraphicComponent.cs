@@ -13,7 +13,7 @@ namespace Evsanor.IIEditor.Components
 	/// Summary description for GraphicComponent.
 	/// </summary>
 	
-    [TypeConverter(typeof(ComponentConverter))]
+    [TypeConverter(typeof(Framework.Serialization.ComponentConverter))]
     [BrowsablePropertiesAttribute("Image,SizeMode")]
     [SerializablePropertiesAttribute("Image,SizeMode")]
 	public class GraphicComponent : ComponentBase

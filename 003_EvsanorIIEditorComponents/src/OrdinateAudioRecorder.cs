@@ -46,13 +46,6 @@ namespace Evsanor.IIEditor.Components
 				}				
 			}
 
-			[StructLayout (LayoutKind.Sequential)]
-
-			public struct OrdinateAudioRecorderResults
-			{
-
-			}
-		
 			public class OrdinateAudioRecorder
 			{
 

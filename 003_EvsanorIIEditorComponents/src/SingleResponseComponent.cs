@@ -47,7 +47,7 @@ namespace Evsanor.IIEditor.Components
         /// </summary>
         private DisplayStatus _status = DisplayStatus.NotAnswered;
         private ResponseItemCollection _responses = new ResponseItemCollection();
-        private Scoring.ScoreInfo _scoreInfo = new Scoring.ScoreInfo();
+        private ScoreInfo _scoreInfo = new ScoreInfo();
         /// <summary>
         /// Default maximum score of 1.
         /// </summary>
@@ -247,7 +247,7 @@ namespace Evsanor.IIEditor.Components
         /// <summary>
         /// scorer needs shortcuts to score this component
         /// </summary>
-        public Scoring.ScoreInfo ScoreInfo
+        public ScoreInfo ScoreInfo
         {
             get
             {
@@ -585,7 +585,7 @@ namespace Evsanor.IIEditor.Components
         /// <summary>
         /// scorer needs shortcuts to score this component
         /// </summary>
-        public Scoring.ScoreInfo getScoreInfo()
+        public ScoreInfo getScoreInfo()
         {
             return (_scoreInfo);
         }

@@ -266,7 +266,7 @@ namespace Evsanor.IIEditor.Framework
         {
             _Parent = newParent;
 
-            if (Tracer == null)
+            if (Tracer == null && _Parent != null)
             {
                 Tracer = new ExternalParentTraceListener("IIE", _Parent);
             }

@@ -17,12 +17,30 @@ namespace Evsanor.IIEditor.Framework
 	}
 
 	/// <summary>
-	/// The answer state of a scoring component, in the driver's display state codes.
+	/// The answer state of a scoring component, in the driver's display state codes. The
+	/// components name the same three states in their own words.
 	/// </summary>
 	public enum DisplayStatus
 	{
 		NotAttempted = 1,
-		Completed = 3
+		notAttempted = NotAttempted,
+		NotAnswered = NotAttempted,
+		Unanswered = NotAttempted,
+		Empty = NotAttempted,
+		NoAnswerAvailable = NotAttempted,
+		NoFile = NotAttempted,
+		Viewed = NotAttempted,
+		Wrong = NotAttempted,
+		Partial = 2,
+		Incomplete = Partial,
+		Browsed = Partial,
+		viewed = Partial,
+		Completed = 3,
+		Complete = Completed,
+		Completed_100 = Completed,
+		Answered = Completed,
+		ValidFile = Completed,
+		Correct = Completed
 	}
 
 	/// <summary>
@@ -32,14 +50,33 @@ namespace Evsanor.IIEditor.Framework
 	public enum ItemOptions
 	{
 		DISPFLAG_LOCK_CONTROLS = 0x1,
-		DISPFLAG_DONT_SHOW_CORRECT_ANSWER = 0x2
+		DISPFLAG_DONT_SHOW_CORRECT_ANSWER = 0x2,
+		ShowCorrect = 0x4,
+		ShowCorrectIfWrong = ShowCorrect,
+		OPT_DISPLAY_CORRECT = ShowCorrect,
+		ATTACHMENTS = ShowCorrect,
+		Scoring = ShowCorrect,
+		InEditor = 0x8,
+		ShowInEditor = InEditor,
+		OPT_SHOW_IN_TESTDRIVER = InEditor,
+		RUB_CONTENTARTICLES = InEditor,
+		ShowSolution = InEditor,
+		WorkSet = 0x10,
+		RandomLayout = 0x20,
+		UnorderedList = 0x40,
+		ForceSavedResponse = 0x80
 	}
 
 	public enum MediaStatus
 	{
 		Unknown = 0,
-		Complete,
-		Error
+		Complete = 1,
+		FILE_COMPLETED = Complete,
+		Error = 2,
+		FILE_NOT_FOUND = Error,
+		Waiting = 3,
+		FILE_READY = Waiting,
+		Recording = 4
 	}
 
 	public enum SCORINGMODEL_TYPE
@@ -65,14 +102,32 @@ namespace Evsanor.IIEditor.Framework
 	public enum RESPONSE_TYPE
 	{
 		TEXT = 0,
+		Text = TEXT,
+		PARAGRAPH = TEXT,
 		IMAGE = 1,
+		Image = IMAGE,
 		RTF = 2,
-		COLLECTION = 3
+		Rtf = RTF,
+		RICH_TEXT = RTF,
+		COLLECTION = 3,
+		ANSWER = COLLECTION,
+		FILL_IN_BLANK = COLLECTION,
+		Target = COLLECTION,
+		ANCHOR_ITEM = 4
 	}
 
 	public enum ERROR_LEVEL
 	{
 		Unknown = 0,
-		Error
+		Warning = 1,
+		WARNING = Warning,
+		WARN = Warning,
+		ERROR_WARNING = Warning,
+		LIGHT = Warning,
+		Medium = Warning,
+		Error = 2,
+		ERROR = Error,
+		Critical = 3,
+		SEVERE = Critical
 	}
 }

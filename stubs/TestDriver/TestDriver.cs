@@ -36,10 +36,11 @@ namespace TestDriver
 		/// <summary>Where the results go when the candidate leaves the item.</summary>
 		public TextWriter Output = Console.Out;
 		/// <summary>Where the item's log calls go.</summary>
-		public TextWriter Log = Console.Error;
+		public readonly TextWriter Log;
 
-		public Driver(string itemFile, int options, string stateFile, string settingsFile)
+		public Driver(string itemFile, int options, string stateFile, string settingsFile, TextWriter log)
 		{
+			Log = log;
 			Text = "Test Driver - " + Path.GetFileName(itemFile);
 			mStateFile = stateFile;
 			if (settingsFile != null)
@@ -270,7 +271,7 @@ namespace TestDriver
 					case "--settings": settingsFile = args[i + 1]; break;
 				}
 			}
-			Application.Run(new Driver(args[0], options, stateFile, settingsFile));
+			Application.Run(new Driver(args[0], options, stateFile, settingsFile, Console.Error));
 			return 0;
 		}
 	}

@@ -23,9 +23,8 @@ namespace IIEditor.Tests
 		private Driver Start(string settings)
 		{
 			mDriver = new Driver(Path.Combine(Data, "reflecting.xml"), 0, mStateFile,
-				settings == null ? null : Path.Combine(Data, settings));
+				settings == null ? null : Path.Combine(Data, settings), mLog);
 			mDriver.Output = mOutput;
-			mDriver.Log = mLog;
 			mDriver.Show();
 			Application.DoEvents();
 			return mDriver;
@@ -107,7 +106,7 @@ namespace IIEditor.Tests
 		public void The_reflecting_components_buttons_call_the_item_and_the_driver()
 		{
 			Start("settings.xml");
-			Assert.Equal("Completed", Click("Get Status"));
+			Assert.Equal(DisplayStatus.Completed.ToString(), Click("Get Status"));
 			Assert.Equal("Correct: -1 Incorrect-1 No Attempt: -1 No Score 1 Raw Score -1", Click("Get Score"));
 			Assert.Equal("Complete", Click("Get State"));
 			Assert.Equal("Failed", Click("Get Response"));

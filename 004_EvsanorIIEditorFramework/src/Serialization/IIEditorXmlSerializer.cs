@@ -27,6 +27,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
         {
             excludeProps = new System.Collections.ArrayList();
 			excludeProps.Add("DataBindings");
+			excludeProps.Add("Cursor");
         }
 
         public IIEditorXmlSerializer()

@@ -33,6 +33,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
 			xmlReader.XmlResolver = null;
 
 			bool           checkRead    = false;
+			bool           emptyElement = false;
 			string         nameSpace    = string.Empty;
 			string         newValue     = string.Empty;
 
@@ -59,6 +60,8 @@ namespace Evsanor.IIEditor.Framework.Serialization
 				switch(xmlReader.NodeType)
 				{
 					case XmlNodeType.Element:
+						// An empty element such as <A/> has no EndElement node; it is closed below.
+						emptyElement = xmlReader.IsEmptyElement;
 						// Label elements become ID, and the break skips their attributes.
 						if (xmlReader.Name == "Label")
 						{
@@ -98,6 +101,11 @@ namespace Evsanor.IIEditor.Framework.Serialization
 						xmlWriter.WriteNode(xmlReader, true);
 						checkRead = true;
 						break;
+				}
+				if (emptyElement)
+				{
+					xmlWriter.WriteEndElement();
+					emptyElement = false;
 				}
 			}
 

@@ -18,6 +18,16 @@ namespace Evsanor.IIEditor.Framework.Utility
 		public int nTrackPos;
 	}
 
+	/// <summary>
+	/// The Win32 POINT structure.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct POINT
+	{
+		public int x;
+		public int y;
+	}
+
 	public sealed class User32
 	{
 		public const int SB_HORZ = 0;
@@ -42,5 +52,8 @@ namespace Evsanor.IIEditor.Framework.Utility
 
 		[DllImport("user32.dll")]
 		public static extern bool GetScrollInfo(IntPtr hWnd, int fnBar, ref SCROLLINFOSTRUCT si);
+
+		[DllImport("user32.dll")]
+		public static extern bool ClientToScreen(IntPtr hWnd, ref POINT pt);
 	}
 }

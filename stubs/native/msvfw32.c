@@ -1,0 +1,34 @@
+/* Stand-in for the Windows DLL msvfw32.dll, used so that the program's
+   P/Invokes run under Mono on Linux. There is no video renderer: the MCI
+   video window is a plain black X child window of the parent, filling it. */
+#include <pthread.h>
+#include "xwin.h"
+
+static Display *dpy;
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+
+/* The window lives as long as its parent (or this library's connection).
+   dwStyle is 64-bit here because the C# side declares it as long. */
+intptr_t MCIWndCreate(intptr_t parent, intptr_t instance, int64_t style, const uint16_t *file)
+{
+	XWindowAttributes a;
+	XEvent ev;
+	Window w = 0;
+
+	pthread_mutex_lock(&lock);
+	if (parent && (dpy || (dpy = xwin_open()))) {
+		while (XPending(dpy))  /* messages sent to our windows: nothing reads them */
+			XNextEvent(dpy, &ev);
+		xwin_error = 0;
+		if (XGetWindowAttributes(dpy, parent, &a) && !xwin_error) {
+			w = XCreateSimpleWindow(dpy, parent, 0, 0, a.width > 0 ? a.width : 1,
+				a.height > 0 ? a.height : 1, 0, 0, BlackPixelOfScreen(a.screen));
+			XMapWindow(dpy, w);
+			XSync(dpy, False);
+			if (xwin_error)
+				w = 0;
+		}
+	}
+	pthread_mutex_unlock(&lock);
+	return w;
+}
