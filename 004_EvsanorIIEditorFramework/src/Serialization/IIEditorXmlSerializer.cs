@@ -163,7 +163,8 @@ namespace Evsanor.IIEditor.Framework.Serialization
             {
                 MemoryStream stream = new MemoryStream(Convert.FromBase64String(text));
                 stream.Position = 0;
-                value = Image.FromStream(stream);
+                // A decoded copy: Mono draws no JPEG read from a stream on screen.
+                value = new Bitmap(Image.FromStream(stream));
             }
             else
             {
