@@ -7,13 +7,16 @@
 static Display *dpy;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
-/* The window lives as long as its parent (or this library's connection).
-   dwStyle is 64-bit here because the C# side declares it as long. */
+/* Returns a window inside another, both black, as Mono's handles are (a
+   client window inside a "whole" one), so that user32's ShowWindow and
+   SetParent treat it like a control's. The windows live as long as their
+   parent (or this library's connection). dwStyle is 64-bit here because the
+   C# side declares it as long. */
 intptr_t MCIWndCreate(intptr_t parent, intptr_t instance, int64_t style, const uint16_t *file)
 {
 	XWindowAttributes a;
 	XEvent ev;
-	Window w = 0;
+	Window whole, w = 0;
 
 	pthread_mutex_lock(&lock);
 	if (parent && (dpy || (dpy = xwin_open()))) {
@@ -21,9 +24,12 @@ intptr_t MCIWndCreate(intptr_t parent, intptr_t instance, int64_t style, const u
 			XNextEvent(dpy, &ev);
 		xwin_error = 0;
 		if (XGetWindowAttributes(dpy, parent, &a) && !xwin_error) {
-			w = XCreateSimpleWindow(dpy, parent, 0, 0, a.width > 0 ? a.width : 1,
-				a.height > 0 ? a.height : 1, 0, 0, BlackPixelOfScreen(a.screen));
+			whole = XCreateSimpleWindow(dpy, parent, 0, 0, a.width, a.height, 0, 0,
+				BlackPixelOfScreen(a.screen));
+			w = XCreateSimpleWindow(dpy, whole, 0, 0, a.width, a.height, 0, 0,
+				BlackPixelOfScreen(a.screen));
 			XMapWindow(dpy, w);
+			XMapWindow(dpy, whole);
 			XSync(dpy, False);
 			if (xwin_error)
 				w = 0;

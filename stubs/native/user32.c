@@ -152,18 +152,18 @@ int ClientToScreen(intptr_t hwnd, POINT *pt)
    on the root window, so every Tab press comes to it and to no other client;
    the grab freezes the keyboard until the press is dealt with, so that keys
    typed after Tab reach the control the procedure moved the focus to.
-   For a press the procedure is run on the UI thread of the Mono control that
-   has the keyboard, as Windows runs it on the thread that set the hook: a
+   For a press the procedure runs on the UI thread of the Mono control that has
+   the keyboard, as Windows runs it on the thread that set the hook: a
    short-lived thread attaches to Mono and wraps the call as Control.BeginInvoke
    does, through Mono's embedding API, and the call goes to Mono as an X11
    ClientMessage, so that Mono runs it after the events that came before the
-   Tab (Shift pressed, keys typed); outside a Mono control, that thread calls
-   the procedure itself. If the procedure returns 0, or
-   has not returned within a second (the system's hook timeout on Windows),
-   the press and then its release are sent on (XSendEvent) to the window that
-   has the keyboard, and Mono hands them to its focused control as usual; else
-   both are swallowed. Releases are not shown to the procedure. Other keys
-   that come while Tab is down (the grab holds the keyboard) are sent on. */
+   Tab (Shift pressed, keys typed). Outside a Mono control, that thread calls
+   the procedure itself. If the procedure returns 0, or has not returned within
+   a second (as Windows gives up on a slow hook), the press and then its
+   release are sent on (XSendEvent) to the window that has the keyboard, and
+   Mono hands them to its focused control as usual; else both are swallowed.
+   Releases are not shown to the procedure. Other keys that come while Tab is
+   down (the grab holds the keyboard) are sent on. */
 #define WH_KEYBOARD_LL 13
 #define HC_ACTION 0
 #define WM_KEYDOWN 0x100
@@ -276,7 +276,7 @@ static uint32_t async_call(Window w)
 	uint32_t h = 0;
 	int i;
 
-	for (i = 0; i < 15; i++)
+	for (i = 0; i < 15 && !mono.gchandle_new; i++)
 		if (!(f[i] = dlsym(RTLD_DEFAULT, names[i])))
 			return 0;
 	if (!(domain = mono.root_domain()))
