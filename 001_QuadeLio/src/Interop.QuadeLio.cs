@@ -36,7 +36,8 @@ namespace QuadeLio {
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
-        public void add_EditorEvent1(QuadeLio.EditorEvents_EditorEvent1EventHandler handler) {
+        public event QuadeLio.EditorEvents_EditorEvent1EventHandler EditorEvent1 { add {
+            QuadeLio.EditorEvents_EditorEvent1EventHandler handler = value;
             System.Threading.Monitor.Enter(this);
             try {
                 if ((this.m_ConnectionPoint == null)) {
@@ -54,7 +55,8 @@ namespace QuadeLio {
             }
         }
         
-        public void remove_EditorEvent1(QuadeLio.EditorEvents_EditorEvent1EventHandler handler) {
+        remove {
+            QuadeLio.EditorEvents_EditorEvent1EventHandler handler = value;
             System.Threading.Monitor.Enter(this);
             try {
                 int count = this.m_aEventSinkHelpers.Count;
@@ -77,7 +79,7 @@ namespace QuadeLio {
             finally {
                 System.Threading.Monitor.Exit(this);
             }
-        }
+        } }
         
         public EditorEvents_EventProvider(object container) {
             this.m_ConnectionPointContainer = ((System.Runtime.InteropServices.UCOMIConnectionPointContainer)(container));
@@ -137,10 +139,24 @@ namespace QuadeLio {
         [System.Runtime.InteropServices.DispIdAttribute(1)]
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         public virtual extern QuadeLio.IEditor CreateEditor();
+
+        public virtual extern event QuadeLio.EditorEvents_EditorEvent1EventHandler EditorEvent1;
+    }
+
+    [System.Runtime.InteropServices.ComImport()]
+    [System.Runtime.InteropServices.GuidAttribute("62806188-AB51-4572-A01E-9D47BA91DB4A")]
+    [System.Runtime.InteropServices.CoClassAttribute(typeof(QuadeLio.EditorControlClass))]
+    public interface EditorControl : IEditorControl, QuadeLio.EditorEvents_Event {
+    }
+
+    [System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
+    [System.Runtime.InteropServices.ComEventInterfaceAttribute(typeof(QuadeLio.EditorEvents), typeof(QuadeLio.EditorEvents_EventProvider))]
+    public interface EditorEvents_Event {
+        event QuadeLio.EditorEvents_EditorEvent1EventHandler EditorEvent1;
     }
     
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute((short)16)]
     public delegate void EditorEvents_EditorEvent1EventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)] string message);
     
     [System.Runtime.InteropServices.ComImport()]
