@@ -7,5 +7,6 @@ namespace Evsanor.IIEditor.Framework
 	{
 		MediaStatus MediaStatus { get; set; }
 		bool UseEncryption { set; }
+		void AddFileReference(string uriRef);
 	}
 }

@@ -16,6 +16,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
 
 		public ExportXmlSerializer(string exportFormat)
 		{
+            _exportFormat = exportFormat;
 		}
 
 		public string Serialize(Evsanor.IIEditor.Framework.TestQuestion component)
@@ -36,8 +37,14 @@ namespace Evsanor.IIEditor.Framework.Serialization
         public void WriteItemPresentation(TestQuestion component, XmlTextWriter writer)
         {
             writer.WriteStartElement("presentation");
-            writer.WriteAttributeString("labal", component.DisplayName);
+            writer.WriteAttributeString("label", component.DisplayName);
             writer.WriteStartElement("flow");
+            foreach (System.Windows.Forms.Control control in component.Controls)
+            {
+                ComponentBase part = control as ComponentBase;
+                if (part != null)
+                    part.ExportXml(_exportFormat, true, writer);
+            }
             writer.WriteEndElement();
             writer.WriteEndElement();
         }
