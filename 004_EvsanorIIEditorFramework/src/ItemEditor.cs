@@ -280,6 +280,13 @@ namespace Evsanor.IIEditor
 			}
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && mSurface != null)
+				mSurface.Dispose();
+			base.Dispose(disposing);
+		}
+
 		private void CreateSurface()
 		{
 			if (mSurface != null)
@@ -328,7 +335,7 @@ namespace Evsanor.IIEditor
 				mStatus.Text = status;
 				return;
 			}
-			mItem.AddComponent(component);
+			mItem.Controls.Add(component);
 			mStatus.Text = status;
 			((ISelectionService)mSurface.GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { component });
 		}

@@ -292,6 +292,7 @@ namespace Evsanor.IIEditor.Framework
 
             contentComponent.SetVTSParent(_Parent);
             Controls.Add(contentComponent);
+            contentComponent.BackColor = Color.Salmon;
             contentComponent.BringToFront();           
             return true;
         }
