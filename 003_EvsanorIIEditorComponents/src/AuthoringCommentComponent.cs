@@ -154,6 +154,7 @@ namespace Evsanor.IIEditor.Components
                     {
                         StreamWriter sw = new StreamWriter(fs);
                         sw.Write(this.Comments);
+                        sw.Flush();
                         fs.Close();
                     }
 
@@ -218,7 +219,7 @@ namespace Evsanor.IIEditor.Components
                 if (_fileLocation == "comments.txt")
                     SetFileLocation();
 
-                using(FileStream fs = File.OpenWrite(_fileLocation))
+                using(FileStream fs = File.Create(_fileLocation))
                 {
                     StreamWriter sw = new StreamWriter(fs);
                     sw.Write(this.Comments);

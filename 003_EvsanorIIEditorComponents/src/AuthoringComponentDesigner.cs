@@ -92,7 +92,7 @@ namespace Evsanor.IIEditor.Components
             {
                 try 
                 {
-                    if (this.DesignMode)
+                    if (mOwner.Component.Site.DesignMode)
                     {
                         if ((mOwner.Control as AuthoringCommentComponent).Comments != this.Text)
                         {
