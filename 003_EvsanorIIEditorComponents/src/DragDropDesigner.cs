@@ -19,7 +19,7 @@ namespace Evsanor.IIEditor.Components
 		{
 			base.Initialize(component);
 
-			MyControl = (DragTokenGraphicComponent)component;
+			MyControl = component as DragTokenGraphicComponent;
 			// get services
 			ISelectionService selectionService = (ISelectionService)GetService(typeof(ISelectionService));
 			IComponentChangeService changeService = (IComponentChangeService)GetService(typeof(IComponentChangeService));
@@ -31,7 +31,8 @@ namespace Evsanor.IIEditor.Components
 
 		private void OnSelectionChanged(Object sender, EventArgs e)
 		{
-			MyControl.OnSelectionChanged();
+			if (MyControl != null)
+				MyControl.OnSelectionChanged();
 		}
 		private void OnComponentRemoving(Object sender, ComponentEventArgs e)
 		{
@@ -58,7 +59,7 @@ namespace Evsanor.IIEditor.Components
 		protected override bool GetHitTest(System.Drawing.Point point)
 		{
 			// this function checks if "point" is within component body.
-			if (NeedMouseDown)
+			if (NeedMouseDown && MyControl != null)
 			{
 				point = MyControl.PointToClient(point);
 				((DragTokenGraphicComponent)Control).AddComponent(point);
