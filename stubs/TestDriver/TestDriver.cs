@@ -223,7 +223,10 @@ namespace TestDriver
 		public void Navigate(NavigationCommand command)
 		{
 			Log.WriteLine("Navigate {0}", command);
-			if (command == NavigationCommand.commandSaveState)
+			// ExitActiveItem: the item reports that the candidate let go of a part of it (a
+			// DragDropListComponent sends it after each move instead of the save-state timer);
+			// the candidate stays on the item, so the driver only records the state.
+			if (command == NavigationCommand.commandSaveState || command == NavigationCommand.ExitActiveItem)
 			{
 				SaveState();
 				return;
