@@ -417,7 +417,7 @@ namespace Evsanor.IIEditor.Components
                         drop.AutoSize = false;
                         drop.Font = Font;
                         drop.Width = (int)stringSize.Width;
-                        drop.Height = (int)stringSize.Height;
+                        drop.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
                         drop.BackColor = _DropTargetColor;
                         drop.BorderStyle = BorderStyle.FixedSingle;
 
@@ -474,7 +474,7 @@ namespace Evsanor.IIEditor.Components
                 temp.Left = left;
                 temp.Top = top;
                 temp.Width = (int)stringSize.Width;
-                temp.Height = (int)stringSize.Height;
+                temp.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
 
                 if (temp.Left + temp.Width > panelTokens.Width)
                 {
