@@ -753,10 +753,23 @@ namespace Evsanor.IIEditor.Components
             Hashtable ht = GetValuesFromString(stateXml);
             foreach (Control c in panelText.Controls)
             {
-                ComboBox temp = c as ComboBox;
+                TargetLabel temp = c as TargetLabel;
                 if (temp != null && ht.ContainsKey(temp.Name))
                 {
-                    temp.SelectedIndex = FindIndexOfItem(temp.Items, (string)ht[temp.Name]);
+                    // the value is the ID of the gap's answer, or the text of a token that is none
+                    ResponseItem answer = temp.Item.CollectionAnswer.FindByID((string)ht[temp.Name]);
+                    string text = (answer != null ? answer.TextAnswer : (string)ht[temp.Name]).Trim();
+                    foreach (Control token in panelTokens.Controls)
+                    {
+                        if (text != string.Empty && token.Text.Trim() == text)
+                        {
+                            temp.Controls.Add(token);
+                            token.Top = token.Left = 0;
+                            _numberRepsonses++;
+                            _status = DisplayStatus.Answered;
+                            break;
+                        }
+                    }
                 }
             }
             _hasSelected = true;
@@ -785,7 +798,8 @@ namespace Evsanor.IIEditor.Components
             foreach (string aString in scAnswerChoices)
             {
                 string[] answers = aString.Split(':');
-                retVal.Add(answers[0], answers[1]);
+                if (answers.Length > 1)
+                    retVal.Add(answers[0], answers[1]);
             }
 
             return retVal;
