@@ -838,14 +838,18 @@ namespace Evsanor.IIEditor.Components
         private void dropTarget_DragDrop(object sender, DragEventArgs e)
         {
             Control tempControl = (Control)sender;
+            bool fromGap = mDragItem.Parent is TargetLabel;
 
             if (tempControl.Controls.Count > 0)
             {
                 Label drag = tempControl.Controls[0] as Label;
                 tempControl.Controls.Remove(drag);
                 ReturnTokenToPanel(drag);
+                if (drag != mDragItem)
+                    _numberRepsonses--;
             }
-            _numberRepsonses++;
+            if (!fromGap)
+                _numberRepsonses++;
             _status = DisplayStatus.Answered;
             ((Control)sender).Controls.Add(mDragItem);
             ((Control)sender).BackColor = _DropTargetColor;
@@ -855,8 +859,9 @@ namespace Evsanor.IIEditor.Components
         private void panelTokens_DrapDrop(object sender, DragEventArgs e)
         {
             mDragItem.Top = mDragItem.Left = 0;
+            if (mDragItem.Parent is TargetLabel)
+                _numberRepsonses--;
             ReturnTokenToPanel(mDragItem);
-            _numberRepsonses--;
             if (_numberRepsonses == 0)
             {
                 _status = DisplayStatus.Unanswered;
