@@ -803,7 +803,9 @@ namespace Evsanor.IIEditor.Components
 							imagePt = source.PointToScreen(new Point(0,sourceIndex * source.ItemHeight));
 						imagePt.X += target.ImageListDrag.XOffset;
 					}
-					MoveItem(mDragSource,mDropSource,item,destinationIndex,false);
+					// remove: under Mono DoDragDrop can return before the drop, and the drag source then
+					// has already put the item back (MoveItemBack)
+					MoveItem(mDragSource,mDropSource,item,destinationIndex,true);
 				}
 				else if (!mDropSource.IsSource)
 				{
