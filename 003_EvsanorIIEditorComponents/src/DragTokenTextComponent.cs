@@ -417,7 +417,7 @@ namespace Evsanor.IIEditor.Components
                         drop.AutoSize = false;
                         drop.Font = Font;
                         drop.Width = (int)stringSize.Width;
-                        drop.Height = (int)stringSize.Height;
+                        drop.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
                         drop.BackColor = _DropTargetColor;
                         drop.BorderStyle = BorderStyle.FixedSingle;
 
@@ -474,7 +474,7 @@ namespace Evsanor.IIEditor.Components
                 temp.Left = left;
                 temp.Top = top;
                 temp.Width = (int)stringSize.Width;
-                temp.Height = (int)stringSize.Height;
+                temp.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
 
                 if (temp.Left + temp.Width > panelTokens.Width)
                 {
@@ -753,10 +753,23 @@ namespace Evsanor.IIEditor.Components
             Hashtable ht = GetValuesFromString(stateXml);
             foreach (Control c in panelText.Controls)
             {
-                ComboBox temp = c as ComboBox;
+                TargetLabel temp = c as TargetLabel;
                 if (temp != null && ht.ContainsKey(temp.Name))
                 {
-                    temp.SelectedIndex = FindIndexOfItem(temp.Items, (string)ht[temp.Name]);
+                    // the value is the ID of the gap's answer, or the text of a token that is none
+                    ResponseItem answer = temp.Item.CollectionAnswer.FindByID((string)ht[temp.Name]);
+                    string text = (answer != null ? answer.TextAnswer : (string)ht[temp.Name]).Trim();
+                    foreach (Control token in panelTokens.Controls)
+                    {
+                        if (text != string.Empty && token.Text.Trim() == text)
+                        {
+                            temp.Controls.Add(token);
+                            token.Top = token.Left = 0;
+                            _numberRepsonses++;
+                            _status = DisplayStatus.Answered;
+                            break;
+                        }
+                    }
                 }
             }
             _hasSelected = true;
@@ -785,7 +798,8 @@ namespace Evsanor.IIEditor.Components
             foreach (string aString in scAnswerChoices)
             {
                 string[] answers = aString.Split(':');
-                retVal.Add(answers[0], answers[1]);
+                if (answers.Length > 1)
+                    retVal.Add(answers[0], answers[1]);
             }
 
             return retVal;
@@ -824,14 +838,18 @@ namespace Evsanor.IIEditor.Components
         private void dropTarget_DragDrop(object sender, DragEventArgs e)
         {
             Control tempControl = (Control)sender;
+            bool fromGap = mDragItem.Parent is TargetLabel;
 
             if (tempControl.Controls.Count > 0)
             {
                 Label drag = tempControl.Controls[0] as Label;
                 tempControl.Controls.Remove(drag);
                 ReturnTokenToPanel(drag);
+                if (drag != mDragItem)
+                    _numberRepsonses--;
             }
-            _numberRepsonses++;
+            if (!fromGap)
+                _numberRepsonses++;
             _status = DisplayStatus.Answered;
             ((Control)sender).Controls.Add(mDragItem);
             ((Control)sender).BackColor = _DropTargetColor;
@@ -841,8 +859,9 @@ namespace Evsanor.IIEditor.Components
         private void panelTokens_DrapDrop(object sender, DragEventArgs e)
         {
             mDragItem.Top = mDragItem.Left = 0;
+            if (mDragItem.Parent is TargetLabel)
+                _numberRepsonses--;
             ReturnTokenToPanel(mDragItem);
-            _numberRepsonses--;
             if (_numberRepsonses == 0)
             {
                 _status = DisplayStatus.Unanswered;
