@@ -333,9 +333,9 @@ namespace Evsanor.IIEditor.Components
         public string GetCandidateResponse()
         {
             StringBuilder sb = new StringBuilder();
-            foreach (Control c in panelOptions.Controls)
+            for (int i = panelOptions.Controls.Count - 1; i >= 0; i--)
             {
-                CheckBox mo = c as CheckBox;
+                CheckBox mo = panelOptions.Controls[i] as CheckBox;
                 if (mo != null && mo.Checked)
                 {
                     sb.AppendFormat("{0}*", mo.Name);
