@@ -868,6 +868,7 @@ namespace Evsanor.IIEditor.Components
 		{
 			StringCollection sc = new StringCollection();
 			sc.AddRange(stateXml.Split('*'));
+			_currentResponses = 0;
 			foreach (Control c in this.panel1.Controls)
 			{
 				ResponseLabel l = c as ResponseLabel;
@@ -875,10 +876,12 @@ namespace Evsanor.IIEditor.Components
 				{
 					if (sc.Contains(l.ID))
 					{
-						l.Select();
+						l.Select(true);
 					}
+					if (l.Selected) _currentResponses++;
 				}
 			}
+			_status = _currentResponses == 0 ? DisplayStatus.Viewed : (_currentResponses >= _minimumResponses ? DisplayStatus.Completed_100 : DisplayStatus.Browsed);
 			_hasSelected = true;
 		}
 		#endregion
