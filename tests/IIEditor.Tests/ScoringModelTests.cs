@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Text;
+using Evsanor.IIEditor.Components;
 using Evsanor.IIEditor.Framework;
 using Evsanor.IIEditor.Framework.Scoring;
 using Xunit;
@@ -102,6 +106,34 @@ namespace IIEditor.Tests
 			Assert.Equal(3m, model.Evaluate(Info(0, 9, true, london), "london", "london[uk,england]"));
 			Assert.Equal(2m, model.Evaluate(Info(0, 9, true, london), "uk", "london[uk,england]"));
 			Assert.Equal(4m, model.Evaluate(Info(0, 9, true, Weighted("1", "rome", 4)), "rome", "rome"));
+		}
+
+		[Fact]
+		public void The_items_scoring_model_type_picks_the_model_that_rescores_a_state()
+		{
+			TestDriver.Driver driver = new TestDriver.Driver(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "multiplechoice.xml"), 0, null, null, new StringWriter());
+			driver.Show();
+			TestQuestion item = (TestQuestion)driver.Item;
+			MultipleChoiceComponent choices = (MultipleChoiceComponent)item.ScoringComponent;
+			choices.WeightedScoring = false;
+			choices.MinimumScore = -2;
+			choices.MaximumResponses = 4;
+			Func<SCORINGMODEL_TYPE, string, float> rescore = delegate(SCORINGMODEL_TYPE model, string state)
+			{
+				item.ScoringModelType = model;
+				byte[] response = Encoding.Unicode.GetBytes(state);
+				short correct = 0, incorrect = 0, notAttempted = 0, notScored = 0;
+				float raw = -9;
+				Assert.True(item.RescoreExternalDisplay(ref response, response.Length, ref correct, ref incorrect, ref notAttempted, ref notScored, ref raw));
+				return raw;
+			};
+			Assert.Equal(1f, rescore(SCORINGMODEL_TYPE.MultipleOptionSum, "01*03"));
+			Assert.Equal(0f, rescore(SCORINGMODEL_TYPE.MultipleOptionSumNegative, "01*03"));
+			Assert.Equal(-2f, rescore(SCORINGMODEL_TYPE.MultipleOptionSumNegative, "03*04"));
+			Assert.Equal(0f, rescore(SCORINGMODEL_TYPE.Dichotomous, "01*03"));
+			Assert.Equal(3f, rescore(SCORINGMODEL_TYPE.Dichotomous, "01*02"));
+			Assert.Equal(0f, rescore(SCORINGMODEL_TYPE.External, "01*02"));
+			driver.Dispose();
 		}
 	}
 }
