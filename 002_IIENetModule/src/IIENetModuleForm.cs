@@ -207,9 +207,10 @@ namespace IIENetModule
                          case "graphic":
                             for (int i = 0; i < pieReferences.References[0].Items.Length; i++)
                             {
-                                if (pieReferences.References[0].Items[i].type == "video/mpeg" ||
-                                    pieReferences.References[0].Items[i].type == "video/avi" ||
-                                    pieReferences.References[0].Items[i].type == "video/x-ms-wmv")
+                                if (pieReferences.References[0].Items[i].type == "image/gif" ||
+                                    pieReferences.References[0].Items[i].type == "image/jpeg" ||
+                                    pieReferences.References[0].Items[i].type == "image/png" ||
+                                    pieReferences.References[0].Items[i].type == "image/bmp")
                                 {
                                     result = pieSerializer.SerializeResponse
                                               (m_hostRequest.ItemsElementName[0], pieReferences, i);

@@ -24,7 +24,7 @@ namespace IIENetModule.Serialization
 
                 IIENetModule.PIEHostGenRequests.HostRequests response = new IIENetModule.PIEHostGenRequests.HostRequests();
 
-                XmlSerializer pieSerializer = new XmlSerializer(typeof(IIENetModule.PIEHostRequests.HostRequests));
+                XmlSerializer pieSerializer = new XmlSerializer(typeof(IIENetModule.PIEHostGenRequests.HostRequests));
                 response = (IIENetModule.PIEHostGenRequests.HostRequests)pieSerializer.Deserialize(pieXmlReader);
                 return response;
             }
@@ -47,7 +47,7 @@ namespace IIENetModule.Serialization
                 IIENetModule.PIEHostGenResponses.HostResponses response = new IIENetModule.PIEHostGenResponses.HostResponses();
 
                 XmlSerializer pieSerializer =
-                    new XmlSerializer(typeof(IIENetModule.PIEHostResponses.HostResponses));
+                    new XmlSerializer(typeof(IIENetModule.PIEHostGenResponses.HostResponses));
                 response = (IIENetModule.PIEHostGenResponses.HostResponses)pieSerializer.Deserialize(pieXmlReader);
                 return response;
             }
