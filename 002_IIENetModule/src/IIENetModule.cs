@@ -74,6 +74,7 @@ namespace IIENetModule
 
         public void Destroy()
         {
+            this.IIEEditorModule.Destroy();
         }
 
         public void SetModuleRequest(CallbackString moduleRequest)

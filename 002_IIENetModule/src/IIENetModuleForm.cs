@@ -136,7 +136,7 @@ namespace IIENetModule
 
         public void Destroy()
         {
-
+            this.Dispose();
         }
 
         #endregion
@@ -364,6 +364,9 @@ namespace IIENetModule
         protected override void WndProc(ref Message m)
         {
 
+            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in: no request.
+            if (m.Msg == PM_PIEEDITOR_INSERT_GIF && IsMouseEnter(ref m))
+                return;
             if ((m.Msg == PM_PIEEDITOR_INSERT_GIF)
                 || (m.Msg == PM_PIEEDITOR_INSERT_WAV)
                 || (m.Msg == PM_PIEEDITOR_INSERT_AVI))
@@ -373,6 +376,21 @@ namespace IIENetModule
             else
                 base.WndProc(ref m);
 
+        }
+
+        private bool m_mouseEntered;
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            m_mouseEntered = true;
+            base.OnMouseEnter(e);
+        }
+
+        private bool IsMouseEnter(ref Message m)
+        {
+            m_mouseEntered = false;
+            base.WndProc(ref m);
+            return m_mouseEntered && ClientRectangle.Contains(PointToClient(MousePosition));
         }
         #endregion
     }
