@@ -136,7 +136,7 @@ namespace IIENetModule
 
         public void Destroy()
         {
-
+            this.Dispose();
         }
 
         #endregion
@@ -207,9 +207,10 @@ namespace IIENetModule
                          case "graphic":
                             for (int i = 0; i < pieReferences.References[0].Items.Length; i++)
                             {
-                                if (pieReferences.References[0].Items[i].type == "video/mpeg" ||
-                                    pieReferences.References[0].Items[i].type == "video/avi" ||
-                                    pieReferences.References[0].Items[i].type == "video/x-ms-wmv")
+                                if (pieReferences.References[0].Items[i].type == "image/gif" ||
+                                    pieReferences.References[0].Items[i].type == "image/jpeg" ||
+                                    pieReferences.References[0].Items[i].type == "image/png" ||
+                                    pieReferences.References[0].Items[i].type == "image/bmp")
                                 {
                                     result = pieSerializer.SerializeResponse
                                               (m_hostRequest.ItemsElementName[0], pieReferences, i);
@@ -363,6 +364,9 @@ namespace IIENetModule
         protected override void WndProc(ref Message m)
         {
 
+            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in: no request.
+            if (m.Msg == PM_PIEEDITOR_INSERT_GIF && IsMouseEnter(ref m))
+                return;
             if ((m.Msg == PM_PIEEDITOR_INSERT_GIF)
                 || (m.Msg == PM_PIEEDITOR_INSERT_WAV)
                 || (m.Msg == PM_PIEEDITOR_INSERT_AVI))
@@ -372,6 +376,21 @@ namespace IIENetModule
             else
                 base.WndProc(ref m);
 
+        }
+
+        private bool m_mouseEntered;
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            m_mouseEntered = true;
+            base.OnMouseEnter(e);
+        }
+
+        private bool IsMouseEnter(ref Message m)
+        {
+            m_mouseEntered = false;
+            base.WndProc(ref m);
+            return m_mouseEntered && ClientRectangle.Contains(PointToClient(MousePosition));
         }
         #endregion
     }
