@@ -34,7 +34,7 @@ namespace Evsanor.IIEditor
 		private Panel mViewPanel = new Panel();
 		private ListBox mToolbox = new ListBox();
 		private PropertyGrid mProperties = new PropertyGrid();
-		private ToolStrip mToolStrip = new ToolStrip();
+		private FlowLayoutPanel mCommands = new FlowLayoutPanel();
 		private Label mStatus = new Label();
 		private IntPtr mParentWnd = IntPtr.Zero;
 		private string mItemType = string.Empty;
@@ -54,16 +54,18 @@ namespace Evsanor.IIEditor
 			mViewPanel.Dock = DockStyle.Fill;
 			mViewPanel.AutoScroll = true;
 			mStatus.Dock = DockStyle.Bottom;
-			mToolStrip.Items.Add("Add", null, delegate { AddSelectedTool(); });
-			mToolStrip.Items.Add("Insert Graphic", null, delegate { RequestInsert(PM_PIEEDITOR_INSERT_GIF); });
-			mToolStrip.Items.Add("Insert Audio", null, delegate { RequestInsert(PM_PIEEDITOR_INSERT_WAV); });
-			mToolStrip.Items.Add("Insert Video", null, delegate { RequestInsert(PM_PIEEDITOR_INSERT_AVI); });
-			mToolStrip.Items.Add("Delete", null, delegate { InvokeMenuCommand(Command.Delete); });
-			mToolStrip.Items.Add("Validate", null, delegate { string message; ValidateItem(out message); });
+			mCommands.Dock = DockStyle.Top;
+			mCommands.Height = 30;
+			AddCommand("Add", delegate { AddSelectedTool(); });
+			AddCommand("Insert Graphic", delegate { RequestInsert(PM_PIEEDITOR_INSERT_GIF); });
+			AddCommand("Insert Audio", delegate { RequestInsert(PM_PIEEDITOR_INSERT_WAV); });
+			AddCommand("Insert Video", delegate { RequestInsert(PM_PIEEDITOR_INSERT_AVI); });
+			AddCommand("Delete", delegate { InvokeMenuCommand(Command.Delete); });
+			AddCommand("Validate", delegate { string message; ValidateItem(out message); });
 			Controls.Add(mViewPanel);
 			Controls.Add(mToolbox);
 			Controls.Add(mProperties);
-			Controls.Add(mToolStrip);
+			Controls.Add(mCommands);
 			Controls.Add(mStatus);
 			Initialize();
 		}
@@ -105,6 +107,8 @@ namespace Evsanor.IIEditor
 			set
 			{
 				CreateSurface();
+				// Hidden until the components are sited, so that they start in design mode.
+				mItem.Visible = false;
 				mItem.LoadItem(value);
 				foreach (Control control in mItem.Controls)
 				{
@@ -112,6 +116,7 @@ namespace Evsanor.IIEditor
 					if (component != null)
 						SiteComponent(component);
 				}
+				mItem.Visible = true;
 				mModified = false;
 			}
 		}
@@ -200,7 +205,7 @@ namespace Evsanor.IIEditor
 			set
 			{
 				mLocked = value;
-				mViewPanel.Enabled = mToolbox.Enabled = mProperties.Enabled = mToolStrip.Enabled = !value;
+				mViewPanel.Enabled = mToolbox.Enabled = mProperties.Enabled = mCommands.Enabled = !value;
 			}
 		}
 
@@ -271,7 +276,7 @@ namespace Evsanor.IIEditor
 					return;
 				}
 				IMediaComponent media = component as IMediaComponent;
-				if (media != null && component.GetType().Name.IndexOf(family, StringComparison.OrdinalIgnoreCase) >= 0)
+				if (media != null && family != null && component.GetType().Name.IndexOf(family, StringComparison.OrdinalIgnoreCase) >= 0)
 				{
 					media.AddFileReference(uri);
 					mModified = true;
@@ -340,6 +345,15 @@ namespace Evsanor.IIEditor
 			((ISelectionService)mSurface.GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { component });
 		}
 
+		private void AddCommand(string text, EventHandler click)
+		{
+			Button button = new Button();
+			button.Text = text;
+			button.AutoSize = true;
+			button.Click += click;
+			mCommands.Controls.Add(button);
+		}
+
 		private void RequestInsert(int message)
 		{
 			if (mParentWnd != IntPtr.Zero && !mLocked)
@@ -355,7 +369,10 @@ namespace Evsanor.IIEditor
 			PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(component);
 			object text = properties["Text"].GetValue(component);
 			object rtf = properties["Rtf"] == null ? null : properties["Rtf"].GetValue(component);
-			mHost.Container.Add(component, UniqueName(component.GetType()));
+			string name = component.Name;
+			if (mHost.Container.Components[name] != null)
+				name = UniqueName(component.GetType());
+			mHost.Container.Add(component, name);
 			properties["Text"].SetValue(component, text);
 			if (rtf != null)
 				properties["Rtf"].SetValue(component, rtf);

@@ -74,9 +74,9 @@ namespace IIEditor.Tests
 
 		private void Click(string button)
 		{
-			foreach (ToolStripItem item in Part<ToolStrip>().Items)
-				if (item.Text == button)
-					item.PerformClick();
+			foreach (Control command in Part<FlowLayoutPanel>().Controls)
+				if (command.Text == button)
+					((Button)command).PerformClick();
 		}
 
 		private void AddFromToolbox(string name)
