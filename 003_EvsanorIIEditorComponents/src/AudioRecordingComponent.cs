@@ -600,7 +600,7 @@ namespace Evsanor.IIEditor.Components
 				OrdinateAudioRecorder.setStandbySidetoneVol(0.0);
 				return;
 			}
-			OrdinateAudioRecorder.setStandbySidetoneVol(1.0/(MAX_VOLUME/initialSpeakerVolume));
+			OrdinateAudioRecorder.setStandbySidetoneVol((double)initialSpeakerVolume/MAX_VOLUME);
 		}
 
 		private void btnRecord_Click(object sender, System.EventArgs e)
@@ -919,6 +919,7 @@ namespace Evsanor.IIEditor.Components
 						_playing = true;
 						_timerMedia.Tick -= new EventHandler(this.Media_Start);
 						_timerMedia.Tick -= new EventHandler(this.Media_Stop);		
+						_timerMedia.Tick -= new EventHandler(this.Media_Play);
 						_timerMedia.Tick += new EventHandler(this.Media_Play);
 						_timerMedia.Start();
 
@@ -1027,6 +1028,7 @@ namespace Evsanor.IIEditor.Components
 				progressBarAudio1.Value = 0;
 				label_StatusDescription.Text = "Recording";
 				_timerMedia.Tick -= new EventHandler(this.Media_Start);
+				_timerMedia.Tick -= new EventHandler(this.Media_Play);
 				_timerMedia.Tick += new EventHandler(this.Media_Stop);
 				_timerMedia.Start();
 
