@@ -374,7 +374,7 @@ namespace Evsanor.IIEditor.Components
         {
             try
             {
-                Assembly assy = System.Reflection.Assembly.GetEntryAssembly();
+                Assembly assy = System.Reflection.Assembly.GetExecutingAssembly();
                 IntPtr hInst = Marshal.GetHINSTANCE(assy.GetModules(false)[0]);
                 IntPtr hwndmvideocontrol = MCIWndCreate(hwnd, hInst,
                                                  WS_CHILD
