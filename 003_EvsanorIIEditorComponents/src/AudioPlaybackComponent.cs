@@ -13,6 +13,7 @@ namespace Evsanor.IIEditor.Components
 {
 	[BrowsableProperties("TitleText,FileLocation,MediaStartTime,ShowCountdown,ShowControls,ShowStop,MediaLength")]
 	[SerializablePropertiesAttribute("TitleText,FileLocation,MediaStartTime,ShowCountdown,ShowControls,ShowStop")]
+	[Designer(typeof(MediaComponentDesigner))]
 	public class AudioPlaybackComponent : ComponentBase, IMediaComponent
 	{
 		private static int _iTrack = 50;
@@ -88,6 +89,14 @@ namespace Evsanor.IIEditor.Components
 				SetControlVisibility();
 			}
 		}
+		/// <summary>
+		/// The media file with its path, as it is played.
+		/// </summary>
+		internal string FilePath
+		{
+			get { return _fileLocation; }
+		}
+
 		[Description("The length of time (in seconds) from the question being displayed to the start of the media stream")]
 		[IsBrowsable]
 

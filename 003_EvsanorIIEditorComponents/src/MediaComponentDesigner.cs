@@ -96,7 +96,7 @@ namespace Evsanor.IIEditor.Components
                 {
                     if (Text == "Play")
                     {
-                        this.media.PlayAudioFile(mobj.FileLocation);
+                        this.media.PlayAudioFile(mobj.FilePath);
                         Text = "Stop";
                     }
                     else

@@ -20,6 +20,9 @@ namespace IIEditor.Tests
 		[DllImport("user32.dll")]
 		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
+		[DllImport("winmm.dll")]
+		private static extern int mciSendString(string command, System.Text.StringBuilder buffer, int bufferSize, IntPtr hwndCallback);
+
 		public AuthoringTests()
 		{
 			mForm.ClientSize = new System.Drawing.Size(1200, 800);
@@ -90,6 +93,36 @@ namespace IIEditor.Tests
 			}
 			mForm.Dispose();
 			Assert.Equal("Short", File.ReadAllText(file));
+		}
+
+		[Fact]
+		public void The_media_designers_Play_button_previews_the_file()
+		{
+			ComponentBase audio = Designed("audioplayback.xml", "Audio");
+			mEditor.AddFileReference("audio", Path.Combine(Data, "tone.wav"));
+			PostMessage(audio.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
+			Pump();
+			Button play = null;
+			foreach (Control c in audio.Parent.Parent.Controls)
+				if (c is Button && c.Text == "Play")
+					play = (Button)c;
+			Assert.Equal(OpenDevices() + 1, Play(play));
+			Assert.Equal("Stop", play.Text);
+			play.PerformClick();
+		}
+
+		/// <summary>How many media devices are open, after clicking the button.</summary>
+		private static int Play(Button button)
+		{
+			button.PerformClick();
+			return OpenDevices();
+		}
+
+		private static int OpenDevices()
+		{
+			System.Text.StringBuilder open = new System.Text.StringBuilder(16);
+			mciSendString("sysinfo digitalvideo quantity open", open, 16, IntPtr.Zero);
+			return int.Parse(open.ToString());
 		}
 	}
 }
