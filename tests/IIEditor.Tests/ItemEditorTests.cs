@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Evsanor.IIEditor;
 using Evsanor.IIEditor.Components;
@@ -235,6 +236,28 @@ namespace IIEditor.Tests
 				bitmap.Save(picture);
 			mEditor.AddFileReference("graphic", picture);
 			Assert.Equal(new Size(30, 20), ((GraphicComponent)Saved().GetControlByDisplayName("Picture")).Image.Size);
+		}
+
+		[DllImport("user32.dll")]
+		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+		[Fact]
+		public void A_new_choice_component_has_four_options_and_a_click_on_one_selects_it()
+		{
+			AddFromToolbox("Multiple Choice");
+			ComponentBase choices = Designed("MultipleChoiceComponent1");
+			Selection(choices).SetSelectedComponents(new object[0]);
+			Application.DoEvents();
+			Assert.Equal(4, ((MultipleChoiceComponent)choices).ListItems.Count);
+			CheckBox option = Find<CheckBox>(choices);
+			PostMessage(option.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
+			PostMessage(option.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
+			for (int i = 0; i < 30; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(5);
+			}
+			Assert.Same(choices, Selection(choices).PrimarySelection);
 		}
 	}
 }
