@@ -179,14 +179,7 @@ namespace Evsanor.IIEditor
 		public bool ValidateItem(out string pMessage)
 		{
 			bool valid = IsItemValid();
-			string[] messages = new string[mErrors.Count];
-			for (int i = 0; i < mErrors.Count; i++)
-			{
-				ErrorReport error = (ErrorReport)mErrors[i];
-				messages[i] = string.Format("{0}: {1}", error.Component, error.Message);
-			}
-			pMessage = string.Join(Environment.NewLine, messages);
-			mStatus.Text = valid ? "The item is valid." : pMessage.Replace(Environment.NewLine, "; ");
+			pMessage = ValidationMessage(Environment.NewLine);
 			return valid;
 		}
 
@@ -250,10 +243,26 @@ namespace Evsanor.IIEditor
 
 		#endregion
 
+		/// <summary>
+		/// Validates the item and shows what is wrong with it.
+		/// </summary>
 		public bool IsItemValid()
 		{
 			mErrors.Clear();
-			return mItem.Validate(mErrors);
+			bool valid = mItem.Validate(mErrors);
+			mStatus.Text = valid ? "The item is valid." : ValidationMessage("; ");
+			return valid;
+		}
+
+		private string ValidationMessage(string separator)
+		{
+			string[] messages = new string[mErrors.Count];
+			for (int i = 0; i < mErrors.Count; i++)
+			{
+				ErrorReport error = (ErrorReport)mErrors[i];
+				messages[i] = string.Format("{0}: {1}", error.Component, error.Message);
+			}
+			return string.Join(separator, messages);
 		}
 
 		/// <summary>

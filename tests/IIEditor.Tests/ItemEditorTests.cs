@@ -144,6 +144,7 @@ namespace IIEditor.Tests
 			string message;
 			Assert.False(mEditor.ValidateItem(out message));
 			Assert.Contains("does not contain a scoring control", message);
+			Assert.Contains("does not contain a scoring control", Part<Label>().Text);
 			Load("singleresponse.xml");
 			Assert.True(mEditor.IsItemValid());
 		}
