@@ -242,15 +242,17 @@ namespace IIEditor.Tests
 		[DllImport("user32.dll")]
 		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
-		[Fact]
-		public void A_new_choice_component_has_four_options_and_a_click_on_one_selects_it()
+		[Theory]
+		[InlineData("Multiple Choice", "MultipleChoiceComponent1")]
+		[InlineData("Single Response", "SingleResponseComponent1")]
+		public void A_new_choice_component_has_four_options_and_a_click_on_one_selects_it(string tool, string name)
 		{
-			AddFromToolbox("Multiple Choice");
-			ComponentBase choices = Designed("MultipleChoiceComponent1");
+			AddFromToolbox(tool);
+			ComponentBase choices = Designed(name);
 			Selection(choices).SetSelectedComponents(new object[0]);
 			Application.DoEvents();
-			Assert.Equal(4, ((MultipleChoiceComponent)choices).ListItems.Count);
-			CheckBox option = Find<CheckBox>(choices);
+			Assert.Equal(4, ((ResponseItemCollection)TypeDescriptor.GetProperties(choices)["ListItems"].GetValue(choices)).Count);
+			ButtonBase option = Find<ButtonBase>(choices);
 			PostMessage(option.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
 			PostMessage(option.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
 			for (int i = 0; i < 30; i++)
