@@ -49,12 +49,6 @@ namespace IIEditor.Tests
 		{
 			mEditor.ItemData = File.ReadAllText(Path.Combine(Data, file));
 			Pump();
-			foreach (Control c in mEditor.Controls)
-				foreach (Control view in c.Controls)
-					if (view.Controls.Count > 0)
-						foreach (Control root in view.Controls)
-							if (root is TestQuestion)
-								return ((TestQuestion)root).GetControlByDisplayName(displayName);
 			return ((TestQuestion)FindRoot(mEditor)).GetControlByDisplayName(displayName);
 		}
 

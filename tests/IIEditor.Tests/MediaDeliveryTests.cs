@@ -87,12 +87,11 @@ namespace IIEditor.Tests
 			return mOutput.ToString();
 		}
 
-		[Fact]
-		public void The_audio_counts_down_plays_with_progress_and_completes()
+		/// <summary>
+		/// Waits for the media to count down, play with its progress bar moving, and complete.
+		/// </summary>
+		private void CountsDownAndPlaysToCompletion(Label status, ProgressBar progress)
 		{
-			AudioPlaybackComponent audio = (AudioPlaybackComponent)Start("audioplayback.xml", "Audio");
-			Label status = Find<Label>(audio, "lblAudioStatus");
-			ProgressBar progress = Find<ProgressBar>(audio, "progressBarAudio1");
 			List<string> seen = new List<string>();
 			int midway = 0;
 			Assert.True(Until(delegate
@@ -103,6 +102,15 @@ namespace IIEditor.Tests
 			}, 8000, status, seen));
 			Assert.Equal(new[] { "Beginning in 2 seconds.", "Beginning in 1 seconds.", "Playing", "Completed" }, seen);
 			Assert.InRange(midway, 1, 99);
+		}
+
+		[Fact]
+		public void The_audio_counts_down_plays_with_progress_and_completes()
+		{
+			AudioPlaybackComponent audio = (AudioPlaybackComponent)Start("audioplayback.xml", "Audio");
+			Label status = Find<Label>(audio, "lblAudioStatus");
+			ProgressBar progress = Find<ProgressBar>(audio, "progressBarAudio1");
+			CountsDownAndPlaysToCompletion(status, progress);
 			Assert.Equal(100, progress.Value);
 			Assert.Equal(MediaStatus.Complete, audio.MediaStatus);
 			Assert.Contains("InfoRequest MEDIA_URL: " + Data, mLog.ToString());
@@ -203,16 +211,7 @@ namespace IIEditor.Tests
 			VideoComponent video = (VideoComponent)Start("video.xml", "Video");
 			Label status = Find<Label>(video, "lblVideoStatus");
 			ProgressBar progress = Find<ProgressBar>(video, "progressBar1");
-			List<string> seen = new List<string>();
-			int midway = 0;
-			Assert.True(Until(delegate
-			{
-				if (progress.Value > 0 && progress.Value < 100)
-					midway = progress.Value;
-				return status.Text == "Completed";
-			}, 8000, status, seen));
-			Assert.Equal(new[] { "Beginning in 2 seconds.", "Beginning in 1 seconds.", "Playing", "Completed" }, seen);
-			Assert.InRange(midway, 1, 99);
+			CountsDownAndPlaysToCompletion(status, progress);
 			Assert.Equal(MediaStatus.Complete, video.MediaStatus);
 			Assert.Contains("display status: 3, viewed all: True", Leave());
 		}
