@@ -136,6 +136,7 @@ namespace IIENetModule
 
         public void Destroy()
         {
+            m_itemEditor.Dispose();
             this.Dispose();
         }
 

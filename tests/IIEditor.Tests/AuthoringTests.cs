@@ -45,6 +45,14 @@ namespace IIEditor.Tests
 			}
 		}
 
+		/// <summary>A click, button down and up: a button left down lets the designer start a drag at the next mouse move.</summary>
+		private static void Click(Control control)
+		{
+			PostMessage(control.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
+			PostMessage(control.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
+			Pump();
+		}
+
 		private ComponentBase Designed(string file, string displayName)
 		{
 			mEditor.ItemData = File.ReadAllText(Path.Combine(Data, file));
@@ -73,8 +81,7 @@ namespace IIEditor.Tests
 			ComponentBase comment = Designed("authoringcomment.xml", "Comment");
 			foreach (string text in new[] { "A longer first comment", "Short" })
 			{
-				PostMessage(comment.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
-				Pump();
+				Click(comment);
 				TextBox overlay = null;
 				foreach (Control c in comment.Parent.Parent.Controls)
 					if (c is TextBox)
@@ -94,8 +101,7 @@ namespace IIEditor.Tests
 		{
 			ComponentBase audio = Designed("audioplayback.xml", "Audio");
 			mEditor.AddFileReference("audio", Path.Combine(Data, "tone.wav"));
-			PostMessage(audio.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
-			Pump();
+			Click(audio);
 			Button play = null;
 			foreach (Control c in audio.Parent.Parent.Controls)
 				if (c is Button && c.Text == "Play")
