@@ -626,7 +626,7 @@ namespace Evsanor.IIEditor.Components
 			if(base.DesignMode)
 			{
 				_media = new MediaControl(this.Handle);
-				string fileloc = MediaControl.FindMediaFile(_fileLocation, @"C:\WINDOWS\SYSTEM32", "IIE");
+				string fileloc = MediaControl.FindMediaFile(_fileLocation, Environment.SystemDirectory, "IIE");
 				_mediaLength = _media.GetLength(fileloc);
 				_fmediaLength = (double)((double)_mediaLength/(double)1000);
 			}

@@ -349,6 +349,9 @@ namespace Evsanor.IIEditor
 				mStatus.Text = status;
 				return;
 			}
+			foreach (Control placed in mItem.Controls)
+				if (placed is ComponentBase)
+					component.Top = Math.Max(component.Top, placed.Bottom);
 			mItem.Controls.Add(component);
 			mStatus.Text = status;
 			((ISelectionService)mSurface.GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { component });

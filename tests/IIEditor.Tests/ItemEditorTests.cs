@@ -228,9 +228,9 @@ namespace IIEditor.Tests
 			}
 			Assert.Equal(1026, host.Received);
 
-			Load("audioplayback.xml");
+			AddFromToolbox("Audio Playback");
 			mEditor.AddFileReference("audio", Path.Combine(Data, "clip.avi"));
-			Assert.Equal("clip.avi", ((AudioPlaybackComponent)Saved().GetControlByDisplayName("Audio")).FileLocation);
+			Assert.Equal("clip.avi", ((AudioPlaybackComponent)Saved().GetControlByDisplayName("AudioPlaybackComponent1")).FileLocation);
 			Load("graphic.xml");
 			string picture = Path.Combine(Path.GetTempPath(), "editor-picture.png");
 			using (Bitmap bitmap = new Bitmap(30, 20))

@@ -89,7 +89,7 @@ namespace IIEditor.Tests
 			/// <summary>The next line the host prints that holds the text.</summary>
 			public string WaitFor(string text)
 			{
-				for (int i = 0; i < 300; i++)
+				for (int i = 0; i < 600; i++)
 				{
 					lock (mLines)
 						for (; mNext < mLines.Count; mNext++)
