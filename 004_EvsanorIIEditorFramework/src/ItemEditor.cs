@@ -308,7 +308,7 @@ namespace Evsanor.IIEditor
 				mViewPanel.Controls.Remove(mView);
 				mSurface.Dispose();
 			}
-			mSurface = new DesignSurface();
+			mSurface = new Surface();
 			mSurface.BeginLoad(typeof(TestQuestion));
 			mHost = (IDesignerHost)mSurface.GetService(typeof(IDesignerHost));
 			mItem = (TestQuestion)mHost.RootComponent;
@@ -409,6 +409,72 @@ namespace Evsanor.IIEditor
 		private static void SetProperty(object component, string name, object value)
 		{
 			TypeDescriptor.GetProperties(component)[name].SetValue(component, value);
+		}
+
+		/// <summary>
+		/// The design surface. Its selection service takes a click as Windows does, as the new
+		/// selection unless Ctrl or Shift is down: Mono's adds the clicked component to the selection.
+		/// </summary>
+		private class Surface : DesignSurface
+		{
+			public Surface()
+			{
+				ISelectionService selection = (ISelectionService)ServiceContainer.GetService(typeof(ISelectionService));
+				ServiceContainer.RemoveService(typeof(ISelectionService));
+				ServiceContainer.AddService(typeof(ISelectionService), new ClickSelection(selection));
+			}
+		}
+
+		private class ClickSelection : ISelectionService
+		{
+			private ISelectionService mSelection;
+
+			public ClickSelection(ISelectionService selection)
+			{
+				mSelection = selection;
+			}
+
+			public event EventHandler SelectionChanged
+			{
+				add { mSelection.SelectionChanged += value; }
+				remove { mSelection.SelectionChanged -= value; }
+			}
+
+			public event EventHandler SelectionChanging
+			{
+				add { mSelection.SelectionChanging += value; }
+				remove { mSelection.SelectionChanging -= value; }
+			}
+
+			public object PrimarySelection
+			{
+				get { return mSelection.PrimarySelection; }
+			}
+
+			public int SelectionCount
+			{
+				get { return mSelection.SelectionCount; }
+			}
+
+			public bool GetComponentSelected(object component)
+			{
+				return mSelection.GetComponentSelected(component);
+			}
+
+			public ICollection GetSelectedComponents()
+			{
+				return mSelection.GetSelectedComponents();
+			}
+
+			public void SetSelectedComponents(ICollection components)
+			{
+				mSelection.SetSelectedComponents(components);
+			}
+
+			public void SetSelectedComponents(ICollection components, SelectionTypes selectionType)
+			{
+				mSelection.SetSelectedComponents(components, selectionType == SelectionTypes.Click ? SelectionTypes.Auto : selectionType);
+			}
 		}
 
 		private class Tool

@@ -249,7 +249,7 @@ namespace IIEditor.Tests
 		{
 			AddFromToolbox(tool);
 			ComponentBase choices = Designed(name);
-			Selection(choices).SetSelectedComponents(new object[0]);
+			Selection(choices).SetSelectedComponents(new object[] { choices.Parent });
 			Application.DoEvents();
 			Assert.Equal(4, ((ResponseItemCollection)TypeDescriptor.GetProperties(choices)["ListItems"].GetValue(choices)).Count);
 			ButtonBase option = Find<ButtonBase>(choices);
@@ -261,6 +261,7 @@ namespace IIEditor.Tests
 				System.Threading.Thread.Sleep(5);
 			}
 			Assert.Same(choices, Selection(choices).PrimarySelection);
+			Assert.Equal(1, Selection(choices).SelectionCount);
 		}
 	}
 }
