@@ -5,13 +5,17 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing.Design;
 
 namespace Evsanor.IIEditor.Framework
 {
 	[Serializable]
+	[Editor(typeof(ResponseItemCollection.ResponseItemsEditor), typeof(UITypeEditor))]
 	public class ResponseItemCollection : CollectionBase
 	{
 		[NonSerialized] private CollectionChangeEventHandler _callback;
+		[NonSerialized] private bool _editing;
 
 		public void SetCallback(CollectionChangeEventHandler callback)
 		{
@@ -113,8 +117,45 @@ namespace Evsanor.IIEditor.Framework
 
 		private void FireChanged(CollectionChangeAction action)
 		{
-			if (_callback != null)
+			if (_callback != null && !_editing)
 				_callback(this, new CollectionChangeEventArgs(action, null));
+		}
+
+		/// <summary>
+		/// Edits the items in a dialog: new items get the next two-digit ID, and the component hears
+		/// of the change once, when the dialog has set the items, not at each item it puts back.
+		/// </summary>
+		internal class ResponseItemsEditor : CollectionEditor
+		{
+			private int itemCount = 0;
+
+			public ResponseItemsEditor(Type type) : base(type) {}
+
+			public override object EditValue(ITypeDescriptorContext context, IServiceProvider sp, object value)
+			{
+				ResponseItemCollection items = value as ResponseItemCollection;
+				if (items == null)
+					return base.EditValue(context, sp, value);
+				this.itemCount = items.Count;
+				items._editing = true;
+				try
+				{
+					base.EditValue(context, sp, items);
+				}
+				finally
+				{
+					items._editing = false;
+				}
+				items.FireChanged(CollectionChangeAction.Refresh);
+				return items;
+			}
+
+			protected override object CreateInstance(Type itemType)
+			{
+				ResponseItem item = (ResponseItem)base.CreateInstance(itemType);
+				item.ID = (++this.itemCount).ToString("00");
+				return item;
+			}
 		}
 	}
 }

@@ -1,8 +1,12 @@
 using System;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using Evsanor.IIEditor;
+using Evsanor.IIEditor.Components;
 using Evsanor.IIEditor.Framework;
 using Xunit;
 
@@ -109,6 +113,106 @@ namespace IIEditor.Tests
 			Assert.Equal(OpenDevices() + 1, Play(play));
 			Assert.Equal("Stop", play.Text);
 			play.PerformClick();
+		}
+
+		/// <summary>
+		/// The property grid's part for a type editor: it shows the editor's dialog, lets the author
+		/// act on it, then clicks OK.
+		/// </summary>
+		private sealed class EditorService : ITypeDescriptorContext, IWindowsFormsEditorService
+		{
+			private readonly ComponentBase mComponent;
+			private readonly PropertyDescriptor mProperty;
+			private readonly Action<Form> mAuthor;
+
+			public EditorService(ComponentBase component, string property, Action<Form> author)
+			{
+				mComponent = component;
+				mProperty = TypeDescriptor.GetProperties(component)[property];
+				mAuthor = author;
+			}
+
+			public IContainer Container { get { return mComponent.Site.Container; } }
+
+			public object Instance { get { return mComponent; } }
+
+			public PropertyDescriptor PropertyDescriptor { get { return mProperty; } }
+
+			public bool OnComponentChanging() { return true; }
+
+			public void OnComponentChanged() { }
+
+			public object GetService(Type service)
+			{
+				return service == typeof(IWindowsFormsEditorService) ? this : mComponent.Site.GetService(service);
+			}
+
+			public DialogResult ShowDialog(Form dialog)
+			{
+				dialog.Show();
+				Pump();
+				mAuthor(dialog);
+				Pump();
+				Button(dialog, "OK").PerformClick();
+				Pump();
+				return dialog.DialogResult;
+			}
+
+			public void DropDownControl(Control control) { }
+
+			public void CloseDropDown() { }
+		}
+
+		private static Button Button(Control parent, string text)
+		{
+			foreach (Control c in parent.Controls)
+			{
+				if (c is Button && c.Text == text)
+					return (Button)c;
+				Button inner = Button(c, text);
+				if (inner != null)
+					return inner;
+			}
+			return null;
+		}
+
+		/// <summary>The dialog's own part of a type (not one inside another part).</summary>
+		private static T Part<T>(Control parent) where T : Control
+		{
+			foreach (Control c in parent.Controls)
+				if (c is T)
+					return (T)c;
+			return null;
+		}
+
+		/// <summary>Edits a property with its type editor, as the property grid's "..." button does.</summary>
+		private static void Edit(ComponentBase component, string property, Action<Form> author)
+		{
+			EditorService service = new EditorService(component, property, author);
+			object value = service.PropertyDescriptor.GetValue(component);
+			((UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue(service, service, value);
+		}
+
+		[Fact]
+		public void The_choices_dialog_marks_an_option_correct_and_gives_a_new_one_the_next_ID()
+		{
+			ComponentBase choices = Designed("multiplechoice.xml", "Choices");
+			Edit(choices, "ListItems", delegate(Form dialog)
+			{
+				ListBox items = Part<ListBox>(dialog);
+				items.ClearSelected();
+				items.SelectedIndex = 2;
+				Pump();
+				PropertyGrid grid = Part<PropertyGrid>(dialog);
+				TypeDescriptor.GetProperties(grid.SelectedObject)["Correct"].SetValue(grid.SelectedObject, true);
+				Button(dialog, "Add").PerformClick();
+			});
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			MultipleChoiceComponent reloaded = (MultipleChoiceComponent)saved.GetControlByDisplayName("Choices");
+			Assert.Equal(5, reloaded.ListItems.Count);
+			Assert.True(reloaded.ListItems[2].Correct);
+			Assert.Equal("05", reloaded.ListItems[4].ID);
 		}
 
 		/// <summary>How many media devices are open, after clicking the button.</summary>
