@@ -107,8 +107,6 @@ namespace Evsanor.IIEditor
 			set
 			{
 				CreateSurface();
-				// Hidden until the components are sited, so that they start in design mode.
-				mItem.Visible = false;
 				mItem.LoadItem(value);
 				foreach (Control control in mItem.Controls)
 				{
@@ -116,7 +114,8 @@ namespace Evsanor.IIEditor
 					if (component != null)
 						SiteComponent(component);
 				}
-				mItem.Visible = true;
+				// Shown once the components are sited, so that they load in design mode.
+				mViewPanel.Controls.Add(mView);
 				mModified = false;
 			}
 		}
@@ -146,6 +145,7 @@ namespace Evsanor.IIEditor
 		public void Initialize()
 		{
 			CreateSurface();
+			mViewPanel.Controls.Add(mView);
 			mModified = false;
 		}
 
@@ -314,7 +314,6 @@ namespace Evsanor.IIEditor
 			mItem = (TestQuestion)mHost.RootComponent;
 			mView = (Control)mSurface.View;
 			mView.Dock = DockStyle.Fill;
-			mViewPanel.Controls.Add(mView);
 
 			IComponentChangeService changes = (IComponentChangeService)mSurface.GetService(typeof(IComponentChangeService));
 			changes.ComponentAdded += delegate { mModified = true; };

@@ -194,6 +194,18 @@ namespace IIEditor.Tests
 		}
 
 		[Fact]
+		public void A_loaded_choice_component_shows_its_correct_options_in_the_designer()
+		{
+			ComponentBase choices = Designed("multiplechoice.xml", "Choices");
+			string checkedIDs = "";
+			foreach (Control panel in choices.Controls)
+				foreach (Control option in panel.Controls)
+					if (option is CheckBox && ((CheckBox)option).Checked)
+						checkedIDs += option.Name;
+			Assert.Equal("0201", checkedIDs);
+		}
+
+		[Fact]
 		public void The_choices_dialog_marks_an_option_correct_and_gives_a_new_one_the_next_ID()
 		{
 			ComponentBase choices = Designed("multiplechoice.xml", "Choices");
