@@ -227,6 +227,52 @@ namespace IIEditor.Tests
 			Assert.Equal("05", reloaded.ListItems[4].ID);
 		}
 
+		/// <summary>The author's answer to the file dialog that opens next: the file's name, then Open.</summary>
+		private static void AnswerFileDialog(string file)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += delegate
+			{
+				foreach (Form dialog in Application.OpenForms)
+				{
+					if (dialog.Text != "Open")
+						continue;
+					timer.Dispose();
+					foreach (Control c in dialog.Controls)
+						if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown)
+							c.Text = file;
+					Button(dialog, "Open").PerformClick();
+					return;
+				}
+			};
+			timer.Start();
+		}
+
+		[Fact]
+		public void An_option_takes_a_picture_file_as_its_answer()
+		{
+			string picture = Path.Combine(Path.GetTempPath(), "option-picture.png");
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(40, 20))
+				bitmap.Save(picture);
+			ComponentBase choices = Designed("multiplechoice.xml", "Choices");
+			Edit(choices, "ListItems", delegate(Form dialog)
+			{
+				Part<ListBox>(dialog).ClearSelected();
+				Part<ListBox>(dialog).SelectedIndex = 3;
+				Pump();
+				object option = Part<PropertyGrid>(dialog).SelectedObject;
+				PropertyDescriptor image = TypeDescriptor.GetProperties(option)["ImageAnswer"];
+				AnswerFileDialog(picture);
+				image.SetValue(option, ((UITypeEditor)image.GetEditor(typeof(UITypeEditor))).EditValue(null, null, image.GetValue(option)));
+			});
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[3];
+			Assert.Equal(RESPONSE_TYPE.IMAGE, answer.Type);
+			Assert.Equal(new System.Drawing.Size(40, 20), answer.ImageAnswer.Image.Size);
+		}
+
 		/// <summary>How many media devices are open, after clicking the button.</summary>
 		private static int Play(Button button)
 		{
