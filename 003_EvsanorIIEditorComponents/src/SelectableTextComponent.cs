@@ -115,6 +115,7 @@ public class TokenStore
 
 			if (tokenEditor.DialogResult == DialogResult.OK)
 			{
+				store = new TokenStore();
 				store.Items = tokenEditor.Tokens;
 			}
 

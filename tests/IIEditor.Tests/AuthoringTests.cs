@@ -185,12 +185,14 @@ namespace IIEditor.Tests
 			return null;
 		}
 
-		/// <summary>Edits a property with its type editor, as the property grid's "..." button does.</summary>
+		/// <summary>Edits a property with its type editor, as the property grid's "..." button does: a value other than the one edited is set.</summary>
 		private static void Edit(ComponentBase component, string property, Action<Form> author)
 		{
 			EditorService service = new EditorService(component, property, author);
 			object value = service.PropertyDescriptor.GetValue(component);
-			((UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue(service, service, value);
+			object edited = ((UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue(service, service, value);
+			if (!service.PropertyDescriptor.IsReadOnly && !Equals(edited, value))
+				service.PropertyDescriptor.SetValue(component, edited);
 		}
 
 		[Fact]
@@ -227,6 +229,43 @@ namespace IIEditor.Tests
 			System.Text.StringBuilder open = new System.Text.StringBuilder(16);
 			mciSendString("sysinfo digitalvideo quantity open", open, 16, IntPtr.Zero);
 			return int.Parse(open.ToString());
+		}
+
+		/// <summary>
+		/// Edits a property whose type editor shows its dialog with a plain ShowDialog: once the dialog
+		/// is up, the author acts on it and clicks OK.
+		/// </summary>
+		private static void EditModal(ComponentBase component, string property, Action<Form> author)
+		{
+			Timer timer = new Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form dialog in Application.OpenForms)
+					if (dialog.Modal)
+					{
+						timer.Stop();
+						author(dialog);
+						Pump();
+						Button(dialog, "OK").PerformClick();
+						return;
+					}
+			};
+			timer.Start();
+			Edit(component, property, null);
+			timer.Dispose();
+		}
+
+		[Fact]
+		public void The_token_editor_sets_the_drag_tokens()
+		{
+			ComponentBase tokens = Designed("dragtokentext.xml", "Tokens");
+			EditModal(tokens, "Tokens", delegate(Form dialog) { Part<TextBox>(dialog).Text = "red,blue,green,grey"; });
+			Assert.Equal(4, tokens.Controls.Find("panelTokens", true)[0].Controls.Count);
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			DragTokenTextComponent reloaded = (DragTokenTextComponent)saved.GetControlByDisplayName("Tokens");
+			Assert.Equal(new[] { "red", "blue", "green", "grey" }, reloaded.Tokens.Items);
 		}
 	}
 }
