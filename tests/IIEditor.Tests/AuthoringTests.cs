@@ -267,5 +267,34 @@ namespace IIEditor.Tests
 			DragTokenTextComponent reloaded = (DragTokenTextComponent)saved.GetControlByDisplayName("Tokens");
 			Assert.Equal(new[] { "red", "blue", "green", "grey" }, reloaded.Tokens.Items);
 		}
+
+		[Fact]
+		public void A_list_option_added_in_the_options_dialog_is_put_in_the_correct_order()
+		{
+			ComponentBase order = Designed("dragdroplist.xml", "Order");
+			Edit(order, "ListItems", delegate(Form dialog)
+			{
+				Button(dialog, "Add").PerformClick();
+				Pump();
+				PropertyGrid grid = Part<PropertyGrid>(dialog);
+				TypeDescriptor.GetProperties(grid.SelectedObject)["Text"].SetValue(grid.SelectedObject, "Night");
+			});
+			EditModal(order, "CorrectResponse", delegate(Form dialog)
+			{
+				ListBox source = (ListBox)dialog.Controls.Find("source", true)[0];
+				ListBox target = (ListBox)dialog.Controls.Find("target", true)[0];
+				source.SelectedIndex = 0;
+				((Button)dialog.Controls.Find("btnRight", true)[0]).PerformClick();
+				target.SelectedIndex = 3;
+				((Button)dialog.Controls.Find("btnUp", true)[0]).PerformClick();
+			});
+			Assert.Equal(4, ((ListBox)order.Controls.Find("source", true)[0]).Items.Count);
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			DragDropListComponent reloaded = (DragDropListComponent)saved.GetControlByDisplayName("Order");
+			Assert.Equal("Night", reloaded.ListItems[3].Text);
+			Assert.Equal("04", reloaded.ListItems[3].ID);
+			Assert.Equal("01,02,04,03", reloaded.CorrectResponse);
+		}
 	}
 }
