@@ -352,6 +352,7 @@ namespace Evsanor.IIEditor
 				if (placed is ComponentBase)
 					component.Top = Math.Max(component.Top, placed.Bottom);
 			mItem.Controls.Add(component);
+			SelectOnClick(component, component);
 			mStatus.Text = status;
 			((ISelectionService)mSurface.GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { component });
 		}
@@ -384,9 +385,25 @@ namespace Evsanor.IIEditor
 			if (mHost.Container.Components[name] != null)
 				name = UniqueName(component.GetType());
 			mHost.Container.Add(component, name);
+			SelectOnClick(component, component);
 			properties["Text"].SetValue(component, text);
 			if (rtf != null)
 				properties["Rtf"].SetValue(component, rtf);
+		}
+
+		/// <summary>
+		/// Lets a click on any part of a component select the component: Mono's designer takes the
+		/// mouse of the component's own window only, and most components are covered by their parts.
+		/// </summary>
+		private void SelectOnClick(Control part, ComponentBase component)
+		{
+			part.MouseDown += delegate
+			{
+				((ISelectionService)mSurface.GetService(typeof(ISelectionService))).SetSelectedComponents(new object[] { component }, SelectionTypes.Click);
+			};
+			part.ControlAdded += delegate(object sender, ControlEventArgs e) { SelectOnClick(e.Control, component); };
+			foreach (Control child in part.Controls)
+				SelectOnClick(child, component);
 		}
 
 		/// <summary>

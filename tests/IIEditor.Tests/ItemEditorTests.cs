@@ -239,6 +239,22 @@ namespace IIEditor.Tests
 			Assert.Equal(new Size(30, 20), ((GraphicComponent)Saved().GetControlByDisplayName("Picture")).Image.Size);
 		}
 
+		[Fact]
+		public void A_click_on_a_part_of_a_loaded_component_selects_the_component()
+		{
+			Load("dragdroplist.xml");
+			ComponentBase list = Designed("Order");
+			Label part = Find<Label>(list);
+			PostMessage(part.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
+			PostMessage(part.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
+			for (int i = 0; i < 30; i++)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(5);
+			}
+			Assert.Same(list, Selection(list).PrimarySelection);
+		}
+
 		[DllImport("user32.dll")]
 		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
