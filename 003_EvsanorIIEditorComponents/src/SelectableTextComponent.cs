@@ -420,6 +420,13 @@ namespace Evsanor.IIEditor.Components
 		public TextComponentDesigner() : base() 
 		{ 
 		} 
+
+		public override void Initialize(System.ComponentModel.IComponent component) 
+		{ 
+			base.Initialize(component); 
+			// Mono's designer does not hand it the clicks on the control's parts, as Windows does 
+			HookChildControls(Control); 
+		} 
 		
 		protected override void Dispose(bool disposing) 
 		{ 
@@ -462,6 +469,7 @@ namespace Evsanor.IIEditor.Components
 					Editor.Rtf = ((ITextComponent)Control).Rtf; 
 					Editor.Visible = true; 
 					Editor.BringToFront(); 
+					Editor.Focus(); 
 					break;
 
 				case WM_MOVE: 

@@ -228,5 +228,50 @@ namespace IIEditor.Tests
 			mciSendString("sysinfo digitalvideo quantity open", open, 16, IntPtr.Zero);
 			return int.Parse(open.ToString());
 		}
+
+		[Fact]
+		public void The_text_is_edited_in_place()
+		{
+			ComponentBase stem = Designed("formattedtext.xml", "Stem");
+			Click(stem.Controls[1]);
+			RichTextBox editor = Part<RichTextBox>(stem.Parent.Parent);
+			Assert.True(editor.Focused);
+			editor.Select(0, 0);
+			editor.SelectedText = "Now read this. ";
+			mEditor.Focus();
+			Pump();
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			Assert.StartsWith("Now read this. Read this text", ((FormattedTextComponent)saved.GetControlByDisplayName("Stem")).Text);
+		}
+
+		[Fact]
+		public void The_text_menus_commands_act_on_the_selection()
+		{
+			ComponentBase stem = Designed("formattedtext.xml", "Stem");
+			Click(stem);
+			RichTextBox editor = Part<RichTextBox>(stem.Parent.Parent);
+			editor.Select(0, 4);
+			Choose(editor, "Superscript");
+			Choose(editor, "Normal");
+			Choose(editor, "Center");
+			// Mono's RichTextBox keeps no character offset and writes no alignment into its RTF
+			Assert.Equal(HorizontalAlignment.Center, editor.SelectionAlignment);
+			Assert.Equal(0, editor.SelectionCharOffset);
+		}
+
+		/// <summary>The author's choice of a command in the text editor's right-click menu.</summary>
+		private static void Choose(RichTextBox editor, string text)
+		{
+			object popup = editor.GetType().GetField("popup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
+			foreach (Crownwood.Magic.Menus.MenuCommand command in ((Crownwood.Magic.Menus.PopupMenu)popup).MenuCommands)
+			{
+				Crownwood.Magic.Menus.MenuCommands items = command.MenuCommands.Count > 0 ? command.MenuCommands : new Crownwood.Magic.Menus.MenuCommands { command };
+				foreach (Crownwood.Magic.Menus.MenuCommand item in items)
+					if (item.Text == text)
+						typeof(Crownwood.Magic.Menus.MenuCommand).GetMethod("RaiseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(item, null);
+			}
+			Pump();
+		}
 	}
 }
