@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
@@ -190,7 +191,9 @@ namespace IIEditor.Tests
 		{
 			EditorService service = new EditorService(component, property, author);
 			object value = service.PropertyDescriptor.GetValue(component);
-			((UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue(service, service, value);
+			object edited = ((UITypeEditor)service.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue(service, service, value);
+			if (edited != value)
+				service.PropertyDescriptor.SetValue(component, edited);
 		}
 
 		[Fact]
@@ -228,5 +231,37 @@ namespace IIEditor.Tests
 			mciSendString("sysinfo digitalvideo quantity open", open, 16, IntPtr.Zero);
 			return int.Parse(open.ToString());
 		}
-	}
+	
+		[Fact]
+		public void The_paragraph_dialog_gives_the_blanks_a_new_source()
+		{
+			ComponentBase blanks = Designed("fillinblank.xml", "Blanks");
+			Edit(blanks, "Source", delegate(Form dialog)
+			{
+				Part<TextBox>(dialog).Text = "The capital of France is {Paris,Lutetia} .";
+				// Process is this dialog's OK; it asks first, and the timer answers Yes.
+				Button(dialog, "Process").Text = "OK";
+				Timer warning = new Timer();
+				warning.Interval = 100;
+				warning.Tick += delegate
+				{
+					foreach (Form open in Application.OpenForms)
+						if (open.Modal)
+						{
+							warning.Stop();
+							open.DialogResult = DialogResult.Yes;
+							return;
+						}
+				};
+				warning.Start();
+			});
+			Assert.Single(blanks.Controls[0].Controls.OfType<TextBox>());
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TextSourceResponse source = ((FillInBlankComponent)saved.GetControlByDisplayName("Blanks")).Source;
+			Assert.Equal("The capital of France is {Paris,Lutetia} .", source.SourceText);
+			Assert.Equal(7, source.ResponseItems.Count);
+			Assert.Equal("Lutetia", source.ResponseItems[5].CollectionAnswer[1].TextAnswer);
+		}
+}
 }
