@@ -365,7 +365,13 @@ namespace IIENetModule
         protected override void WndProc(ref Message m)
         {
 
-            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in: no request.
+            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in, mostly with
+            // data where the editor's request has none (also when it comes back from a menu): no request.
+            if (m.Msg == PM_PIEEDITOR_INSERT_GIF && (m.WParam != IntPtr.Zero || m.LParam != IntPtr.Zero))
+            {
+                base.WndProc(ref m);
+                return;
+            }
             if (m.Msg == PM_PIEEDITOR_INSERT_GIF && IsMouseEnter(ref m))
                 return;
             if ((m.Msg == PM_PIEEDITOR_INSERT_GIF)
