@@ -230,26 +230,34 @@ namespace IIEditor.Tests
 			Assert.Equal("05", reloaded.ListItems[4].ID);
 		}
 
-		/// <summary>The author's answer to the file dialog that opens next: the file's name, then Open.</summary>
-		private static void AnswerFileDialog(string file)
+		/// <summary>What the author does in the modal dialog that opens next, which a test cannot reach otherwise.</summary>
+		private static void WhenModal(Action<Form> author)
 		{
 			Timer timer = new Timer();
-			timer.Interval = 100;
+			timer.Interval = 50;
 			timer.Tick += delegate
 			{
 				foreach (Form dialog in Application.OpenForms)
-				{
-					if (dialog.Text != "Open")
-						continue;
-					timer.Dispose();
-					foreach (Control c in dialog.Controls)
-						if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown)
-							c.Text = file;
-					Button(dialog, "Open").PerformClick();
-					return;
-				}
+					if (dialog.Modal)
+					{
+						timer.Dispose();
+						author(dialog);
+						return;
+					}
 			};
 			timer.Start();
+		}
+
+		/// <summary>The author's answer to the file dialog that opens next: the file's name, then Open.</summary>
+		private static void AnswerFileDialog(string file)
+		{
+			WhenModal(delegate(Form dialog)
+			{
+				foreach (Control c in dialog.Controls)
+					if (c is ComboBox && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown)
+						c.Text = file;
+				Button(dialog, "Open").PerformClick();
+			});
 		}
 
 		[Fact]
@@ -296,23 +304,13 @@ namespace IIEditor.Tests
 		/// </summary>
 		private static void EditModal(ComponentBase component, string property, Action<Form> author)
 		{
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
+			WhenModal(delegate(Form dialog)
 			{
-				foreach (Form dialog in Application.OpenForms)
-					if (dialog.Modal)
-					{
-						timer.Stop();
-						author(dialog);
-						Pump();
-						Button(dialog, "OK").PerformClick();
-						return;
-					}
-			};
-			timer.Start();
+				author(dialog);
+				Pump();
+				Button(dialog, "OK").PerformClick();
+			});
 			Edit(component, property, null);
-			timer.Dispose();
 		}
 
 		[Fact]
@@ -408,21 +406,9 @@ namespace IIEditor.Tests
 			Edit(blanks, "Source", delegate(Form dialog)
 			{
 				Part<TextBox>(dialog).Text = "The capital of France is {Paris,Lutetia} .";
-				// Process is this dialog's OK; it asks first, and the timer answers Yes.
+				// Process is this dialog's OK; it asks first, and the author answers Yes.
 				Button(dialog, "Process").Text = "OK";
-				Timer warning = new Timer();
-				warning.Interval = 100;
-				warning.Tick += delegate
-				{
-					foreach (Form open in Application.OpenForms)
-						if (open.Modal)
-						{
-							warning.Stop();
-							open.DialogResult = DialogResult.Yes;
-							return;
-						}
-				};
-				warning.Start();
+				WhenModal(delegate(Form question) { question.DialogResult = DialogResult.Yes; });
 			});
 			Assert.Single(blanks.Controls[0].Controls.OfType<TextBox>());
 			TestQuestion saved = new TestQuestion();

@@ -245,6 +245,16 @@ namespace IIEditor.Tests
 			Load("dragdroplist.xml");
 			ComponentBase list = Designed("Order");
 			Label part = Find<Label>(list);
+			ClickOn(part);
+			Assert.Same(list, Selection(list).PrimarySelection);
+		}
+
+		[DllImport("user32.dll")]
+		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+		/// <summary>A click on a part of a designed component, as the mouse sends it: button down and up.</summary>
+		private static void ClickOn(Control part)
+		{
 			PostMessage(part.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
 			PostMessage(part.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
 			for (int i = 0; i < 30; i++)
@@ -252,11 +262,7 @@ namespace IIEditor.Tests
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(5);
 			}
-			Assert.Same(list, Selection(list).PrimarySelection);
 		}
-
-		[DllImport("user32.dll")]
-		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
 		[Theory]
 		[InlineData("Multiple Choice", "MultipleChoiceComponent1")]
@@ -269,13 +275,7 @@ namespace IIEditor.Tests
 			Application.DoEvents();
 			Assert.Equal(4, ((ResponseItemCollection)TypeDescriptor.GetProperties(choices)["ListItems"].GetValue(choices)).Count);
 			ButtonBase option = Find<ButtonBase>(choices);
-			PostMessage(option.Handle, 0x201, IntPtr.Zero, IntPtr.Zero);
-			PostMessage(option.Handle, 0x202, IntPtr.Zero, IntPtr.Zero);
-			for (int i = 0; i < 30; i++)
-			{
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(5);
-			}
+			ClickOn(option);
 			Assert.Same(choices, Selection(choices).PrimarySelection);
 			Assert.Equal(1, Selection(choices).SelectionCount);
 		}
