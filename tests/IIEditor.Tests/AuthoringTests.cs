@@ -230,6 +230,28 @@ namespace IIEditor.Tests
 			Assert.Equal("05", reloaded.ListItems[4].ID);
 		}
 
+		[Fact]
+		public void An_option_takes_formatted_text_as_its_answer()
+		{
+			ComponentBase choices = Designed("multiplechoice.xml", "Choices");
+			Edit(choices, "ListItems", delegate(Form dialog)
+			{
+				object option = Part<PropertyGrid>(dialog).SelectedObject;
+				PropertyDescriptor rtf = TypeDescriptor.GetProperties(option)["RtfAnswer"];
+				EditorService text = new EditorService(choices, "ListItems", delegate(Form editor)
+				{
+					Part<RichTextBox>(editor).Text = "Paris, the capital";
+					Button(editor, "&OK").Text = "OK";
+				});
+				rtf.SetValue(option, ((UITypeEditor)rtf.GetEditor(typeof(UITypeEditor))).EditValue(text, text, rtf.GetValue(option)));
+			});
+			TestQuestion saved = new TestQuestion();
+			Assert.True(saved.LoadItem(mEditor.ItemData));
+			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[0];
+			Assert.Equal(RESPONSE_TYPE.Rtf, answer.Type);
+			Assert.Contains("Paris, the capital", answer.RtfAnswer);
+		}
+
 		/// <summary>What the author does in the modal dialog that opens next, which a test cannot reach otherwise.</summary>
 		private static void WhenModal(Action<Form> author)
 		{
