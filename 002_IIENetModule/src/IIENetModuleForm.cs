@@ -365,13 +365,7 @@ namespace IIENetModule
         protected override void WndProc(ref Message m)
         {
 
-            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in, mostly with
-            // data where the editor's request has none (also when it comes back from a menu): no request.
-            if (m.Msg == PM_PIEEDITOR_INSERT_GIF && (m.WParam != IntPtr.Zero || m.LParam != IntPtr.Zero))
-            {
-                base.WndProc(ref m);
-                return;
-            }
+            // Under Mono 1025 is also its WM_MOUSE_ENTER, sent when the pointer comes in: no request.
             if (m.Msg == PM_PIEEDITOR_INSERT_GIF && IsMouseEnter(ref m))
                 return;
             if ((m.Msg == PM_PIEEDITOR_INSERT_GIF)
@@ -393,11 +387,16 @@ namespace IIENetModule
             base.OnMouseEnter(e);
         }
 
+        /// <summary>
+        /// Mono's pointer-entered message mostly carries data where the editor's request has none
+        /// (also when the pointer comes back from a menu, which raises no MouseEnter).
+        /// </summary>
         private bool IsMouseEnter(ref Message m)
         {
             m_mouseEntered = false;
             base.WndProc(ref m);
-            return m_mouseEntered && ClientRectangle.Contains(PointToClient(MousePosition));
+            return m.WParam != IntPtr.Zero || m.LParam != IntPtr.Zero
+                || (m_mouseEntered && ClientRectangle.Contains(PointToClient(MousePosition)));
         }
         #endregion
     }
