@@ -65,6 +65,14 @@ namespace IIEditor.Tests
 			return ((TestQuestion)FindRoot(mEditor)).GetControlByDisplayName(displayName);
 		}
 
+		/// <summary>The item in the designer, read back from what the editor saves.</summary>
+		private TestQuestion Saved()
+		{
+			TestQuestion item = new TestQuestion();
+			Assert.True(item.LoadItem(mEditor.ItemData));
+			return item;
+		}
+
 		private static Control FindRoot(Control parent)
 		{
 			foreach (Control c in parent.Controls)
@@ -222,8 +230,7 @@ namespace IIEditor.Tests
 				TypeDescriptor.GetProperties(grid.SelectedObject)["Correct"].SetValue(grid.SelectedObject, true);
 				Button(dialog, "Add").PerformClick();
 			});
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			MultipleChoiceComponent reloaded = (MultipleChoiceComponent)saved.GetControlByDisplayName("Choices");
 			Assert.Equal(5, reloaded.ListItems.Count);
 			Assert.True(reloaded.ListItems[2].Correct);
@@ -245,8 +252,7 @@ namespace IIEditor.Tests
 				});
 				rtf.SetValue(option, ((UITypeEditor)rtf.GetEditor(typeof(UITypeEditor))).EditValue(text, text, rtf.GetValue(option)));
 			});
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[0];
 			Assert.Equal(RESPONSE_TYPE.Rtf, answer.Type);
 			Assert.Contains("Paris, the capital", answer.RtfAnswer);
@@ -299,8 +305,7 @@ namespace IIEditor.Tests
 				AnswerFileDialog(picture);
 				image.SetValue(option, ((UITypeEditor)image.GetEditor(typeof(UITypeEditor))).EditValue(null, null, image.GetValue(option)));
 			});
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[3];
 			Assert.Equal(RESPONSE_TYPE.IMAGE, answer.Type);
 			Assert.Equal(new System.Drawing.Size(40, 20), answer.ImageAnswer.Image.Size);
@@ -341,8 +346,7 @@ namespace IIEditor.Tests
 			ComponentBase tokens = Designed("dragtokentext.xml", "Tokens");
 			EditModal(tokens, "Tokens", delegate(Form dialog) { Part<TextBox>(dialog).Text = "red,blue,green,grey"; });
 			Assert.Equal(4, tokens.Controls.Find("panelTokens", true)[0].Controls.Count);
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			DragTokenTextComponent reloaded = (DragTokenTextComponent)saved.GetControlByDisplayName("Tokens");
 			Assert.Equal(new[] { "red", "blue", "green", "grey" }, reloaded.Tokens.Items);
 		}
@@ -368,8 +372,7 @@ namespace IIEditor.Tests
 				((Button)dialog.Controls.Find("btnUp", true)[0]).PerformClick();
 			});
 			Assert.Equal(4, ((ListBox)order.Controls.Find("source", true)[0]).Items.Count);
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			DragDropListComponent reloaded = (DragDropListComponent)saved.GetControlByDisplayName("Order");
 			Assert.Equal("Night", reloaded.ListItems[3].Text);
 			Assert.Equal("04", reloaded.ListItems[3].ID);
@@ -387,8 +390,7 @@ namespace IIEditor.Tests
 			editor.SelectedText = "Now read this. ";
 			mEditor.Focus();
 			Pump();
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			Assert.StartsWith("Now read this. Read this text", ((FormattedTextComponent)saved.GetControlByDisplayName("Stem")).Text);
 		}
 
@@ -433,8 +435,7 @@ namespace IIEditor.Tests
 				WhenModal(delegate(Form question) { question.DialogResult = DialogResult.Yes; });
 			});
 			Assert.Single(blanks.Controls[0].Controls.OfType<TextBox>());
-			TestQuestion saved = new TestQuestion();
-			Assert.True(saved.LoadItem(mEditor.ItemData));
+			TestQuestion saved = Saved();
 			TextSourceResponse source = ((FillInBlankComponent)saved.GetControlByDisplayName("Blanks")).Source;
 			Assert.Equal("The capital of France is {Paris,Lutetia} .", source.SourceText);
 			Assert.Equal(7, source.ResponseItems.Count);
