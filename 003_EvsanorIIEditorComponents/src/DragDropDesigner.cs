@@ -61,9 +61,12 @@ namespace Evsanor.IIEditor.Components
 			// this function checks if "point" is within component body.
 			if (NeedMouseDown && MyControl != null)
 			{
-				point = MyControl.PointToClient(point);
+				// where the pointer is: Mono passes a client point here, Windows a screen point
+				point = MyControl.PointToClient(System.Windows.Forms.Control.MousePosition);
 				((DragTokenGraphicComponent)Control).AddComponent(point);
-				return true;
+				// the designer still takes the button's release: Mono's designer starts a drag at
+				// the next move of the pointer until it has seen it
+				return false;
 			}
 			return false;
 		}

@@ -258,6 +258,36 @@ namespace IIEditor.Tests
 			Assert.Contains("Paris, the capital", answer.RtfAnswer);
 		}
 
+		[Fact]
+		public void A_right_click_adds_a_target_there_and_the_collection_editors_set_targets_and_tokens()
+		{
+			ComponentBase map = Designed("dragtokengraphic.xml", "Map");
+			Cursor.Position = map.PointToScreen(new System.Drawing.Point(40, 50));
+			PostMessage(map.Handle, 0x204, (IntPtr)2, (IntPtr)(50 << 16 | 40));
+			PostMessage(map.Handle, 0x205, IntPtr.Zero, (IntPtr)(50 << 16 | 40));
+			Pump();
+			Assert.Equal(new System.Drawing.Point(40, 50), Part<DragTargetButton>(map).Location);
+			Edit(map, "Targets", delegate(Form dialog)
+			{
+				PropertyGrid grid = Part<PropertyGrid>(dialog);
+				TypeDescriptor.GetProperties(grid.SelectedObject)["TokenID"].SetValue(grid.SelectedObject, "02");
+			});
+			Edit(map, "Tokens", delegate(Form dialog)
+			{
+				Button(dialog, "Add").PerformClick();
+				Button(dialog, "Add").PerformClick();
+				Pump();
+				PropertyGrid grid = Part<PropertyGrid>(dialog);
+				TypeDescriptor.GetProperties(grid.SelectedObject)["RtfAnswer"].SetValue(grid.SelectedObject, "Tower");
+			});
+			Assert.Equal("Tower", map.Controls.Find("02", false)[0].Text);
+			DragTokenGraphicComponent reloaded = (DragTokenGraphicComponent)Saved().GetControlByDisplayName("Map");
+			Assert.Equal(new[] { 40, 50, 0 }, new[] { reloaded.Targets[0].Left, reloaded.Targets[0].Top, reloaded.Targets.Count - 1 });
+			Assert.Equal("02", reloaded.Targets[0].TokenID);
+			Assert.Equal(new[] { "01", "02" }, new[] { reloaded.Tokens[0].ID, reloaded.Tokens[1].ID });
+			Assert.Equal("Tower", reloaded.Tokens[1].RtfAnswer);
+		}
+
 		/// <summary>What the author does in the modal dialog that opens next, which a test cannot reach otherwise.</summary>
 		private static void WhenModal(Action<Form> author)
 		{
@@ -407,6 +437,15 @@ namespace IIEditor.Tests
 			// Mono's RichTextBox keeps no character offset and writes no alignment into its RTF
 			Assert.Equal(HorizontalAlignment.Center, editor.SelectionAlignment);
 			Assert.Equal(0, editor.SelectionCharOffset);
+			WhenModal(delegate(Form dialog)
+			{
+				foreach (ListBox list in dialog.Controls.OfType<ListBox>())
+					if (list.Items.Contains("Bold"))
+						list.SelectedItem = "Bold";
+				Button(dialog, "OK").PerformClick();
+			});
+			Choose(editor, "Font");
+			Assert.Contains(@"\b Read", ((FormattedTextComponent)Saved().GetControlByDisplayName("Stem")).Rtf);
 		}
 
 		/// <summary>The author's choice of a command in the text editor's right-click menu.</summary>
