@@ -447,6 +447,14 @@ namespace Evsanor.IIEditor.Components
 		
 		protected override void WndProc(ref System.Windows.Forms.Message m) 
 		{ 
+			if (m.HWnd != Control.Handle && (m.Msg < 0x200 || m.Msg > 0x20D)) 
+			{ 
+				// the parts' own messages, all but the mouse's (their paint, keys, focus), go to the parts 
+				UnhookChildControls(Control); 
+				Control.FromHandle(m.HWnd).WindowTarget.OnMessage(ref m); 
+				HookChildControls(Control); 
+				return; 
+			} 
 			base.WndProc (ref m); 
 			const int WM_LBUTTONDOWN = 0x0201; 
 			

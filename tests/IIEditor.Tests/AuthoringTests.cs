@@ -413,6 +413,13 @@ namespace IIEditor.Tests
 		public void The_text_is_edited_in_place()
 		{
 			ComponentBase stem = Designed("formattedtext.xml", "Stem");
+			// the text paints itself in the designer, beside the designer's hold on its clicks
+			using (System.Drawing.Bitmap shot = new System.Drawing.Bitmap(1, 1))
+			{
+				using (System.Drawing.Graphics screen = System.Drawing.Graphics.FromImage(shot))
+					screen.CopyFromScreen(Part<RichTextBox>(stem).PointToScreen(new System.Drawing.Point(300, 30)), System.Drawing.Point.Empty, shot.Size);
+				Assert.Equal(stem.BackColor.ToArgb(), shot.GetPixel(0, 0).ToArgb());
+			}
 			Click(Part<RichTextBox>(stem));
 			RichTextBox editor = Part<RichTextBox>(stem.Parent.Parent);
 			Assert.True(editor.Focused);
