@@ -119,6 +119,9 @@ namespace Evsanor.IIEditor.Components
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            // Mono keeps a text set before the box had its width wrapped at the old width
+            richTextBox1.WordWrap = false;
+            richTextBox1.WordWrap = true;
             if (!this.DesignMode)
             {
                 Controls.Add(_glassPane);

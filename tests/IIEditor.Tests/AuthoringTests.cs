@@ -429,6 +429,12 @@ namespace IIEditor.Tests
 			Pump();
 			TestQuestion saved = Saved();
 			Assert.StartsWith("Now read this. Read this text", ((FormattedTextComponent)saved.GetControlByDisplayName("Stem")).Text);
+			// delivered, the edited text takes the whole width of its component
+			mForm.Controls.Add(saved);
+			saved.BringToFront();
+			Pump();
+			RichTextBox shown = Part<RichTextBox>(saved.GetControlByDisplayName("Stem"));
+			Assert.Equal(0, shown.GetLineFromCharIndex(shown.Text.IndexOf("answer")));
 		}
 
 		[Fact]
