@@ -248,6 +248,16 @@ namespace IIEditor.Tests
 				EditorService text = new EditorService(choices, "ListItems", delegate(Form editor)
 				{
 					Part<RichTextBox>(editor).Text = "Paris, the capital";
+					Part<RichTextBox>(editor).Select(0, 5);
+					WhenModal(delegate(Form fonts)
+					{
+						foreach (ListBox list in fonts.Controls.OfType<ListBox>())
+							if (list.Items.Contains("Bold"))
+								list.SelectedItem = "Bold";
+						Button(fonts, "OK").PerformClick();
+					});
+					ContextMenu menu = (ContextMenu)editor.GetType().GetField("popup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
+					menu.MenuItems[0].PerformClick();
 					Button(editor, "&OK").Text = "OK";
 				});
 				rtf.SetValue(option, ((UITypeEditor)rtf.GetEditor(typeof(UITypeEditor))).EditValue(text, text, rtf.GetValue(option)));
@@ -255,7 +265,7 @@ namespace IIEditor.Tests
 			TestQuestion saved = Saved();
 			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[0];
 			Assert.Equal(RESPONSE_TYPE.Rtf, answer.Type);
-			Assert.Contains("Paris, the capital", answer.RtfAnswer);
+			Assert.Contains(@"\b Paris\b0 , the capital", answer.RtfAnswer);
 		}
 
 		[Fact]
