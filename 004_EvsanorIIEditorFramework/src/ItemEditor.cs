@@ -318,7 +318,7 @@ namespace Evsanor.IIEditor
 			IComponentChangeService changes = (IComponentChangeService)mSurface.GetService(typeof(IComponentChangeService));
 			changes.ComponentAdded += delegate { mModified = true; };
 			changes.ComponentRemoved += delegate { mModified = true; };
-			changes.ComponentChanged += delegate { mModified = true; };
+			changes.ComponentChanged += delegate { mModified = true; mProperties.Refresh(); };
 			ISelectionService selection = (ISelectionService)mSurface.GetService(typeof(ISelectionService));
 			selection.SelectionChanged += delegate
 			{
