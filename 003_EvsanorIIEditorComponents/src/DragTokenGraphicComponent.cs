@@ -98,7 +98,7 @@ namespace Evsanor.IIEditor.Components
 			foreach (TargetItem item in _targets)
 			{
 				DragTargetButton target = new DragTargetButton();
-				target.Name = item.ID;
+				target.Name = item.Name;
 				target.Bounds = new Rectangle(item.Left, item.Top, item.Width, item.Height);
 				target.BorderStyle = item.Border;
 				target.BackColor = item.TargetColor;
