@@ -249,15 +249,8 @@ namespace IIEditor.Tests
 				{
 					Part<RichTextBox>(editor).Text = "Paris, the capital";
 					Part<RichTextBox>(editor).Select(0, 5);
-					WhenModal(delegate(Form fonts)
-					{
-						foreach (ListBox list in fonts.Controls.OfType<ListBox>())
-							if (list.Items.Contains("Bold"))
-								list.SelectedItem = "Bold";
-						Button(fonts, "OK").PerformClick();
-					});
-					ContextMenu menu = (ContextMenu)editor.GetType().GetField("popup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
-					menu.MenuItems[0].PerformClick();
+					AnswerFontDialogBold();
+					((ContextMenu)Popup(editor)).MenuItems[0].PerformClick();
 					Button(editor, "&OK").Text = "OK";
 				});
 				rtf.SetValue(option, ((UITypeEditor)rtf.GetEditor(typeof(UITypeEditor))).EditValue(text, text, rtf.GetValue(option)));
@@ -460,6 +453,14 @@ namespace IIEditor.Tests
 			// Mono's RichTextBox keeps no character offset and writes no alignment into its RTF
 			Assert.Equal(HorizontalAlignment.Center, editor.SelectionAlignment);
 			Assert.Equal(0, editor.SelectionCharOffset);
+			AnswerFontDialogBold();
+			Choose(editor, "Font");
+			Assert.Contains(@"\b Read", ((FormattedTextComponent)Saved().GetControlByDisplayName("Stem")).Rtf);
+		}
+
+		/// <summary>The author's answer to the font dialog that opens next: the Bold style, then OK.</summary>
+		private static void AnswerFontDialogBold()
+		{
 			WhenModal(delegate(Form dialog)
 			{
 				foreach (ListBox list in dialog.Controls.OfType<ListBox>())
@@ -467,15 +468,18 @@ namespace IIEditor.Tests
 						list.SelectedItem = "Bold";
 				Button(dialog, "OK").PerformClick();
 			});
-			Choose(editor, "Font");
-			Assert.Contains(@"\b Read", ((FormattedTextComponent)Saved().GetControlByDisplayName("Stem")).Rtf);
+		}
+
+		/// <summary>A text editor's right-click menu, which it keeps to itself.</summary>
+		private static object Popup(Control editor)
+		{
+			return editor.GetType().GetField("popup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
 		}
 
 		/// <summary>The author's choice of a command in the text editor's right-click menu.</summary>
 		private static void Choose(RichTextBox editor, string text)
 		{
-			object popup = editor.GetType().GetField("popup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(editor);
-			foreach (Crownwood.Magic.Menus.MenuCommand command in ((Crownwood.Magic.Menus.PopupMenu)popup).MenuCommands)
+			foreach (Crownwood.Magic.Menus.MenuCommand command in ((Crownwood.Magic.Menus.PopupMenu)Popup(editor)).MenuCommands)
 			{
 				Crownwood.Magic.Menus.MenuCommands items = command.MenuCommands.Count > 0 ? command.MenuCommands : new Crownwood.Magic.Menus.MenuCommands { command };
 				foreach (Crownwood.Magic.Menus.MenuCommand item in items)
