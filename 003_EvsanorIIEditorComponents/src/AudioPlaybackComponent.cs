@@ -850,7 +850,7 @@ namespace Evsanor.IIEditor.Components
 			}
 			else if(_item.Type == Framework.RESPONSE_TYPE.RICH_TEXT)
 			{
-				RichTextBox rtfBox = new RichTextBox();
+				Framework.FormattedTextBox rtfBox = new Framework.FormattedTextBox();
 				associatedPanel.Controls.Add(rtfBox);
 				rtfBox.BorderStyle = BorderStyle.None;
 				rtfBox.Rtf = _item.RtfAnswer;

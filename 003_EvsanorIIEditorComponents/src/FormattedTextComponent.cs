@@ -19,7 +19,7 @@ namespace Evsanor.IIEditor.Components
     [SerializableProperties("Rtf")]
     public class FormattedTextComponent : ComponentBase, ITextComponent
     {
-        private RichTextBox richTextBox1;
+        private FormattedTextBox richTextBox1;
         GlassPanel _glassPane = new GlassPanel();
 
         public string Rtf
@@ -97,7 +97,7 @@ namespace Evsanor.IIEditor.Components
 
         private void InitializeComponent()
         {
-            this.richTextBox1 = new System.Windows.Forms.RichTextBox();
+            this.richTextBox1 = new FormattedTextBox();
             this.SuspendLayout();
             //
             // richTextBox1

@@ -160,7 +160,7 @@ namespace Evsanor.IIEditor.Components
             }
             else if (_item.Type == RESPONSE_TYPE.Rtf)
             {
-                RichTextBox rtf = new RichTextBox();
+                FormattedTextBox rtf = new FormattedTextBox();
                 associatedPanel.Controls.Add(rtf);
                 rtf.BorderStyle = BorderStyle.None;
                 rtf.Rtf = _item.RtfAnswer;

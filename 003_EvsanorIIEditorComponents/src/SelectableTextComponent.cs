@@ -33,7 +33,7 @@ internal class TokenLabel : System.Windows.Forms.Label
 	}
 }
 
-internal class TokenLabelRich :System.Windows.Forms.RichTextBox
+internal class TokenLabelRich :Evsanor.IIEditor.Framework.FormattedTextBox
 {
 	private Point _originalPlacement;
 	private string _ID;

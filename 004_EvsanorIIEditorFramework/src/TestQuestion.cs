@@ -1173,6 +1173,18 @@ namespace Evsanor.IIEditor.Framework
                 _Parent.LogError(0, "TestQuestion WndProc: " + ex.Message, "", "", "", 0, ref oErrs);
             }
         }
+        /// <summary>
+        /// Mono's scroll bars raise Scroll (its orientation not always right) and send no WM_VSCROLL
+        /// or WM_HSCROLL: the candidate's scrolling sets the viewed-all flags by the rule of WndProc.
+        /// </summary>
+        protected override void OnScroll(ScrollEventArgs se)
+        {
+            base.OnScroll(se);
+            if (VerticalScroll.Value + this.Height + 1 >= VerticalScroll.Maximum)
+                this._ViewAllV = true;
+            if (HorizontalScroll.Value + this.Width + 1 >= HorizontalScroll.Maximum)
+                this._ViewAllH = true;
+        }
         public bool FireControlAdded(ComponentBase addedControl, ref string statusMessage)
         {
             if (addedControl as IScoringComponent != null)

@@ -19,7 +19,7 @@ namespace Evsanor.IIEditor.Framework
         /// Required designer variable.
         /// </summary>
 		private System.ComponentModel.IContainer components;
-		private System.Windows.Forms.RichTextBox edtText;
+		private FormattedTextBox edtText;
 		private System.Windows.Forms.ImageList images;
 
 		public string TextString
@@ -95,7 +95,7 @@ namespace Evsanor.IIEditor.Framework
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
             this.images = new System.Windows.Forms.ImageList(components);
-            this.edtText = new System.Windows.Forms.RichTextBox();
+            this.edtText = new FormattedTextBox();
             this.SuspendLayout();
             //  
             // btnOK  

@@ -1,35 +1,31 @@
 /* Stand-in for the Windows DLL gdi32.dll, used so that the program's
    P/Invokes run under Mono on Linux. */
 #include <stdint.h>
+#include <stdlib.h>
 #include <X11/Xlib.h>
 
 #define LOGPIXELSX 88
 #define LOGPIXELSY 90
 
-static int per_inch(int px, int mm)
-{
-	return mm > 0 ? (int)(px * 25.4 / mm + 0.5) : 0;
-}
-
-/* Answers only the screen resolution, from the X display (96 if unknown). */
+/* Answers only the screen resolution: the X resource Xft.dpi, or 96 without it,
+   which is the setting Mono's System.Drawing reads for Graphics.DpiX/DpiY; so
+   the two agree, as both follow the one display setting on Windows. */
 int GetDeviceCaps(intptr_t hdc, int index)
 {
-	static int dpi_x, dpi_y;
+	static int dpi;
 
 	if (index != LOGPIXELSX && index != LOGPIXELSY)
 		return 0;
-	if (!dpi_x) {
+	if (!dpi) {
 		Display *d = XOpenDisplay(NULL);
 		if (d) {
-			int s = DefaultScreen(d);
-			dpi_x = per_inch(DisplayWidth(d, s), DisplayWidthMM(d, s));
-			dpi_y = per_inch(DisplayHeight(d, s), DisplayHeightMM(d, s));
+			char *value = XGetDefault(d, "Xft", "dpi");
+			if (value)
+				dpi = (int)(atof(value) + 0.5);
 			XCloseDisplay(d);
 		}
-		if (!dpi_x)
-			dpi_x = 96;
-		if (!dpi_y)
-			dpi_y = 96;
+		if (dpi <= 0)
+			dpi = 96;
 	}
-	return index == LOGPIXELSX ? dpi_x : dpi_y;
+	return dpi;
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Evsanor.IIEditor.Framework;
 using TestDriver;
@@ -48,6 +50,78 @@ namespace IIEditor.Tests
 						if (shot.GetPixel(x, y).GetBrightness() < 0.3)
 							dark++;
 				Assert.InRange(dark, 20, shot.Width * shot.Height / 4);
+			}
+		}
+
+		/// <summary>The first rich text box inside the control.</summary>
+		private static RichTextBox RichText(Control control)
+		{
+			foreach (Control c in control.Controls)
+			{
+				RichTextBox found = (c as RichTextBox) ?? RichText(c);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		private static Font FontOf(RichTextBox box, string text)
+		{
+			box.Select(box.Text.IndexOf(text), text.Length);
+			return box.SelectionFont;
+		}
+
+		[Fact]
+		public void The_formatted_text_and_a_formatted_option_show_their_formatting()
+		{
+			using (Driver driver = Show("styledtext.xml"))
+			{
+				TestQuestion item = (TestQuestion)driver.Item;
+				RichTextBox stem = RichText(item.GetControlByDisplayName("Stem"));
+				Assert.True(FontOf(stem, "bold words").Bold);
+				Assert.Equal(14, FontOf(stem, "Plain start").Size);
+				FontOf(stem, "red text");
+				Assert.Equal(Color.FromArgb(200, 0, 0).ToArgb(), stem.SelectionColor.ToArgb());
+				RichTextBox option = RichText(item.GetControlByDisplayName("Choices"));
+				Assert.True(FontOf(option, "Marseille").Bold);
+				Assert.False(FontOf(option, "(port)").Bold);
+			}
+		}
+
+		[DllImport("user32.dll")]
+		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+		private static bool ViewedAll(TestQuestion item)
+		{
+			int state = 0;
+			bool viewedAll = false;
+			string message = null;
+			item.GetExternalDisplayStatus(ref state, ref viewedAll, ref message);
+			return viewedAll;
+		}
+
+		[Fact]
+		public void A_tall_item_is_viewed_all_once_scrolled_to_its_end()
+		{
+			using (Driver driver = Show("tall.xml"))
+			{
+				TestQuestion item = (TestQuestion)driver.Item;
+				// the item fills the driver's panel, its scroll bar within it
+				Assert.Equal(new Size(1026, 649), item.Size);
+				Assert.False(ViewedAll(item));
+				// the candidate clicks the scroll bar below its thumb, a page down to the end (Mono's
+				// bar is a control of its own)
+				Control bar = (Control)typeof(ScrollableControl).GetField("vscrollbar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(item);
+				IntPtr below = (IntPtr)((bar.Height - 30) << 16 | bar.Width / 2);
+				PostMessage(bar.Handle, 0x201, (IntPtr)1, below);
+				PostMessage(bar.Handle, 0x202, IntPtr.Zero, below);
+				for (int i = 0; i < 20; i++)
+				{
+					Application.DoEvents();
+					System.Threading.Thread.Sleep(10);
+				}
+				Assert.Equal(item.VerticalScroll.Maximum - item.VerticalScroll.LargeChange + 1, item.VerticalScroll.Value);
+				Assert.True(ViewedAll(item));
 			}
 		}
 
