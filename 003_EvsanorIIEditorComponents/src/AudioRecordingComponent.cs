@@ -71,7 +71,7 @@ namespace Evsanor.IIEditor.Components
 		private double endpoint_inittimeoutsec = 5;
 		private double endpoint_endtimeoutsec = 3;
 		private bool _autoCalibrate = false;
-		private MediaStatus _mediaStatus;
+		private MediaStatus _mediaStatus = MediaStatus.Waiting;
         private bool _mediaEncrypt = false;
         private ScoreInfo _scoreInfo = new ScoreInfo();
         private static DateTime s_unixEpoch = new DateTime(1970, 1, 1);
@@ -1146,7 +1146,7 @@ namespace Evsanor.IIEditor.Components
 			}
 			finally
 			{
-				_mediaStatus = MediaStatus.Recording;
+				_mediaStatus = MediaStatus.Complete;
 			}
 		}
 

@@ -172,9 +172,19 @@ namespace IIEditor.Tests
 			Delegate tick = (Delegate)typeof(System.Windows.Forms.Timer).GetField("Tick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
 			Assert.Equal("Media_Stop", Assert.Single(tick.GetInvocationList()).Method.Name);
 			string printed = Leave();
-			Assert.Contains("state: Recording|X12.34-5678-0.au", printed);
+			Assert.Contains("viewed all: True", printed);
+			Assert.Contains("state: Complete|X12.34-5678-0.au", printed);
 			Assert.Contains("candidate response: X12.34-5678-0.au", printed);
 			Assert.Contains("InfoRequest 31", mLog.ToString());
+		}
+
+		[Fact]
+		public void An_item_left_before_anything_is_recorded_is_not_viewed_all()
+		{
+			Start("audiorecording.xml", "Recording");
+			string printed = Leave();
+			Assert.Contains("viewed all: False", printed);
+			Assert.Contains("state: Waiting|", printed);
 		}
 
 		[Theory]
