@@ -130,6 +130,7 @@ namespace IIENetModule
         public Byte[] GetContentBlob(string resourceTag)
         {
             String itemData = m_itemEditor.ItemData;
+            m_itemEditor.IsModified = false;
             UnicodeEncoding encoding = new UnicodeEncoding();
             return encoding.GetBytes(itemData);
         }

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -154,6 +157,28 @@ namespace IIEditor.Tests
 			XElement saved = (XElement)XElement.Parse(Send("HostResponses", "<Tags><Tag tag=\"T9\" /></Tags>")).FirstNode;
 			Assert.Equal("SaveData", saved.Name.LocalName);
 			Assert.Equal(new[] { "Content tag=T9 type=text/xml" }, saved.Elements().Elements().Select(Describe));
+		}
+
+		private static object Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+		}
+
+		[Fact]
+		public void A_save_leaves_the_item_unmodified_until_the_next_change()
+		{
+			Load("multiplechoice.xml");
+			Evsanor.IIEditor.ItemEditor editor = (Evsanor.IIEditor.ItemEditor)Field(Field(mModule, "IIEEditorModule"), "m_itemEditor");
+			((IDesignerHost)Field(editor, "mHost")).CreateComponent(typeof(FormattedTextComponent));
+			Assert.Equal("ReturnedBoolean name=IsModified true", Command(Send("HostRequests", "<GetBoolean name=\"IsModified\" />")));
+			// the host saves: Save, the item's tag, then the item that SaveData names
+			Send("HostRequests", "<Save />");
+			Send("HostResponses", "<Tags><Tag tag=\"item\" /></Tags>");
+			mModule.GetContentBlob("item");
+			Assert.Equal("ReturnedBoolean name=IsModified false", Command(Send("HostRequests", "<GetBoolean name=\"IsModified\" />")));
+			ComponentBase choices = ((TestQuestion)Field(editor, "mItem")).GetControlByDisplayName("Choices");
+			TypeDescriptor.GetProperties(choices)["MaximumResponses"].SetValue(choices, 1);
+			Assert.Equal("ReturnedBoolean name=IsModified true", Command(Send("HostRequests", "<GetBoolean name=\"IsModified\" />")));
 		}
 
 		[Fact]
