@@ -12,7 +12,7 @@ namespace Evsanor.IIEditor.Components
     /// <summary>
     /// Designer for the AuthoringCommentComponent
     /// </summary>
-    public class AuthoringComponentDesigner : ControlDesigner
+    public class AuthoringComponentDesigner : ComponentPartsDesigner
     {
         private const int WM_MOVE = 0x0003;
         private const int WM_SIZE = 0x0005;

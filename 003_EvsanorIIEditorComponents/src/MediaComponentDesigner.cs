@@ -9,7 +9,7 @@ using System.Windows.Forms.Design;
 
 namespace Evsanor.IIEditor.Components
 {
-    public class MediaComponentDesigner : ControlDesigner
+    public class MediaComponentDesigner : ComponentPartsDesigner
     {
         private MediaPlayer Editor;
 

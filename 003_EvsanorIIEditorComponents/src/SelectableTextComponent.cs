@@ -286,7 +286,7 @@ namespace Evsanor.IIEditor.Components
 	#endregion
 
 	#region TextComponentDesigner
-	public class TextComponentDesigner : System.Windows.Forms.Design.ControlDesigner
+	public class TextComponentDesigner : ComponentPartsDesigner
 	{ 
 		protected class TextEditor : RichTextBox 
 		{ 
@@ -421,13 +421,6 @@ namespace Evsanor.IIEditor.Components
 		public TextComponentDesigner() : base() 
 		{ 
 		} 
-
-		public override void Initialize(System.ComponentModel.IComponent component) 
-		{ 
-			base.Initialize(component); 
-			// Mono's designer does not hand it the clicks on the control's parts, as Windows does 
-			HookChildControls(Control); 
-		} 
 		
 		protected override void Dispose(bool disposing) 
 		{ 
@@ -447,14 +440,6 @@ namespace Evsanor.IIEditor.Components
 		
 		protected override void WndProc(ref System.Windows.Forms.Message m) 
 		{ 
-			if (m.HWnd != Control.Handle && (m.Msg < 0x200 || m.Msg > 0x20D)) 
-			{ 
-				// the parts' own messages, all but the mouse's (their paint, keys, focus), go to the parts 
-				UnhookChildControls(Control); 
-				Control.FromHandle(m.HWnd).WindowTarget.OnMessage(ref m); 
-				HookChildControls(Control); 
-				return; 
-			} 
 			base.WndProc (ref m); 
 			const int WM_LBUTTONDOWN = 0x0201; 
 			

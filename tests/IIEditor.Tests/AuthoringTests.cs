@@ -94,7 +94,7 @@ namespace IIEditor.Tests
 			ComponentBase comment = Designed("authoringcomment.xml", "Comment");
 			foreach (string text in new[] { "A longer first comment", "Short" })
 			{
-				Click(comment);
+				Click(Part<TextBox>(comment));
 				TextBox overlay = null;
 				foreach (Control c in comment.Parent.Parent.Controls)
 					if (c is TextBox)
@@ -114,7 +114,7 @@ namespace IIEditor.Tests
 		{
 			ComponentBase audio = Designed("audioplayback.xml", "Audio");
 			mEditor.AddFileReference("audio", Path.Combine(Data, "tone.wav"));
-			Click(audio);
+			Click(Part<GroupBox>(audio));
 			Button play = null;
 			foreach (Control c in audio.Parent.Parent.Controls)
 				if (c is Button && c.Text == "Play")
