@@ -88,6 +88,13 @@ namespace Evsanor.IIEditor.Components
                 base.OnLostFocus(e);
             }
 
+            // Mono gives a button in the designer's view no focus when it is pressed, as Windows does
+            protected override void OnMouseDown(MouseEventArgs e)
+            {
+                Focus();
+                base.OnMouseDown(e);
+            }
+
             protected override void OnClick(EventArgs e)
             {
 

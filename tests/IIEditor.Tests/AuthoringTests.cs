@@ -119,9 +119,16 @@ namespace IIEditor.Tests
 			foreach (Control c in audio.Parent.Parent.Controls)
 				if (c is Button && c.Text == "Play")
 					play = (Button)c;
-			Assert.Equal(OpenDevices() + 1, Play(play));
+			int open = OpenDevices();
+			Click(play);
+			Assert.True(play.Focused);
+			Assert.Equal(open + 1, OpenDevices());
 			Assert.Equal("Stop", play.Text);
-			play.PerformClick();
+			// a click elsewhere takes the focus: the preview stops and the button goes
+			mEditor.Focus();
+			Pump();
+			Assert.Equal(open, OpenDevices());
+			Assert.False(play.Visible);
 		}
 
 		/// <summary>
@@ -342,13 +349,6 @@ namespace IIEditor.Tests
 			ResponseItem answer = ((MultipleChoiceComponent)saved.GetControlByDisplayName("Choices")).ListItems[3];
 			Assert.Equal(RESPONSE_TYPE.IMAGE, answer.Type);
 			Assert.Equal(new System.Drawing.Size(40, 20), answer.ImageAnswer.Image.Size);
-		}
-
-		/// <summary>How many media devices are open, after clicking the button.</summary>
-		private static int Play(Button button)
-		{
-			button.PerformClick();
-			return OpenDevices();
 		}
 
 		private static int OpenDevices()
