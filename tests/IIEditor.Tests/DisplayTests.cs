@@ -21,12 +21,17 @@ namespace IIEditor.Tests
 		{
 			Driver driver = new Driver(Path.Combine(Data, file), 0, null, null, new StringWriter());
 			driver.Show();
+			Pump();
+			return driver;
+		}
+
+		private static void Pump()
+		{
 			for (int i = 0; i < 20; i++)
 			{
 				Application.DoEvents();
 				System.Threading.Thread.Sleep(10);
 			}
-			return driver;
 		}
 
 		/// <summary>The colours on screen where the control is.</summary>
@@ -115,11 +120,7 @@ namespace IIEditor.Tests
 				IntPtr below = (IntPtr)((bar.Height - 30) << 16 | bar.Width / 2);
 				PostMessage(bar.Handle, 0x201, (IntPtr)1, below);
 				PostMessage(bar.Handle, 0x202, IntPtr.Zero, below);
-				for (int i = 0; i < 20; i++)
-				{
-					Application.DoEvents();
-					System.Threading.Thread.Sleep(10);
-				}
+				Pump();
 				Assert.Equal(item.VerticalScroll.Maximum - item.VerticalScroll.LargeChange + 1, item.VerticalScroll.Value);
 				Assert.True(ViewedAll(item));
 			}
