@@ -9,7 +9,8 @@ namespace Evsanor.IIEditor.Framework
 	/// A RichTextBox that keeps the formatting of its RTF: Mono formats the whole text anew in the
 	/// box's font and colour when the window is made (if either was set before) and when its colour
 	/// is set, so the box sets the RTF again then. The text that the RTF leaves uncoloured takes
-	/// the box's colour.
+	/// the box's colour. Mono leaves the caret, and the view, at the end of a text that is set;
+	/// the box shows it from its first line.
 	/// </summary>
 	public class FormattedTextBox : RichTextBox
 	{
@@ -33,21 +34,32 @@ namespace Evsanor.IIEditor.Framework
 		public new string Rtf
 		{
 			get { return base.Rtf; }
-			set { base.Rtf = _rtf = value; }
+			set
+			{
+				_rtf = value;
+				SetRtf();
+			}
 		}
 
 		protected override void OnHandleCreated(EventArgs e)
 		{
 			base.OnHandleCreated(e);
 			if (_rtf != null)
-				base.Rtf = _rtf;
+				SetRtf();
+		}
+
+		private void SetRtf()
+		{
+			base.Rtf = _rtf;
+			Select(0, 0);
+			ScrollToCaret();
 		}
 
 		protected override void OnForeColorChanged(EventArgs e)
 		{
 			base.OnForeColorChanged(e);
 			if (_rtf != null && IsHandleCreated)
-				base.Rtf = _rtf;
+				SetRtf();
 		}
 	}
 }

@@ -93,6 +93,25 @@ namespace IIEditor.Tests
 			}
 		}
 
+		[Fact]
+		public void A_formatted_text_longer_than_its_box_shows_its_first_line()
+		{
+			using (Driver driver = Show("longtext.xml"))
+			{
+				RichTextBox stem = RichText(((TestQuestion)driver.Item).GetControlByDisplayName("Stem"));
+				// the third line's red word is on screen where the third line is laid out
+				Point red = stem.GetPositionFromCharIndex(stem.Text.IndexOf("red"));
+				int reds = 0;
+				using (Bitmap shot = Screen(stem))
+					for (int x = red.X; x < red.X + 20; x++)
+						for (int y = red.Y; y < red.Y + 16; y++)
+							if (shot.GetPixel(x, y).R > 150 && shot.GetPixel(x, y).G < 80)
+								reds++;
+				Assert.InRange(reds, 10, 320);
+				Assert.True(FontOf(stem, "bold").Bold);
+			}
+		}
+
 		[DllImport("user32.dll")]
 		private static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
