@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace Evsanor.IIEditor.Framework
@@ -15,6 +16,7 @@ namespace Evsanor.IIEditor.Framework
 	public class FormattedTextBox : RichTextBox
 	{
 		private string _rtf;
+		private float _zoomFactor = 1;
 
 		static FormattedTextBox()
 		{
@@ -31,9 +33,24 @@ namespace Evsanor.IIEditor.Framework
 			public override void Add(object key, object value) { }
 		}
 
+		/// <summary>
+		/// Mono's RichTextBox keeps its ZoomFactor and draws without it: this box shows its RTF with
+		/// every font size that many times as large, and answers the RTF with the sizes that were set.
+		/// </summary>
+		public new float ZoomFactor
+		{
+			get { return _zoomFactor; }
+			set
+			{
+				_zoomFactor = value;
+				if (_rtf != null)
+					SetRtf();
+			}
+		}
+
 		public new string Rtf
 		{
-			get { return base.Rtf; }
+			get { return (_zoomFactor == 1) ? base.Rtf : _rtf; }
 			set
 			{
 				_rtf = value;
@@ -50,9 +67,17 @@ namespace Evsanor.IIEditor.Framework
 
 		private void SetRtf()
 		{
-			base.Rtf = _rtf;
+			base.Rtf = (_zoomFactor == 1) ? _rtf : Regex.Replace(_rtf, @"\\(\\|fs(\d+))", Zoom);
 			Select(0, 0);
 			ScrollToCaret();
+		}
+
+		/// <summary>An escaped backslash as it is, a font size (in half points) zoomed.</summary>
+		private string Zoom(Match control)
+		{
+			if (!control.Groups[2].Success)
+				return control.Value;
+			return @"\fs" + (int)Math.Round(int.Parse(control.Groups[2].Value) * _zoomFactor);
 		}
 
 		protected override void OnForeColorChanged(EventArgs e)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using Evsanor.IIEditor.Components;
 using Evsanor.IIEditor.Framework;
 using TestDriver;
 using Xunit;
@@ -17,9 +18,9 @@ namespace IIEditor.Tests
 	{
 		private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
 
-		private static Driver Show(string file)
+		private static Driver Show(string file, string settings = null)
 		{
-			Driver driver = new Driver(Path.Combine(Data, file), 0, null, null, new StringWriter());
+			Driver driver = new Driver(Path.Combine(Data, file), 0, null, settings == null ? null : Path.Combine(Data, settings), new StringWriter());
 			driver.Show();
 			Pump();
 			return driver;
@@ -90,6 +91,19 @@ namespace IIEditor.Tests
 				RichTextBox option = RichText(item.GetControlByDisplayName("Choices"));
 				Assert.True(FontOf(option, "Marseille").Bold);
 				Assert.False(FontOf(option, "(port)").Bold);
+			}
+		}
+
+		[Fact]
+		public void A_font_accommodation_zooms_the_formatted_text_and_keeps_its_sizes()
+		{
+			// the item's font is 12pt, the accommodation's 14pt
+			using (Driver driver = Show("styledtext.xml", "settings.xml"))
+			{
+				FormattedTextComponent stem = (FormattedTextComponent)((TestQuestion)driver.Item).GetControlByDisplayName("Stem");
+				Assert.InRange(FontOf(RichText(stem), "Plain start").Size, 16f, 16.5f);
+				Assert.True(FontOf(RichText(stem), "bold words").Bold);
+				Assert.Contains(@"\fs28", stem.Rtf);
 			}
 		}
 
