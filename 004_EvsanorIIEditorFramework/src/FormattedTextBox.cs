@@ -42,6 +42,8 @@ namespace Evsanor.IIEditor.Framework
 			get { return _zoomFactor; }
 			set
 			{
+				if (_zoomFactor == value)
+					return;
 				_zoomFactor = value;
 				if (_rtf != null)
 					SetRtf();
