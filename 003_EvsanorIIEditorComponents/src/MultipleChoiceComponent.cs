@@ -308,6 +308,8 @@ namespace Evsanor.IIEditor.Components
             }
             if (!this.IsCorrect) return 0;
 
+            if (score > this._maximumScore) return this._maximumScore;
+
             return score;
         }
         public decimal GetMaximumScore()
@@ -325,7 +327,13 @@ namespace Evsanor.IIEditor.Components
         
         public void SetCorrectResponse(string responseString)
         {
-            this.SetCurrentState(responseString);
+            StringCollection strings = new StringCollection();
+            strings.AddRange(responseString.Split('*'));
+
+            foreach (ResponseItem ri in this._responses)
+            {
+                ri.Correct = strings.Contains(ri.ID);
+            }
             
             this.DrawControl();
         }

@@ -472,8 +472,12 @@ namespace Evsanor.IIEditor.Components
         /// </summary>
         public void SetCorrectResponse(string responseString)
         {
-            // Goes through the state parser, so the argument is read as '*'-separated IDs.
-            SetCurrentState(responseString);
+            // Marks the items whose IDs are in the '*'-separated list correct, and the rest not,
+            // then redraws them.
+            StringCollection list = new StringCollection();
+            list.AddRange(responseString.Split('*'));
+            foreach (ResponseItem r in _responses)
+                r.Correct = list.Contains(r.ID);
             DrawControl();
         }
 
@@ -587,7 +591,7 @@ namespace Evsanor.IIEditor.Components
         /// </summary>
         public ScoreInfo getScoreInfo()
         {
-            return (_scoreInfo);
+            return (ScoreInfo);
         }
     }
 }

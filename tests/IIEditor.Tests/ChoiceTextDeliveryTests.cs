@@ -124,6 +124,26 @@ namespace IIEditor.Tests
 		}
 
 		[Fact]
+		public void Multiple_choice_the_right_options_score_no_more_than_the_maximum_score()
+		{
+			MultipleChoiceComponent choices = Find<MultipleChoiceComponent>(Start("multiplechoice.xml", 0, "Complete|01*02"))[0];
+			choices.MaximumScore = 2;
+			string printed = Leave();
+			Assert.Contains("raw score 2", printed);
+			Assert.Contains("score info: items 1, max 2, min 0", printed);
+		}
+
+		[Theory]
+		[InlineData("multiplechoice.xml", "03*04")]
+		[InlineData("singleresponse.xml", "01")]
+		public void Choices_take_a_correct_response_set_by_its_IDs(string file, string ids)
+		{
+			IScoringComponent choices = Start(file).ScoringComponent;
+			choices.GetType().GetMethod("SetCorrectResponse").Invoke(choices, new object[] { ids });
+			Assert.Equal(ids, choices.CorrectResponse);
+		}
+
+		[Fact]
 		public void Single_response_restores_the_pick_and_a_new_pick_replaces_it()
 		{
 			List<SingleListOption> options = Find<SingleListOption>(Start("singleresponse.xml", 0, "Complete|02"));
