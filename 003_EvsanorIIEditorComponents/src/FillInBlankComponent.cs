@@ -372,8 +372,8 @@ namespace Evsanor.IIEditor.Components
 				}
 			}
 				
-			// Zero lets every other key through without calling CallNextHookEx.
-			return IntPtr.Zero;
+			// Every other key goes on to the next hook in the chain.
+			return CallNextHookEx(new HandleRef(null, hhook), code, wparam, lparam);
 		}
 
 		/// <summary>
@@ -756,13 +756,13 @@ namespace Evsanor.IIEditor.Components
 
 		private bool GetIsCorrect()
 		{
-			// True when no box is empty, and also when there are no boxes; it does not compare
-			// text with any answer.
+			// True when every box holds one of its blank's answers, as GetCandidateScore matches
+			// them, and also when there are no boxes.
 			foreach(Control c in panel1.Controls)
 			{
 				TextBox tb = c as TextBox;
 				if (tb != null)
-					if (tb.Text == string.Empty)
+					if (tb.Text == string.Empty || FindAnswerByToken(_responses.ResponseItems.FindByID(tb.Name), tb.Text) == null)
 						return false;
 			}
 			return true;

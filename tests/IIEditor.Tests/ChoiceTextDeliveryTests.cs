@@ -159,9 +159,11 @@ namespace IIEditor.Tests
 		[Fact]
 		public void Fill_in_blank_restores_the_typed_text_and_scores_it_by_the_items_model()
 		{
-			List<TextBox> blanks = Find<TextBox>(Start("fillinblank.xml", 0, "Complete|06:London*13:Milan"));
+			FillInBlankComponent fib = Find<FillInBlankComponent>(Start("fillinblank.xml", 0, "Complete|06:London*13:Milan"))[0];
+			List<TextBox> blanks = Find<TextBox>(fib);
 			Assert.Equal("London", blanks[0].Text);
 			Assert.Equal("0 1 0 0 0", Score());
+			Assert.False(fib.IsCorrect);
 			blanks[0].Text = "Paris";
 			blanks[1].Text = " roma ";
 			string printed = Leave();
