@@ -836,6 +836,8 @@ namespace Evsanor.IIEditor.Components
 
 		private void SetResponseDisplay()
 		{
+			for (int i = associatedPanel.Controls.Count - 1; i >= 0; i--)
+				associatedPanel.Controls[i].Dispose();
 			associatedPanel.Controls.Clear();
 			if(_item.Type == Framework.RESPONSE_TYPE.IMAGE)
 			{

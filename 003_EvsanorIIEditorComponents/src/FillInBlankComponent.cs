@@ -467,6 +467,8 @@ namespace Evsanor.IIEditor.Components
 			// drawn.
 			ProcessItems();
 
+			for (int i = panel1.Controls.Count - 1; i >= 0; i--)
+				panel1.Controls[i].Dispose();
 			if (panel1.Controls.Count > 0)
 				panel1.Controls.Clear();
 			panel1.Height = this.Height;

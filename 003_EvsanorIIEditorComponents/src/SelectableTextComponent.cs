@@ -700,6 +700,10 @@ namespace Evsanor.IIEditor.Components
 			{
 				return;
 			}
+			for (int i = panel1.Controls.Count - 1; i >= 0; i--)
+			{
+				panel1.Controls[i].Dispose();
+			}
 			panel1.Controls.Clear();
 			panel1.Height = this.Height;
 			panel1.Width = this.Width;

@@ -133,6 +133,16 @@ namespace IIEditor.Tests
 			Assert.Contains("score info: items 1, max 2, min 0", printed);
 		}
 
+		[Fact]
+		public void Multiple_choice_an_option_drawn_again_disposes_its_old_label()
+		{
+			MultipleSelectOption option = Find<MultipleSelectOption>(Start("multiplechoice.xml"))[0];
+			Label label = Find<Label>(option)[0];
+			option.Width -= 10;
+			Assert.True(label.IsDisposed);
+			Assert.Equal("Geneva", Find<Label>(option)[0].Text);
+		}
+
 		[Theory]
 		[InlineData("multiplechoice.xml", "03*04")]
 		[InlineData("singleresponse.xml", "01")]
@@ -171,6 +181,16 @@ namespace IIEditor.Tests
 			Assert.Contains("candidate response: 06:Paris*13: roma ", printed);
 			Assert.Contains("score: correct 1, incorrect 0, not attempted 0, not scored 0, raw score 2", printed);
 			Assert.Contains("score info: items 1, max 2, min 0", printed);
+		}
+
+		[Fact]
+		public void Fill_in_blank_drawn_again_disposes_its_old_boxes()
+		{
+			FillInBlankComponent fib = Find<FillInBlankComponent>(Start("fillinblank.xml"))[0];
+			TextBox blank = Find<TextBox>(fib)[0];
+			fib.UpdateControl();
+			Assert.True(blank.IsDisposed);
+			Assert.Equal(2, Find<TextBox>(fib).Count);
 		}
 
 		[DllImport("libc")]
