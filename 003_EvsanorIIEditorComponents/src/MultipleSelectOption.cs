@@ -95,6 +95,7 @@ namespace Evsanor.IIEditor.Components
 
 		protected override void OnCheckedChanged(EventArgs e)
 		{
+             base.OnCheckedChanged(e);
              this.BackColor = associatedPanel.Controls[0].BackColor = this.Checked ? _hightlightColor : _backColor;
 
             if (_item.Type == RESPONSE_TYPE.Rtf)
