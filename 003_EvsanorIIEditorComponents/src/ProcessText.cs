@@ -48,16 +48,18 @@ namespace Evsanor.IIEditor.Components
 				if (charCount < text.Length - 1 && 
 					(text[charCount].ToString() + text[charCount + 1].ToString()) == Environment.NewLine)
 				{
-					if (!inCorrectMarkup && currWord != string.Empty)
+					if (!inCorrectMarkup)
 					{
 						li.Add(new ResponseItem(currWord + Environment.NewLine));
 						currWord = string.Empty;
 						charCount++;
 					}
 				}
-				else if (text[charCount] == '&' && (charCount == text.Length - 1 || text[charCount+1] != '&') )
+				else if (text[charCount] == '&')
 				{
 					//--already in doubles
+					if (charCount < text.Length - 1 && text[charCount+1] == '&')
+						charCount++;
 					currWord += "&&";
 				}
 				else if (text[charCount] == '{')
