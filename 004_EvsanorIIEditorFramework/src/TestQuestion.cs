@@ -292,7 +292,6 @@ namespace Evsanor.IIEditor.Framework
 
             contentComponent.SetVTSParent(_Parent);
             Controls.Add(contentComponent);
-            contentComponent.BackColor = Color.Salmon;
             contentComponent.BringToFront();           
             return true;
         }

@@ -15,6 +15,7 @@ namespace IIEditor.Tests
 			ReflectingComponent reflecting = new ReflectingComponent();
 			reflecting.DisplayName = "Reflecting";
 			reflecting.Location = new Point(40, 50);
+			reflecting.BackColor = Color.LightBlue;
 			item.AddComponent(reflecting);
 			string saved = item.GetItemData("");
 
@@ -22,6 +23,7 @@ namespace IIEditor.Tests
 			Assert.True(loaded.LoadItem(saved));
 			ReflectingComponent copy = (ReflectingComponent)loaded.GetControlByDisplayName("Reflecting");
 			Assert.Equal(new Point(40, 50), copy.Location);
+			Assert.Equal(Color.LightBlue, copy.BackColor);
 			Assert.Equal(SCORINGMODEL_TYPE.WordListMatching, loaded.ScoringModelType);
 			Assert.Equal(saved, loaded.GetItemData(""));
 		}
