@@ -84,6 +84,7 @@ namespace IIEditor.Tests
 			IScoringModel model = new WeightedImperfectMatchingScoringModel();
 			Assert.Equal(2m, model.Evaluate(Info(0, 5, false, spots), "1: cat*2:DOG", ""));
 			Assert.Equal(1m, model.Evaluate(Info(0, 5, false, spots), "1:kitten*2:cat", ""));
+			Assert.Equal(1m, model.Evaluate(Info(0, 5, false, spots), "1:cat*2", ""));
 			Assert.Equal(5m, model.Evaluate(Info(0, 9, true, spots), "1:kitten*2:dog", ""));
 			Assert.Equal(3m, model.Evaluate(Info(0, 3, true, spots), "1:cat*2:dog", ""));
 			Assert.Equal(1m, model.Evaluate(Info(1, 5, false, spots), "1:dog", ""));
@@ -106,6 +107,7 @@ namespace IIEditor.Tests
 			Assert.Equal(3m, model.Evaluate(Info(0, 9, true, london), "london", "london[uk,england]"));
 			Assert.Equal(2m, model.Evaluate(Info(0, 9, true, london), "uk", "london[uk,england]"));
 			Assert.Equal(4m, model.Evaluate(Info(0, 9, true, Weighted("1", "rome", 4)), "rome", "rome"));
+			Assert.Equal(4m, model.Evaluate(Info(0, 9, true, Weighted("1", "rome", 4)), "rome", "paris * rome"));
 		}
 
 		[Fact]

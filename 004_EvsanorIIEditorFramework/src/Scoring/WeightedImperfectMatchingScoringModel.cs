@@ -26,6 +26,10 @@ namespace Evsanor.IIEditor.Framework.Scoring
 				// first split the pair from its label
 				currentPair = pair.Split(':');
 
+				// an empty response, or a segment without its colon, scores nothing
+				if(currentPair.Length < 2)
+					continue;
+
 				currentPair[1] = currentPair[1].Trim();
 
 				// compare each response pair to the criteria, set score programmatically
