@@ -68,7 +68,7 @@ namespace Evsanor.IIEditor.Framework.Scoring
 							// lowercased TextAnswer equals the entry; without one it stays 1.
 							foreach (ResponseItem item in scoreInfo.Responses)
 							{
-								if(oTemp == item.TextAnswer.ToLower())
+								if(phrase == item.TextAnswer.ToLower())
 								{
 									currWeight = item.Weight;
 									break;
