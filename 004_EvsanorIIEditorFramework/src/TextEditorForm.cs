@@ -46,12 +46,13 @@ namespace Evsanor.IIEditor.Framework
 			InitializeComponent();
                 // Create the popup menu to be displayed on right click on the RichTextBox
 				CreatePopupMenu();
-                // Strings starting with '{' are loaded as RTF, anything else as plain text; a null
-                // value leaves the box empty. Any exception, such as one from malformed RTF, is
-                // swallowed, so the form is still created with whatever was loaded.
+                // Strings starting with '{\rtf' are loaded as RTF, anything else (a plain text may
+                // start with '{' too) as plain text; a null value leaves the box empty. Any exception,
+                // such as one from malformed RTF, is swallowed, so the form is still created with
+                // whatever was loaded.
                 if (inputValue != null)
                 {
-                    if (inputValue.StartsWith("{"))
+                    if (inputValue.StartsWith("{\\rtf"))
                     {
                         edtText.Rtf = inputValue;
                     }
@@ -157,17 +158,18 @@ namespace Evsanor.IIEditor.Framework
 			FontDialog nDlgFont = new FontDialog();
 
             // The dialog starts from the selection's current font and color, and its values are
-            // applied back to the selection however the dialog was closed.
+            // applied back to the selection only when the dialog returns OK.
             nDlgFont.Font = this.edtText.SelectionFont;
             nDlgFont.Color = this.edtText.SelectionColor;
 
             nDlgFont.ShowColor = true;
             nDlgFont.ShowEffects = true;
             
-            nDlgFont.ShowDialog();
-
-            this.edtText.SelectionFont = nDlgFont.Font;
-            this.edtText.SelectionColor = nDlgFont.Color;
+            if (nDlgFont.ShowDialog() == DialogResult.OK)
+            {
+                this.edtText.SelectionFont = nDlgFont.Font;
+                this.edtText.SelectionColor = nDlgFont.Color;
+            }
 		}
         /// <summary>
         /// Handles the event raised when 'Font Color' menu item is selected.

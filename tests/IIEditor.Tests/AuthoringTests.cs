@@ -258,6 +258,10 @@ namespace IIEditor.Tests
 					Part<RichTextBox>(editor).Select(0, 5);
 					AnswerFontDialogBold();
 					((ContextMenu)Popup(editor)).MenuItems[0].PerformClick();
+					// the whole text, of two fonts: the dialog cancelled leaves them as they are
+					Part<RichTextBox>(editor).SelectAll();
+					WhenModal(delegate(Form font) { Button(font, "Cancel").PerformClick(); });
+					((ContextMenu)Popup(editor)).MenuItems[0].PerformClick();
 					Button(editor, "&OK").Text = "OK";
 				});
 				rtf.SetValue(option, ((UITypeEditor)rtf.GetEditor(typeof(UITypeEditor))).EditValue(text, text, rtf.GetValue(option)));
