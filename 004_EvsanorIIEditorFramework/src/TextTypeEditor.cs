@@ -19,11 +19,13 @@ namespace Evsanor.IIEditor.Framework
 			//Checked to ensure service is available
 			if(svc == null)
 				return value;
-			TextEditorForm txtTool = new TextEditorForm((string)value);
-			if(svc.ShowDialog(txtTool) == DialogResult.OK)
+			using (TextEditorForm txtTool = new TextEditorForm((string)value))
 			{
-				//Setting the value to new value in form
-				return txtTool.TextString; 
+				if(svc.ShowDialog(txtTool) == DialogResult.OK)
+				{
+					//Setting the value to new value in form
+					return txtTool.TextString; 
+				}
 			}
 			//If cancelled returned old value
 			return (string) value; 
