@@ -1,5 +1,6 @@
 /* Stand-in for the Windows DLL gdi32.dll, used so that the program's
    P/Invokes run under Mono on Linux. */
+#include <dlfcn.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <X11/Xlib.h>
@@ -28,4 +29,18 @@ int GetDeviceCaps(intptr_t hdc, int index)
 			dpi = 96;
 	}
 	return dpi;
+}
+
+/* Frees a bitmap handle that Bitmap.GetHbitmap made: under Mono it is a
+   libgdiplus bitmap of its own, as on Windows it is a GDI bitmap. */
+int DeleteObject(intptr_t object)
+{
+	static int (*dispose)(void *);
+
+	if (!dispose) {
+		void *gdiplus = dlopen("libgdiplus.so.0", RTLD_LAZY);
+		if (gdiplus)
+			dispose = (int (*)(void *))dlsym(gdiplus, "GdipDisposeImage");
+	}
+	return object && dispose && dispose((void *)object) == 0;
 }

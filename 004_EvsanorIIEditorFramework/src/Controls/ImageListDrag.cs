@@ -49,10 +49,14 @@ namespace Evsanor.IIEditor.Framework.Controls
 
 		[DllInvoke.DllImportAttribute("comctl32", EntryPoint="ImageList_DragShowNolock")]   
 		private static extern int ImageList_DragShowNolock(int fShow);
+
+		[DllInvoke.DllImportAttribute("gdi32", EntryPoint="DeleteObject")]   
+		private static extern int DeleteObject(IntPtr hObject);
 		#endregion
  
 		private static int ILC_COLOR = 0;
 		private static int ILC_MASK = 1;
+		private static int CLR_NONE = -1;
 
 		public void StartDrag(int imageIndex, int xOffset, int yOffset)
 		{
@@ -121,9 +125,12 @@ namespace Evsanor.IIEditor.Framework.Controls
 				Dispose();
 
 			m_hIml = ImageList_Create(image.Width, image.Height, ILC_COLOR | ILC_MASK, 1, 1);
-			//Color is set to Transparent. ImageList.TransparentColor MSDN
-			ImageList_SetBkColor(m_hIml, Color.Transparent.ToArgb());
-			ImageList_AddMasked(m_hIml, image.GetHbitmap(), Color.Transparent.ToArgb());
+			//No background color, so the masked pixels are drawn transparent. ImageList.TransparentColor MSDN
+			ImageList_SetBkColor(m_hIml, CLR_NONE);
+			//The image list keeps a copy of the bitmap
+			IntPtr hBitmap = image.GetHbitmap();
+			ImageList_AddMasked(m_hIml, hBitmap, Color.Transparent.ToArgb());
+			DeleteObject(hBitmap);
 		}
 
 		public void Dispose()
