@@ -25,7 +25,7 @@ namespace Evsanor.IIEditor.Framework
             set
             {
                 _Image = value;
-                if (_size == Size.Empty)
+                if (_size == Size.Empty && _Image != null)
                 {
                     _size = new Size(_Image.Width, _Image.Height);
                 }

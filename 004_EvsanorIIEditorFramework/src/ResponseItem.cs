@@ -30,19 +30,18 @@ namespace Evsanor.IIEditor.Framework
         public ResponseItem(){	    }
 
 		/// <summary>
-		/// Derives the type from the object: an Image, a CollectionBase, or a string starting with
-		/// '{' as RTF; any other string leaves the type at its default value. The answer must be
-		/// one of these, since for null or another object the string cast yields null and
-		/// StartsWith throws.
+		/// Derives the type from the object: an Image or a GraphicResponse as IMAGE, a
+		/// CollectionBase, or a string starting with '{' as RTF; any other string, or null, leaves
+		/// the type at its default value.
 		/// </summary>
 		public ResponseItem(object Answer)
 		{
 			this._Answer = Answer;
-			if(Answer is System.Drawing.Image)
+			if(Answer is System.Drawing.Image || Answer is Evsanor.IIEditor.Framework.GraphicResponse)
 				this._type = Evsanor.IIEditor.Framework.RESPONSE_TYPE.IMAGE;
 			else if(Answer is System.Collections.CollectionBase)
 				this._type = Evsanor.IIEditor.Framework.RESPONSE_TYPE.COLLECTION;
-			else if((_Answer as System.String).StartsWith("{"))
+			else if(_Answer is System.String && (_Answer as System.String).StartsWith("{"))
 				this._type = Evsanor.IIEditor.Framework.RESPONSE_TYPE.RTF;
 		}
 
