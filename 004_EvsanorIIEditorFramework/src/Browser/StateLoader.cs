@@ -50,7 +50,7 @@ namespace Evsanor.IIEditor.Framework.Browser
 				postData += node.Attributes["name"].Value;
 				postData += "=";
 				value = node.Attributes["value"].Value;
-				mBrowserItem.ReplaceVariable(value);
+				value = mBrowserItem.ReplaceVariable(value);
 				postData += value;
 			}
 
