@@ -134,9 +134,9 @@ namespace Evsanor.IIEditor.Framework.Accommodation
 	[XmlRoot("TimeFactor")]
 	public class TimeAccommodation
 	{
-		[XmlAttribute("Factor")]
 		private double _factor = -1;
 
+		[XmlAttribute("Factor")]
 		public double Factor
 		{
 			get{ return _factor; }
