@@ -16,21 +16,21 @@ namespace Evsanor.IIEditor.Framework.Utility
 		const int LOGPIXELSX=88;
 		const int LOGPIXELSY=90;
 
-		static int mTwipsPerPixelX;
-		static int mTwipsPerPixelY;
+		static double mTwipsPerPixelX;
+		static double mTwipsPerPixelY;
 
 		/// <summary>
 		/// Private utility function which determines the number of twips per
 		/// pixel, depending on whether we want to specify x or y dimensions.
 		/// </summary>
-		static int TwipsPerPixel(int direction)
+		static double TwipsPerPixel(int direction)
 		{
-			int twipsPerPixel;
+			double twipsPerPixel;
 			IntPtr hDesktop = User32.GetDesktopWindow();
 			IntPtr hDC = User32.GetWindowDC(hDesktop);
 			int pixelsPerInch = GetDeviceCaps(hDC,(direction==0)?LOGPIXELSX:LOGPIXELSY);
 			int twipsPerInch = 1440;
-			twipsPerPixel = twipsPerInch/pixelsPerInch;
+			twipsPerPixel = (double)twipsPerInch/pixelsPerInch;
 			User32.ReleaseDC(hDesktop,hDC);
 			return twipsPerPixel;
 		}
@@ -44,7 +44,7 @@ namespace Evsanor.IIEditor.Framework.Utility
 			{
 				mTwipsPerPixelX=TwipsPerPixel(0);
 			}
-			return twipsX/mTwipsPerPixelX;
+			return (int)(twipsX/mTwipsPerPixelX);
 		}
 		
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Evsanor.IIEditor.Framework.Utility
 			{
 				mTwipsPerPixelY=TwipsPerPixel(1);
 			}
-			return twipsY/mTwipsPerPixelY;
+			return (int)(twipsY/mTwipsPerPixelY);
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace Evsanor.IIEditor.Framework.Utility
 			{
 				mTwipsPerPixelY=TwipsPerPixel(1);
 			}
-			return pixelY*mTwipsPerPixelY;
+			return (int)(pixelY*mTwipsPerPixelY);
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace Evsanor.IIEditor.Framework.Utility
 			{
 				mTwipsPerPixelX=TwipsPerPixel(0);
 			}
-			return pixelX*mTwipsPerPixelX;
+			return (int)(pixelX*mTwipsPerPixelX);
 		}
 	}
 }
