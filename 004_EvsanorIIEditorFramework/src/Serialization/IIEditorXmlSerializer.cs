@@ -73,6 +73,11 @@ namespace Evsanor.IIEditor.Framework.Serialization
                 if (child.Name.Equals("Controls")) // this.Controls collection
                 {
                     Control cControl = component as Control;
+                    if (cControl == null)
+                    {
+                        errors.Add("Controls collection is defined only for control object");
+                        continue;
+                    }
 
                     foreach (XmlNode childControlNode in child.ChildNodes)
                     {
