@@ -20,7 +20,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
 				if (value is System.Collections.ICollection)
 				{
 					int count = ((System.Collections.ICollection)value).Count;
-					return (count + ((count <= 1) ? " item" : " items"));
+					return (count + ((count == 1) ? " item" : " items"));
 				}
 				
 			}
