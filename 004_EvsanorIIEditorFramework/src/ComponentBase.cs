@@ -147,6 +147,7 @@ namespace Evsanor.IIEditor.Framework
 
         protected override void OnDockChanged(EventArgs e)
         {
+            base.OnDockChanged(e);
             if (Dock == DockStyle.None)
             {
                 Height = _minimumHeight;
