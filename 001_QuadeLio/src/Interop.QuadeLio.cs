@@ -59,7 +59,7 @@ namespace QuadeLio {
             QuadeLio.EditorEvents_EditorEvent1EventHandler handler = value;
             System.Threading.Monitor.Enter(this);
             try {
-                int count = this.m_aEventSinkHelpers.Count;
+                int count = ((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
                 for (int index = 0; (index < count); index = (index + 1)) {
                     QuadeLio.EditorEvents_SinkHelper helper = ((QuadeLio.EditorEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
 

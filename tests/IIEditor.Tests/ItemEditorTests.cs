@@ -107,6 +107,14 @@ namespace IIEditor.Tests
 			Assert.True(mEditor.IsModified);
 		}
 
+		[Fact]
+		public void Removing_an_editor_event_handler_that_was_never_added_does_nothing()
+		{
+			Type provider = typeof(IEditor).Assembly.GetType("QuadeLio.EditorEvents_EventProvider");
+			EditorEvents_Event events = (EditorEvents_Event)Activator.CreateInstance(provider, new object[] { null });
+			events.EditorEvent1 -= delegate(string message) { };
+		}
+
 		/// <summary>The component of the item in the designer.</summary>
 		private ComponentBase Designed(string displayName)
 		{
