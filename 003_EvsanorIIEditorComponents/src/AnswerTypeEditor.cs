@@ -67,7 +67,7 @@ namespace Evsanor.IIEditor.Components
                     {
                         if (host != null) 
                         {
-                            transaction = host.CreateTransaction ("CollectionEditorUndoBatchDesc: " + inputValue.GetType());
+                            transaction = host.CreateTransaction ("CollectionEditorUndoBatchDesc: " + typeof(TextSourceResponse));
                         }
                     }
                     catch (CheckoutException ce)
@@ -138,13 +138,13 @@ namespace Evsanor.IIEditor.Components
 
         void OnComponentChanged(object sender, ComponentChangedEventArgs e)
         {
-            if (sender != Context.Instance)
+            if (e.Component != Context.Instance)
                 Context.OnComponentChanged();
         }
 
         void OnComponentChanging(object sender, ComponentChangingEventArgs e)
         {
-            if (sender != Context.Instance)
+            if (e.Component != Context.Instance)
                 Context.OnComponentChanging();
         }
 

@@ -54,7 +54,7 @@ namespace Evsanor.IIEditor.Components
 						{
 							// Establish a transaction here so the user can undo their changes as a bundle.
 							transaction = host.CreateTransaction(
-								"CollectionEditorUndoBatchDesc: " + inputValue.GetType());
+								"CollectionEditorUndoBatchDesc: " + typeof(TextSourceResponse));
 						}
 
 					}
@@ -120,7 +120,7 @@ namespace Evsanor.IIEditor.Components
 
 		private void OnComponentChanged(object sender, ComponentChangedEventArgs e)
 		{
-			if (sender != Context.Instance)
+			if (e.Component != Context.Instance)
 			{
 				Context.OnComponentChanged();
 			}
@@ -128,7 +128,7 @@ namespace Evsanor.IIEditor.Components
 
 		private void OnComponentChanging(object sender, ComponentChangingEventArgs e)
 		{
-			if (sender != Context.Instance)
+			if (e.Component != Context.Instance)
 			{
 				Context.OnComponentChanging();
 			}

@@ -493,6 +493,26 @@ namespace IIEditor.Tests
 			Pump();
 		}
 
+		[Theory]
+		[InlineData(typeof(ParagraphTypeEditor))]
+		[InlineData(typeof(AnswerTypeEditor))]
+		public void A_text_dialog_sets_a_first_value(Type editor)
+		{
+			ComponentBase blanks = Designed("fillinblank.xml", "Blanks");
+			EditorService service = new EditorService(blanks, "Source", delegate(Form dialog)
+			{
+				Part<TextBox>(dialog).Text = "Paris is in {France} .";
+				Button process = Button(dialog, "Process");
+				if (process != null)
+				{
+					process.Text = "OK";
+					WhenModal(delegate(Form question) { question.DialogResult = DialogResult.Yes; });
+				}
+			});
+			object first = ((UITypeEditor)Activator.CreateInstance(editor)).EditValue(service, service, null);
+			Assert.Equal("Paris is in {France} .", ((TextSourceResponse)first).SourceText);
+		}
+
 		[Fact]
 		public void The_paragraph_dialog_gives_the_blanks_a_new_source()
 		{
