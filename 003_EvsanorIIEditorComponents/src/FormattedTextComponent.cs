@@ -78,7 +78,7 @@ namespace Evsanor.IIEditor.Components
             {
                 if (richTextBox1 != null)
                 {
-                    richTextBox1.ZoomFactor = value.Size / base.Font.Size;
+                    richTextBox1.ZoomFactor = value.Size / richTextBox1.Font.Size;
                 }
                 base.Font = value;
 

@@ -94,17 +94,22 @@ namespace IIEditor.Tests
 			}
 		}
 
-		[Fact]
-		public void A_font_accommodation_zooms_the_formatted_text_and_keeps_its_sizes()
+		[Theory]
+		[InlineData("12pt")]
+		[InlineData("16pt")]
+		public void A_font_accommodation_zooms_the_formatted_text_and_keeps_its_sizes(string stemFont)
 		{
-			// the item's font is 12pt, the accommodation's 14pt
-			using (Driver driver = Show("styledtext.xml", "settings.xml"))
+			// the stem's font is stemFont, the accommodation's 14pt
+			string item = Path.GetTempFileName();
+			File.WriteAllText(item, File.ReadAllText(Path.Combine(Data, "styledtext.xml")).Replace("12pt</Font><Location>30, 30", stemFont + "</Font><Location>30, 30"));
+			using (Driver driver = Show(item, "settings.xml"))
 			{
 				FormattedTextComponent stem = (FormattedTextComponent)((TestQuestion)driver.Item).GetControlByDisplayName("Stem");
 				Assert.InRange(FontOf(RichText(stem), "Plain start").Size, 16f, 16.5f);
 				Assert.True(FontOf(RichText(stem), "bold words").Bold);
 				Assert.Contains(@"\fs28", stem.Rtf);
 			}
+			File.Delete(item);
 		}
 
 		[Fact]
