@@ -83,6 +83,20 @@ namespace IIEditor.Tests
 		}
 
 		[Fact]
+		public void A_table_leaves_its_space_between_each_row()
+		{
+			using (LayoutControl.Controls.TableControl table = new LayoutControl.Controls.TableControl())
+			{
+				table.Size = new Size(100, 300);
+				for (int i = 0; i < 3; i++)
+					table.Rows.Add(new LayoutControl.Controls.RowControl());
+				table.Space = 10;
+				table.PerformLayout();
+				Assert.Equal(new[] { 0, 90, 100, 190, 200, 290 }, new[] { table.Rows[0].Top, table.Rows[0].Bottom, table.Rows[1].Top, table.Rows[1].Bottom, table.Rows[2].Top, table.Rows[2].Bottom });
+			}
+		}
+
+		[Fact]
 		public void A_version_1_item_converts_to_the_current_components()
 		{
 			TestQuestion item = new TestQuestion();

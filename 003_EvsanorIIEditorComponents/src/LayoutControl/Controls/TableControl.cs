@@ -65,6 +65,7 @@ namespace LayoutControl.Controls
 			set
 			{
 				_space=value;
+				this.PerformLayout();
 				this.Invalidate();}
 		}
 
@@ -153,7 +154,7 @@ namespace LayoutControl.Controls
 						rc.Width=this.ClientSize.Width;
 						if(rc.HeightTyp==RowControl.HeightMeasurement.AutoFill)
 						{
-							rc.Height=(int)(leftover/100*canUse)-(count-1)*this.Space;
+							rc.Height=(int)(leftover/100*canUse)-this.Space;
 						}
 						else if(rc.HeightTyp==RowControl.HeightMeasurement.Pixel)
 						{
@@ -161,13 +162,13 @@ namespace LayoutControl.Controls
 						}
 						else
 						{
-							rc.Height=(int)(rc.HeightPercent/100*multiply*canUse)-(count-1)*this.Space;
+							rc.Height=(int)(rc.HeightPercent/100*multiply*canUse)-this.Space;
 						}
 						rc.Location=new Point(0, y);
 						if(rc.HeightTyp==RowControl.HeightMeasurement.Pixel)
 							y+=rc.Height;
 						else
-							y+=rc.Height+(count-1)*this.Space;
+							y+=rc.Height+this.Space;
 					}
 				}
 			}
