@@ -49,11 +49,17 @@ namespace Evsanor.IIEditor.Components
                 pictureBox1.Image = _Image;
             }
 			// Add any constructor code after InitializeComponent call
+		}
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            // the component is sited in the designer only after it is constructed
             if (base.DesignMode)
             {
                 pictureBox1.BorderStyle = BorderStyle.FixedSingle;
             }
-		}
+        }
 
 		private void InitializeComponent()
 		{
