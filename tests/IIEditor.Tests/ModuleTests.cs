@@ -212,6 +212,16 @@ namespace IIEditor.Tests
 			File.Delete(picture);
 		}
 
+		[Fact]
+		public void The_generator_reads_the_hosts_generator_messages()
+		{
+			object generator = Field(mModule, "IIEGenerateModule");
+			mModule.ProcessHostMessage("<HostRequests xmlns=\"" + Schemas + "HostGenRequestsV1\" />");
+			mModule.ProcessHostMessage("<HostResponses xmlns=\"" + Schemas + "HostGenResponsesV1\" />");
+			Assert.NotNull(Field(generator, "m_hostRequest"));
+			Assert.NotNull(Field(generator, "m_hostResponse"));
+		}
+
 		public static readonly object[][] Messages =
 		{
 			new object[] { typeof(IIENetModule.PIEHostRequests.HostRequests), "<HostRequests xmlns=\"" + Schemas + "HostRequestsV2\"><AddReference usage=\"a1\"><References><Reference family=\"audio\" tag=\"R1\"><Content tag=\"R1.1\" type=\"audio/wav\" /></Reference></References></AddReference><Load><Contents><Content tag=\"item\" type=\"text/xml\" /><Reference family=\"video\" tag=\"R2\" /></Contents></Load><SetNumber name=\"N\">2.5</SetNumber><SetString name=\"S\">s</SetString><SetBoolean name=\"IsEditable\">true</SetBoolean><GetNumber name=\"N\" /><Save /></HostRequests>" },
