@@ -601,7 +601,7 @@ namespace Evsanor.IIEditor.Components
                 {
                     TokenLabel token = (TokenLabel)target.Controls[0];
 
-                    if ((correctAnswer = FindAnswerByToken(target, token)) != null)
+                    if ((correctAnswer = FindAnswerByToken(target, token)) != null && correctAnswer.Correct)
                     {
                         retVal += correctAnswer.Weight;
                     }
@@ -614,12 +614,21 @@ namespace Evsanor.IIEditor.Components
         public decimal GetMaximumScore()
         {
             decimal retVal = 0;
-            foreach (ResponseItem answer in _responses.ResponseItems)
+            foreach (ResponseItem item in _responses.ResponseItems)
             {
-                if (answer.Correct)
+                // a gap holds one token: the most it scores is its best correct answer
+                decimal best = 0;
+                if (item.Type == RESPONSE_TYPE.Target)
                 {
-                    retVal += answer.Weight;
+                    foreach (ResponseItem answer in item.CollectionAnswer)
+                    {
+                        if (answer.Correct)
+                        {
+                            best = Math.Max(best, answer.Weight);
+                        }
+                    }
                 }
+                retVal += best;
             }
 
             return retVal;
@@ -723,9 +732,13 @@ namespace Evsanor.IIEditor.Components
             correctResponses.AddRange(responseString.Split('*'));
             foreach (ResponseItem item in _responses.ResponseItems)
             {
-                if (correctResponses.Contains(item.ID))
+                if (item.Type == RESPONSE_TYPE.Target)
                 {
-                    item.Correct = true;
+                    // "gapID:answerID", as GetCorrectResponse gives it
+                    foreach (ResponseItem answer in item.CollectionAnswer)
+                    {
+                        answer.Correct = correctResponses.Contains(item.ID + ":" + answer.ID);
+                    }
                 }
             }
 

@@ -99,15 +99,16 @@ namespace IIEditor.Tests
 				using (Graphics g = token.CreateGraphics())
 					Assert.True(g.MeasureString(token.Text, token.Font).Height <= token.ClientSize.Height, token.Text + " has no room for its text");
 
-			Drag(tokens, "green", "04");
+			// the gaps mark only their answers correct; red is an answer of the first gap, weighted but not correct
+			Drag(tokens, "red", "04");
 			Drag(tokens, "blue", "08");
 			Assert.Equal("correct 0, incorrect 1, not attempted 0, raw 0", Score(item));
 			mDriver.LeaveItem();
-			Assert.Contains("state: Complete|04:green*08:blue", mOutput.ToString());
+			Assert.Contains("state: Complete|04:02*08:blue", mOutput.ToString());
 
 			item = Start("dragtokentext.xml", 0);
 			tokens = (DragTokenTextComponent)item.ScoringComponent;
-			Assert.Equal("04:green*08:blue", Response(item));
+			Assert.Equal("04:02*08:blue", Response(item));
 			Drag(tokens, "blue", "04");
 			Drag(tokens, "green", "08");
 			mDriver.LeaveItem();
