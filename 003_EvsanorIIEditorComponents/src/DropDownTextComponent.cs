@@ -428,12 +428,16 @@ namespace Evsanor.IIEditor.Components
 		public decimal GetMaximumScore()
 		{
 			decimal score = 0;
-			// Adds the weights of the top-level response items marked Correct, which include the
-			// brace items marked by ProcessItems.
+			// Adds, for each answer item, the largest weight among its options marked Correct: the
+			// most that the one option picked in its list can add to GetCandidateScore.
 			foreach(ResponseItem ri in  _responses.ResponseItems )
 			{
-				if ( ri.Correct)
-					score += ri.Weight;
+				decimal best = 0;
+				if (ri.Type == RESPONSE_TYPE.ANSWER)
+					foreach(ResponseItem i in ri.CollectionAnswer)
+						if ( i.Correct)
+							best = Math.Max(best, i.Weight);
+				score += best;
 			}
 			return score;
 		}
@@ -479,15 +483,15 @@ namespace Evsanor.IIEditor.Components
 		public void SetCorrectResponse(string responseString)
 		{
 			StringCollection responses = new StringCollection();
-			// Marks each top-level item whose ID equals a whole star-separated token, then
-			// rebuilds the controls.
+			// Marks correct the options whose "answerID:optionID" equals a whole star-separated
+			// token, the form GetCorrectResponse gives, and the others not, then rebuilds the
+			// controls.
 			responses.AddRange( responseString.Split(new char[] {'*'} ));
 			foreach( ResponseItem ri in _responses.ResponseItems )
 			{
-				if (responses.Contains(ri.ID))
-				{
-					ri.Correct = true;
-				}
+				if (ri.Type == RESPONSE_TYPE.ANSWER)
+					foreach(ResponseItem i in ri.CollectionAnswer)
+						i.Correct = responses.Contains(ri.ID + ":" + i.ID);
 			}
 			ProcessUpdate();
 		}
