@@ -376,7 +376,8 @@ namespace Evsanor.IIEditor.Components {
                     char[] operators = new char[] { '^', '~' };
                     int startIndex = 0;
                     // save off the characters until the next symbol
-                    string[,] chunks = new string[10, 2];
+                    // a regular piece before each marked piece, and one after the last
+                    string[,] chunks = new string[2 * item.Text.Split(operators).Length, 2];
                     // Counts the filled rows of chunks; each row holds a kind and its text.
                     int chIndex = 0;
                     do {
@@ -455,13 +456,14 @@ namespace Evsanor.IIEditor.Components {
         }
 
         /// <summary>
-        /// Always offers Copy, matching the effect the source allows. The selection follows the
-        /// pointer only when the hovered index changes, and the drag image is hidden around Update.
+        /// Offers Copy, matching the effect the source allows, for an item dragged from a list, and
+        /// nothing for other data such as a file from the shell. The selection follows the pointer
+        /// only when the hovered index changes, and the drag image is hidden around Update.
         /// IndexFromPoint gives -1 when no item is under the pointer.
         /// </summary>
         protected override void OnDragOver(DragEventArgs drgevent) {
             try {
-                drgevent.Effect = DragDropEffects.Copy;
+                drgevent.Effect = drgevent.Data.GetDataPresent(typeof(DragDropItem)) ? DragDropEffects.Copy : DragDropEffects.None;
                 Point point = PointToClient(new Point(drgevent.X, drgevent.Y));
                 int index = IndexFromPoint(point);
 
@@ -485,13 +487,15 @@ namespace Evsanor.IIEditor.Components {
         }
 
         /// <summary>
-        /// Only flags the drop and does not add the item itself. A drop back onto the source leaves
-        /// DropCompleted false, so the source reinserts the item. Resetting mDropIndex makes the
-        /// next drag-over select again.
+        /// Only flags the drop and does not add the item itself; other data than an item dragged
+        /// from a list is ignored. A drop back onto the source leaves DropCompleted false, so the
+        /// source reinserts the item. Resetting mDropIndex makes the next drag-over select again.
         /// </summary>
         protected override void OnDragDrop(DragEventArgs drgevent) {
             mDropIndex = -1;
             DragDropItem info = drgevent.Data.GetData(typeof(DragDropItem)) as DragDropItem;
+            if (info == null)
+                return;
             //Determine if the Sender and the Target ListbBox is the same control
             if (info.Sender != this) {
                 DropCompleted = true;

@@ -193,6 +193,31 @@ namespace IIEditor.Tests
 			Assert.Equal("01", list.GetCandidateResponse());
 		}
 
+		[Fact]
+		public void Other_data_than_an_option_is_refused_by_the_lists_and_the_answer_kept()
+		{
+			DragDropListComponent list = (DragDropListComponent)Start("dragdroplist.xml", 0).ScoringComponent;
+			DragDropList source = Field<DragDropList>(list, "source"), target = Field<DragDropList>(list, "target");
+			source.SelectedIndex = 0;
+			Field<Button>(list, "btnRight").PerformClick();
+			DragEventArgs over = new DragEventArgs(new DataObject("Night"), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy);
+			typeof(Control).GetMethod("OnDragOver", Private).Invoke(target, new object[] { over });
+			Assert.Equal(DragDropEffects.None, over.Effect);
+			DropOn(target, "Night");
+			Assert.Equal("01", list.GetCandidateResponse());
+		}
+
+		[Fact]
+		public void An_option_with_five_superscripts_is_drawn_for_its_drag()
+		{
+			DragDropListComponent list = (DragDropListComponent)Start("dragdroplist.xml", 0).ScoringComponent;
+			DragDropList source = Field<DragDropList>(list, "source");
+			ListOption option = (ListOption)source.Items[0];
+			option.Text = "x^5 + x^4 + x^3 + x^2 + x^1 + 1";
+			using (Bitmap image = source.ItemBitmap(option, 0))
+				Assert.Equal(source.ClientSize.Width, image.Width);
+		}
+
 		[Theory]
 		[InlineData("dragtokentext.xml")]
 		[InlineData("dragdroplist.xml")]
