@@ -601,14 +601,14 @@ namespace Evsanor.IIEditor.Components
 					//<conditionvar>
 					itemWriter.WriteStartElement("conditionvar");
 
-					foreach(ListOption option in source.ListItems)
+					foreach(string id in CorrectResponse.Split(new char[] {','}, StringSplitOptions.RemoveEmptyEntries))
 					{
 						//<varequal respident=”RESPONSE_Q1” index=”1”>
 						//center</varequal>
 						itemWriter.WriteStartElement("varequal");
 						itemWriter.WriteAttributeString("respident",this.DisplayName);
 						itemWriter.WriteAttributeString("index",(++i).ToString());
-						itemWriter.WriteString(option.ID);
+						itemWriter.WriteString(id);
 						itemWriter.WriteEndElement();
 					}
 					itemWriter.WriteEndElement();
@@ -641,7 +641,8 @@ namespace Evsanor.IIEditor.Components
 				// For some reason, tuning this bit makes everything work out properly.
 				Height -= SystemInformation.HorizontalScrollBarHeight;
 				
-				Parent.Size = new System.Drawing.Size(desiredWidth, desiredHeight);
+				if(Parent != null)
+					Parent.Size = new System.Drawing.Size(desiredWidth, desiredHeight);
 			}
 
 			if(Parent != null) 
