@@ -121,7 +121,7 @@ namespace Evsanor.IIEditor.Components
 			_Answer = Answer;
 			if ( Answer is System.Drawing.Image )
 				this._type = TOKEN_TYPE.IMAGE;
-			else if ( (this._Answer as String).StartsWith("{") )
+			else if ( this._Answer is String && (this._Answer as String).StartsWith("{") )
 				this._type = TOKEN_TYPE.RTF;
 		}
 		/// <summary>
@@ -144,6 +144,15 @@ namespace Evsanor.IIEditor.Components
 			//Create a copy
 			TokenItem ObjResponse = new TokenItem( this._Answer );
 			ObjResponse.ID	= this.ID;
+			ObjResponse.Name = this.Name;
+			ObjResponse.Alignment = this.Alignment;
+			ObjResponse.Left = this.Left;
+			ObjResponse.Top = this.Top;
+			ObjResponse.Height = this.Height;
+			ObjResponse.Width = this.Width;
+			ObjResponse.Enabled = this.Enabled;
+			ObjResponse.MultipleTargets = this.MultipleTargets;
+			ObjResponse.TokenColor = this.TokenColor;
 
 			//Return the copy
 			return ObjResponse;
