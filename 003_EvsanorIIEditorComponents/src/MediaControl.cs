@@ -22,7 +22,7 @@ namespace Evsanor.IIEditor.Components
         internal static extern bool mciGetErrorString(int fdwError, System.Text.StringBuilder lpszErrorText,[MarshalAs(UnmanagedType.I4)] int cchErrorText);
 
         [DllImport("msvfw32.dll", EntryPoint = "MCIWndCreate", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
-        internal static extern IntPtr MCIWndCreate(IntPtr hwndParent, IntPtr hInstance, long dwStyle, [MarshalAs(UnmanagedType.LPWStr)] string szFile);
+        internal static extern IntPtr MCIWndCreate(IntPtr hwndParent, IntPtr hInstance, int dwStyle, [MarshalAs(UnmanagedType.LPWStr)] string szFile);
 
         [DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
@@ -42,8 +42,8 @@ namespace Evsanor.IIEditor.Components
 
         private const int MCIWNDM_GETLENGTH     = (WM_USER + 104);
         private const int MCIWNDM_VALIDATEMEDIA = (WM_USER + 121);
-        private const long MCIWNDF_NOOPEN        = 0x08000;
-        private const long MCIWNDF_NOMENU        = 0x0008;
+        private const int MCIWNDF_NOOPEN         = 0x08000;
+        private const int MCIWNDF_NOMENU         = 0x0008;
         private const int MCIWNDM_CAN_PLAY       = (WM_USER + 144);
         private const int MCIWNDM_EJECT          = (WM_USER + 107);
         private const int MCIWNDM_SENDSTRINGW    = (WM_USER + 201);	
@@ -63,8 +63,8 @@ namespace Evsanor.IIEditor.Components
         #region private members
         IntPtr _hwnd = IntPtr.Zero;
         int _lastReturn = 0;
-        int _bufferSize = 1000;
-        private StringBuilder _lastMessage = new System.Text.StringBuilder();
+        const int _bufferSize = 1000;
+        private StringBuilder _lastMessage = new System.Text.StringBuilder(_bufferSize);
 
         private string _currentDevice = string.Empty;
         static float _fVolume = 500;
@@ -193,7 +193,7 @@ namespace Evsanor.IIEditor.Components
             try 
             {
                 _fVolume = volumePercent;
-                StringBuilder sb = new StringBuilder();
+                StringBuilder sb = new StringBuilder(1000);
                 IntPtr ptr = IntPtr.Zero;
 
                 int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, 1000, ptr);
@@ -213,7 +213,7 @@ namespace Evsanor.IIEditor.Components
         {
             try 
             {
-                StringBuilder sb = new StringBuilder();
+                StringBuilder sb = new StringBuilder(1000);
                 IntPtr ptr = IntPtr.Zero;
 
                 int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, 1000, ptr);
@@ -411,6 +411,8 @@ namespace Evsanor.IIEditor.Components
                     _lastMessage, _bufferSize, System.IntPtr.Zero);
                 _lastReturn = mciSendString(String.Format("save iierecord \"{0}\"", saveFile.Replace("\"", string.Empty)), 
                     _lastMessage, _bufferSize, System.IntPtr.Zero);
+                _lastReturn = mciSendString("close iierecord", _lastMessage,
+                    _bufferSize, System.IntPtr.Zero);
             }
             catch (Exception e)
             {

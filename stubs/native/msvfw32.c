@@ -10,9 +10,8 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 /* Returns a window inside another, both black, as Mono's handles are (a
    client window inside a "whole" one), so that user32's ShowWindow and
    SetParent treat it like a control's. The windows live as long as their
-   parent (or this library's connection). dwStyle is 64-bit here because the
-   C# side declares it as long. */
-intptr_t MCIWndCreate(intptr_t parent, intptr_t instance, int64_t style, const uint16_t *file)
+   parent (or this library's connection). dwStyle is a DWORD, as in Windows. */
+intptr_t MCIWndCreate(intptr_t parent, intptr_t instance, uint32_t style, const uint16_t *file)
 {
 	XWindowAttributes a;
 	XEvent ev;

@@ -456,8 +456,7 @@ static int command(char *cmd, char *reply, intptr_t callback)
 }
 
 /* The reply goes into the caller's buffer, cut to its size. Only the reply
-   and its terminator are written: callers pass small StringBuilders while
-   claiming a larger size. */
+   and its terminator are written. */
 int mciSendString(const char *cmd, char *buffer, int size, intptr_t callback)
 {
 	char copy[1024], reply[128] = "";
