@@ -403,6 +403,7 @@ namespace Evsanor.IIEditor.Components
 						_timerMedia.Interval = 1000;
 
 						_timerMedia.Tick -= new EventHandler(Media_Start);
+						_timerMedia.Tick -= new EventHandler(_timerMedia_Tick);
 						_timerMedia.Tick += new EventHandler(_timerMedia_Tick);
 						
 						_mediaLength = _media.PlayAudioFile(_fileLocation);
@@ -450,7 +451,8 @@ namespace Evsanor.IIEditor.Components
 				if(StopNow)
 				{
 					percentComplete = 0;
-					_mediaLength = _media.StopAudioFile();
+					if(_media != null)
+						_mediaLength = _media.StopAudioFile();
 					_timerMedia.Stop();
 					_showCountdown = false;
 
@@ -595,7 +597,7 @@ namespace Evsanor.IIEditor.Components
 					else
 					{
 						label_StatusDescription.Text = "Waiting";
-						_timerMedia.Interval = _mediaStart * 1000;
+						_timerMedia.Interval = Math.Max(1, _mediaStart * 1000);
 						_timerMedia.Tick += new EventHandler(Media_Start);
 						_timerMedia.Start();
 					}

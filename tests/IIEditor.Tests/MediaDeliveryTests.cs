@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using Evsanor.IIEditor.Components;
@@ -68,6 +69,20 @@ namespace IIEditor.Tests
 			return done();
 		}
 
+		/// <summary>A copy of the item in mTemp with the given properties ("Name=value").</summary>
+		private string Variant(string item, params string[] properties)
+		{
+			string xml = File.ReadAllText(Path.Combine(Data, item));
+			foreach (string property in properties)
+			{
+				string[] pair = property.Split('=');
+				xml = Regex.Replace(xml, "<" + pair[0] + ">[^<]*<", "<" + pair[0] + ">" + pair[1] + "<");
+			}
+			string path = Path.Combine(mTemp, item);
+			File.WriteAllText(path, xml);
+			return path;
+		}
+
 		private static T Find<T>(Control parent, string text) where T : Control
 		{
 			foreach (Control c in parent.Controls)
@@ -122,6 +137,8 @@ namespace IIEditor.Tests
 		public void Stop_stops_the_audio_and_the_volume_bar_sets_its_volume()
 		{
 			AudioPlaybackComponent audio = (AudioPlaybackComponent)Start("audioplayback.xml", "Audio");
+			Find<Button>(audio, "Stop").PerformClick();	// during the countdown: it does not play
+			Assert.False(Until(() => Find<Label>(audio, "lblAudioStatus").Text != "Stopped", 2500));
 			Find<Button>(audio, "Play").PerformClick();
 			TrackBar volume = Find<TrackBar>(audio, "trackBarAudio1");
 			volume.Value = 80;	// and the Scroll event that dragging it raises
@@ -137,6 +154,14 @@ namespace IIEditor.Tests
 			Assert.False(Until(() => Find<Label>(audio, "lblAudioStatus").Text != "Stopped", 2000));
 			Assert.Equal(MediaStatus.Waiting, audio.MediaStatus);
 			Assert.Contains("viewed all: False", Leave());
+		}
+
+		[Fact]
+		public void The_audio_without_a_delay_countdown_or_controls_plays_at_once()
+		{
+			Control audio = Start(Variant("audioplayback.xml", "MediaStartTime=0", "ShowCountdown=False", "ShowControls=False"), "Audio");
+			Assert.True(Until(() => Find<Label>(audio, "lblAudioStatus").Text == "Playing", 1000));
+			Leave();
 		}
 
 		[Theory]
