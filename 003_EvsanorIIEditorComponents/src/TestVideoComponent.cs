@@ -111,6 +111,7 @@ namespace Evsanor.IIEditor.Components
 		{
 			if( disposing )
 			{
+				_timerMedia.Dispose();
 				if (components != null)  components.Dispose();
 			}
 			base.Dispose( disposing );
@@ -188,8 +189,8 @@ namespace Evsanor.IIEditor.Components
 				else
 				{
 					// Example: 2 seconds gives one 2000 ms interval; Timer.Interval rejects values
-					// below 1, so a MediaStartTime of 0 or less throws here.
-					_timerMedia.Interval = _mediaStart * 1000;
+					// below 1, so a MediaStartTime of 0 or less gives 1 ms.
+					_timerMedia.Interval = Math.Max(1, _mediaStart * 1000);
 				}
 				_timerMedia.Tick += new System.EventHandler(Media_Start);
 				_timerMedia.Start();

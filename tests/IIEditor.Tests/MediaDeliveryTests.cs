@@ -262,10 +262,12 @@ namespace IIEditor.Tests
 			Assert.Equal(MediaStatus.Complete, video.MediaStatus);
 		}
 
-		[Fact]
-		public void The_test_video_opens_its_video_window_after_its_delay()
+		[Theory]
+		[InlineData("MediaStartTime=2", "ShowCountdown=True", 1800, 4000)]
+		[InlineData("MediaStartTime=0", "ShowCountdown=False", 0, 1000)]
+		public void The_test_video_opens_its_video_window_after_its_delay(string delay, string countdown, int from, int to)
 		{
-			Control video = Start("testvideo.xml", "TestVideo");
+			Control video = Start(Variant("testvideo.xml", delay, countdown), "TestVideo");
 			Func<bool> dark = delegate
 			{
 				using (Bitmap shot = new Bitmap(video.Width, video.Height))
@@ -276,9 +278,19 @@ namespace IIEditor.Tests
 				}
 			};
 			Stopwatch clock = Stopwatch.StartNew();
-			Assert.False(dark());
+			if (from > 0)
+				Assert.False(dark());
 			Assert.True(Until(dark));
-			Assert.InRange(clock.ElapsedMilliseconds, 1800, 4000);
+			Assert.InRange(clock.ElapsedMilliseconds, from, to);
+		}
+
+		[Fact]
+		public void The_test_video_left_before_its_delay_stops_its_timer()
+		{
+			Control video = Start("testvideo.xml", "TestVideo");
+			System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)typeof(TestVideoComponent).GetField("_timerMedia", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(video);
+			Leave();
+			Assert.False(timer.Enabled);
 		}
 	}
 }
