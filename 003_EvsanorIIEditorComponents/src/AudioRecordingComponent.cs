@@ -812,7 +812,6 @@ namespace Evsanor.IIEditor.Components
 					percentComplete = 100;
 					label_StatusDescription.Text = "Complete";
 
-					btnPlayback.Enabled = btnRecord.Enabled = true;
 					progressBarAudio1.Value = percentComplete;
 
 					_media.StopAudioFile();
@@ -821,6 +820,9 @@ namespace Evsanor.IIEditor.Components
 					label_StatusDescription.Text = "Completed";
 					_playing = false;
 				}
+				btnPlayback.Enabled = true;
+				btnRecord.Enabled = _allowMultipleRecord;
+				btnStop.Enabled = false;
 				progressBarAudio1.Value = percentComplete;
 			}
 			catch (Exception ex)
@@ -1124,8 +1126,9 @@ namespace Evsanor.IIEditor.Components
 				if (_autoCalibrate)
 					calibrate = 1;
 
-                // Converted callID into an int correctly
-                int mCallID = Int32.Parse(callID);
+                // Converted callID into an int, 0 when it is not a number
+                int mCallID;
+                Int32.TryParse(callID, out mCallID);
                 
                 OrdinateAudioRecorderParams param3 = OrdinateAudioRecorder.createParamStruct(
                     this._fileLocation, this.audioheader_satid, mCallID, groupID, itemID,
@@ -1139,7 +1142,7 @@ namespace Evsanor.IIEditor.Components
 			catch (ThreadAbortException) {}
 			catch (Exception ex)
 			{
-				label_StatusDescription.Text = "An error occured during recording.";
+				this.BeginInvoke(new MethodInvoker(delegate { label_StatusDescription.Text = "An error occured during recording."; }));
                 object[] strOut = new object[0];
                 this._Parent.LogError(0, "Start Thread: " + ex.Message, this._fileLocation, "", "", 0, ref strOut);
 				OrdinateAudioRecorder.stop();

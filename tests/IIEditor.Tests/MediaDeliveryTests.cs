@@ -40,14 +40,14 @@ namespace IIEditor.Tests
 		}
 
 		/// <summary>Shows the item with the media found in mediaDir; the examinee temp directory is mTemp.</summary>
-		private Control Start(string item, string component, string mediaDir = null)
+		private Control Start(string item, string component, string mediaDir = null, string registration = "5678")
 		{
 			string settings = Path.Combine(mTemp, "settings.xml");
 			File.WriteAllText(settings, string.Format("<Settings><Request name=\"MEDIA_URL\">{0}</Request>"
 				+ "<Request name=\"FlashMediaSource\">{0}</Request><Request name=\"QueryForResponse\">{0}</Request>"
-				+ "<Request name=\"AccessionNumber\">X12.34</Request><Request name=\"RegistrationID\">5678</Request>"
+				+ "<Request name=\"AccessionNumber\">X12.34</Request><Request name=\"RegistrationID\">{2}</Request>"
 				+ "<Request name=\"ExamineeTempDirectory\">{1}</Request><Request name=\"33\">true</Request></Settings>",
-				mediaDir ?? Data, mTemp));
+				mediaDir ?? Data, mTemp, registration));
 			mDriver = new Driver(Path.Combine(Data, item), 0, Path.Combine(mTemp, "state.bin"), settings, mLog);
 			mDriver.Output = mOutput;
 			mDriver.Show();
@@ -192,6 +192,11 @@ namespace IIEditor.Tests
 			Find<Button>(recording, "Playback").PerformClick();
 			Assert.Equal("Playing", status.Text);
 			Assert.True(Until(() => status.Text == "Completed"));
+			Find<Button>(recording, "Playback").PerformClick();
+			Find<Button>(recording, "Stop").PerformClick();
+			Assert.Equal("Stopped", status.Text);
+			Assert.True(Find<Button>(recording, "Playback").Enabled && Find<Button>(recording, "Record").Enabled);
+			Assert.False(Find<Button>(recording, "Stop").Enabled);
 			Find<Button>(recording, "Record").PerformClick();
 			object timer = typeof(AudioRecordingComponent).GetField("_timerMedia", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(recording);
 			Delegate tick = (Delegate)typeof(System.Windows.Forms.Timer).GetField("Tick", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
@@ -201,6 +206,15 @@ namespace IIEditor.Tests
 			Assert.Contains("state: Complete|X12.34-5678-0.au", printed);
 			Assert.Contains("candidate response: X12.34-5678-0.au", printed);
 			Assert.Contains("InfoRequest 31", mLog.ToString());
+		}
+
+		[Fact]
+		public void A_registration_ID_that_is_not_a_number_is_recorded()
+		{
+			Control recording = Start("audiorecording.xml", "Recording", null, "R5678");
+			Assert.True(Until(() => Find<Label>(recording, "label_StatusDescription").Text == "Completed"));
+			Assert.True(File.Exists(Path.Combine(mTemp, "X12.34-R5678-0.au")));
+			Assert.DoesNotContain("LogError", mLog.ToString());
 		}
 
 		[Fact]
