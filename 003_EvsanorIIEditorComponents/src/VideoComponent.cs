@@ -295,6 +295,7 @@ namespace Evsanor.IIEditor.Components
 			this.axWindowsMediaPlayer1.Size = new System.Drawing.Size(232, 192);
 			this.axWindowsMediaPlayer1.TabIndex = 7;
 			this.axWindowsMediaPlayer1.PlayStateChange += new AxWMPLib._WMPOCXEvents_PlayStateChangeEventHandler(this.axWindowsMediaPlayer1_PlayStateChange);
+			this.axWindowsMediaPlayer1.MediaError += new AxWMPLib._WMPOCXEvents_MediaErrorEventHandler(this.axWindowsMediaPlayer1_MediaError);
 			// 
 			// progressBar1
 			// 
@@ -533,6 +534,7 @@ namespace Evsanor.IIEditor.Components
 						if (_iTrack != 50)
 						{
 							trackBarVideo1.Value = _iTrack;
+							axWindowsMediaPlayer1.settings.volume = _iTrack;
 						}
 
 						_timerMedia.Interval = 1000; 

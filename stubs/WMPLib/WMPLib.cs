@@ -73,6 +73,8 @@ namespace AxWMPLib
 	{
 	}
 
+	public delegate void _WMPOCXEvents_MediaErrorEventHandler(object sender, _WMPOCXEvents_MediaErrorEvent e);
+
 	public class AxWindowsMediaPlayer : Control, ISupportInitialize
 	{
 		private Player mPlayer;
@@ -84,6 +86,13 @@ namespace AxWMPLib
 		}
 
 		public event _WMPOCXEvents_PlayStateChangeEventHandler PlayStateChange;
+
+		/// <summary>Not raised here: media that cannot be read is not played, with no state (see Play).</summary>
+		public event _WMPOCXEvents_MediaErrorEventHandler MediaError
+		{
+			add { }
+			remove { }
+		}
 
 		public ContainerControl ContainingControl { get; set; }
 
