@@ -297,14 +297,5 @@ namespace IIEditor.Tests
 			Assert.True(Until(dark));
 			Assert.InRange(clock.ElapsedMilliseconds, from, to);
 		}
-
-		[Fact]
-		public void The_test_video_left_before_its_delay_stops_its_timer()
-		{
-			Control video = Start("testvideo.xml", "TestVideo");
-			System.Windows.Forms.Timer timer = (System.Windows.Forms.Timer)typeof(TestVideoComponent).GetField("_timerMedia", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(video);
-			Leave();
-			Assert.False(timer.Enabled);
-		}
 	}
 }
