@@ -617,18 +617,10 @@ namespace Evsanor.IIEditor.Components
             foreach (ResponseItem item in _responses.ResponseItems)
             {
                 // a gap holds one token: the most it scores is its best correct answer
-                decimal best = 0;
                 if (item.Type == RESPONSE_TYPE.Target)
                 {
-                    foreach (ResponseItem answer in item.CollectionAnswer)
-                    {
-                        if (answer.Correct)
-                        {
-                            best = Math.Max(best, answer.Weight);
-                        }
-                    }
+                    retVal += item.CollectionAnswer.GetMaximumCorrectWeight();
                 }
-                retVal += best;
             }
 
             return retVal;

@@ -432,12 +432,8 @@ namespace Evsanor.IIEditor.Components
 			// most that the one option picked in its list can add to GetCandidateScore.
 			foreach(ResponseItem ri in  _responses.ResponseItems )
 			{
-				decimal best = 0;
 				if (ri.Type == RESPONSE_TYPE.ANSWER)
-					foreach(ResponseItem i in ri.CollectionAnswer)
-						if ( i.Correct)
-							best = Math.Max(best, i.Weight);
-				score += best;
+					score += ri.CollectionAnswer.GetMaximumCorrectWeight();
 			}
 			return score;
 		}

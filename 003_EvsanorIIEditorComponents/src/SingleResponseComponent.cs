@@ -461,10 +461,7 @@ namespace Evsanor.IIEditor.Components
         public decimal GetMaximumScore()
         {
             // Largest weight among the correct items, or 0 when none is marked correct.
-            decimal maxScore = 0;
-            foreach (ResponseItem r in _responses)
-                if (r.Correct == true) maxScore = Math.Max(r.Weight, maxScore);
-            return (maxScore);
+            return (_responses.GetMaximumCorrectWeight());
         }
 
         /// <summary>

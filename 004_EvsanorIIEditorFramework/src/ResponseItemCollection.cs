@@ -63,6 +63,21 @@ namespace Evsanor.IIEditor.Framework
 		}
 
 		/// <summary>
+		/// The largest weight among the items marked correct, or 0 when none is: the most that
+		/// one picked item can score.
+		/// </summary>
+		public decimal GetMaximumCorrectWeight()
+		{
+			decimal maxWeight = 0;
+			foreach (ResponseItem item in List)
+			{
+				if (item.Correct)
+					maxWeight = Math.Max(item.Weight, maxWeight);
+			}
+			return maxWeight;
+		}
+
+		/// <summary>
 		/// Reports every ID that more than one item carries.
 		/// </summary>
 		public bool Validate(ArrayList errors)
