@@ -125,7 +125,6 @@ namespace IIENetModule
         private string ProcessHostRequest()
         {
             string response = "";
-            IIEGenerateXmlSerializer pieSerializer = new IIEGenerateXmlSerializer();
 
             return response;
         }

@@ -60,7 +60,7 @@ namespace IIENetModule
             int height)
         {
             this.Bounds = new Rectangle(x, y, width, height);
-            this.Controls.Add((Control)m_itemEditor);
+            this.Controls.Add(m_itemEditor);
 
             string configPath = Path.GetDirectoryName(Application.ExecutablePath) + "\\Configuration.xml";
             using (StreamReader configReader = File.OpenText(configPath))
@@ -68,7 +68,7 @@ namespace IIENetModule
                 m_itemEditor.ConfigurationXml = configReader.ReadToEnd();
             }
 
-            ((Control)m_itemEditor).Dock = DockStyle.Fill;
+            m_itemEditor.Dock = DockStyle.Fill;
             m_itemEditor.SetParentWnd(this.Handle);
             this.Show();
             return this.Handle;
@@ -168,9 +168,7 @@ namespace IIENetModule
                 case ItemsChoiceType.AddReference:
 
                     IIENetModule.PIEHostRequests.TypeCommandReferences pieReferences =
-                        new IIENetModule.PIEHostRequests.TypeCommandReferences();
-                    pieReferences = (IIENetModule.PIEHostRequests.TypeCommandReferences)
-                        m_hostRequest.Items[0];
+                        (IIENetModule.PIEHostRequests.TypeCommandReferences)m_hostRequest.Items[0];
 
                     if ((pieReferences.usage == m_UsageReference) &&
 					(pieReferences.References[0].family == m_FamilyReference))
@@ -225,7 +223,6 @@ namespace IIENetModule
                     break;
                 case ItemsChoiceType.Create:
                 case ItemsChoiceType.Load:
-                    m_commandContents = new IIENetModule.PIEHostRequests.TypeCommandContents();
                     m_commandContents = (IIENetModule.PIEHostRequests.TypeCommandContents)m_hostRequest.Items[0];
 
                     m_contentCount = m_commandContents.Contents.Length;
@@ -254,14 +251,12 @@ namespace IIENetModule
                     else
                     {
                         IIENetModule.PIEHostRequests.TypeCommandSimple pieCommandSimple =
-                            new TypeCommandSimple();
-                        pieCommandSimple = (IIENetModule.PIEHostRequests.TypeCommandSimple)m_hostRequest.Items[0];
+                            (IIENetModule.PIEHostRequests.TypeCommandSimple)m_hostRequest.Items[0];
                         result = pieSerializer.SerializeResponse(m_hostRequest.ItemsElementName[0], pieCommandSimple);
                     }
                     break;
                 case ItemsChoiceType.SetBoolean:
-                    TypePassBooleanValue booleanValue = new TypePassBooleanValue();
-                    booleanValue = (TypePassBooleanValue)m_hostRequest.Items[0];
+                    TypePassBooleanValue booleanValue = (TypePassBooleanValue)m_hostRequest.Items[0];
 
                     if (booleanValue.name == "IsEditable")
                     {
@@ -284,12 +279,10 @@ namespace IIENetModule
         {
             String result = "";
 
-                IIENetModule.PIEHostResponses.TypeTagsTag pieResponseTag =
-                    new IIENetModule.PIEHostResponses.TypeTagsTag();
                 IIENetModule.Serialization.IIEAdapterXmlSerializer pieSerializer =
                     new IIENetModule.Serialization.IIEAdapterXmlSerializer();
 
-                pieResponseTag = m_hostResponse.Item.Items[0];
+                IIENetModule.PIEHostResponses.TypeTagsTag pieResponseTag = m_hostResponse.Item.Items[0];
 
                 result = pieSerializer.SerializeResponseTags(pieResponseTag.tag, m_ReferenceTags);
 

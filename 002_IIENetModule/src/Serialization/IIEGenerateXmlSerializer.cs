@@ -22,11 +22,8 @@ namespace IIENetModule.Serialization
                 TextReader pieReader = new StringReader(XmlData);
                 XmlReader pieXmlReader = XmlReader.Create(pieReader);
 
-                IIENetModule.PIEHostGenRequests.HostRequests response = new IIENetModule.PIEHostGenRequests.HostRequests();
-
                 XmlSerializer pieSerializer = new XmlSerializer(typeof(IIENetModule.PIEHostGenRequests.HostRequests));
-                response = (IIENetModule.PIEHostGenRequests.HostRequests)pieSerializer.Deserialize(pieXmlReader);
-                return response;
+                return (IIENetModule.PIEHostGenRequests.HostRequests)pieSerializer.Deserialize(pieXmlReader);
             }
             catch (Exception ex)
             {
@@ -44,12 +41,9 @@ namespace IIENetModule.Serialization
                 TextReader pieReader = new StringReader(XmlData);
                 XmlReader pieXmlReader = XmlReader.Create(pieReader);
 
-                IIENetModule.PIEHostGenResponses.HostResponses response = new IIENetModule.PIEHostGenResponses.HostResponses();
-
                 XmlSerializer pieSerializer =
                     new XmlSerializer(typeof(IIENetModule.PIEHostGenResponses.HostResponses));
-                response = (IIENetModule.PIEHostGenResponses.HostResponses)pieSerializer.Deserialize(pieXmlReader);
-                return response;
+                return (IIENetModule.PIEHostGenResponses.HostResponses)pieSerializer.Deserialize(pieXmlReader);
             }
             catch (Exception ex)
             {
