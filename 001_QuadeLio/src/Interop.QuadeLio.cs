@@ -32,12 +32,11 @@ namespace QuadeLio {
             byte[] gidBytes= { 165, 240, 132, 53, 60, 113, 138, 67, 186, 61, 117, 206, 6, 15, 35, 156 };
             tmp = new System.Guid(gidBytes);
             this.m_ConnectionPointContainer.FindConnectionPoint(ref tmp, out pPoint);
-            this.m_ConnectionPoint = ((System.Runtime.InteropServices.UCOMIConnectionPoint)(pPoint));
+            this.m_ConnectionPoint = pPoint;
             this.m_aEventSinkHelpers = new System.Collections.ArrayList();
         }
         
         public event QuadeLio.EditorEvents_EditorEvent1EventHandler EditorEvent1 { add {
-            QuadeLio.EditorEvents_EditorEvent1EventHandler handler = value;
             System.Threading.Monitor.Enter(this);
             try {
                 if ((this.m_ConnectionPoint == null)) {
@@ -47,7 +46,7 @@ namespace QuadeLio {
                 int cookie = 0;
                 this.m_ConnectionPoint.Advise(helper, out cookie);
                 helper.m_dwCookie = cookie;
-                helper.m_EditorEvent1Delegate = handler;
+                helper.m_EditorEvent1Delegate = value;
                 this.m_aEventSinkHelpers.Add(helper);
             }
             finally {
@@ -56,14 +55,13 @@ namespace QuadeLio {
         }
         
         remove {
-            QuadeLio.EditorEvents_EditorEvent1EventHandler handler = value;
             System.Threading.Monitor.Enter(this);
             try {
                 int count = ((this.m_aEventSinkHelpers == null) ? 0 : this.m_aEventSinkHelpers.Count);
                 for (int index = 0; (index < count); index = (index + 1)) {
                     QuadeLio.EditorEvents_SinkHelper helper = ((QuadeLio.EditorEvents_SinkHelper)(this.m_aEventSinkHelpers[index]));
 
-                    if (((helper.m_EditorEvent1Delegate != null) && helper.m_EditorEvent1Delegate.Equals(handler))) {
+                    if (((helper.m_EditorEvent1Delegate != null) && helper.m_EditorEvent1Delegate.Equals(value))) {
                         this.m_aEventSinkHelpers.RemoveAt(index);
 
                         this.m_ConnectionPoint.Unadvise(helper.m_dwCookie);
