@@ -96,8 +96,7 @@ namespace Evsanor.IIEditor.Components {
         public Font FontAccomodation {
             set {
                 foreach (ListOption item in Items) {
-                    Font _font = new Font(item.TextFont.FontFamily, value.Size, item.TextFont.Style);
-                    item.TextFont = _font;
+                    item.TextFont = new Font(item.TextFont.FontFamily, value.Size, item.TextFont.Style);
                 }
             }
         }
@@ -317,7 +316,7 @@ namespace Evsanor.IIEditor.Components {
             get {
                 using (Graphics gr = CreateGraphics()) {
                     foreach (ListOption item in Items) {
-                        Size size = MeasureItem(item as ListOption, gr);
+                        Size size = MeasureItem(item, gr);
                         if (size.Height >= 255)
                             return true;
                     }
