@@ -28,7 +28,7 @@ namespace Evsanor.IIEditor.Components
 		private System.Windows.Forms.Button btnLeft;
 		private System.Windows.Forms.Button btnRight;
 		private System.ComponentModel.Container components = null;
-		private DragDropList mDropSource;
+		private DragDropList mDropTarget;
 		private DragDropList mDragSource;
 		#endregion
 		private ItemOptions _Options;
@@ -481,7 +481,7 @@ namespace Evsanor.IIEditor.Components
 			set 
 			{
 				// restore commas that were stored as asterisks
-				_CandidateResponse = value.Replace((char) 42, (char) 44);
+				_CandidateResponse = value.Replace('*', ',');
 
 				// if unordered list, update candidate response and display it.
 				if((this._Options & ItemOptions.UnorderedList) == ItemOptions.UnorderedList)
@@ -511,7 +511,7 @@ namespace Evsanor.IIEditor.Components
 			set 
 			{
 				// restore commas that were stored as asterisks
-				_correctResponse = value.Replace((char) 42, (char) 44);
+				_correctResponse = value.Replace('*', ',');
 			}
 		}
 		#endregion
@@ -670,7 +670,7 @@ namespace Evsanor.IIEditor.Components
 
 			for(int i = 0; i < this.ListItems.Count; i++)
 			{
-				ListOption li = this.ListItems[i] as ListOption;
+				ListOption li = this.ListItems[i];
 				if(IDList.Contains(li.ID))
 				{
 					Success = false;
@@ -770,8 +770,8 @@ namespace Evsanor.IIEditor.Components
 		{
 			try
 			{
-				mDropSource = sender as DragDropList;
-				if (mDropSource==null) return;
+				mDropTarget = sender as DragDropList;
+				if (mDropTarget==null) return;
 
 				// Accept data of the right type
 				DragDropList.DragDropItem ddropItem = e.Data.GetData(typeof(DragDropList.DragDropItem)) as DragDropList.DragDropItem;
@@ -782,18 +782,18 @@ namespace Evsanor.IIEditor.Components
 				Point pt = new Point(e.X,e.Y);
 				
 				// Transform the point into the client coordinates
-				Point client = mDropSource.PointToClient(pt);
+				Point client = mDropTarget.PointToClient(pt);
 				
 				// Find the drop index
-				int destinationIndex = mDropSource.IndexFromPoint(client);
-				if (destinationIndex >= 0 && destinationIndex < mDropSource.Items.Count)
-					if (mDropSource.GetItemRectangle(destinationIndex).Bottom < client.Y) destinationIndex++;
+				int destinationIndex = mDropTarget.IndexFromPoint(client);
+				if (destinationIndex >= 0 && destinationIndex < mDropTarget.Items.Count)
+					if (mDropTarget.GetItemRectangle(destinationIndex).Bottom < client.Y) destinationIndex++;
 				
 				
 				// Handle different types of moves
-				if (mDropSource != mDragSource)
+				if (mDropTarget != mDragSource)
 				{
-					if (mDropSource.IsSource) 
+					if (mDropTarget.IsSource) 
 					{
 						// Adjust the image location
 						Point imagePt;
@@ -806,14 +806,14 @@ namespace Evsanor.IIEditor.Components
 					}
 					// remove: under Mono DoDragDrop can return before the drop, and the drag source then
 					// has already put the item back (MoveItemBack)
-					MoveItem(mDragSource,mDropSource,item,destinationIndex,true);
+					MoveItem(mDragSource,mDropTarget,item,destinationIndex,true);
 				}
-				else if (!mDropSource.IsSource)
+				else if (!mDropTarget.IsSource)
 				{
-					MoveItem(mDragSource,mDropSource,item,destinationIndex,true);
+					MoveItem(mDragSource,mDropTarget,item,destinationIndex,true);
 					DragDropList.DropCompleted = true;
 				}
-				mDropSource.SelectedItem = item;
+				mDropTarget.SelectedItem = item;
 			}
 			catch(Exception x)
 			{
@@ -1124,7 +1124,6 @@ namespace Evsanor.IIEditor.Components
 			}
 			source.Items.Clear();
 
-            DragDropList dList = source;
 			if(CorrectAnswer != null)
 			{
 				string[] responses = CorrectAnswer.Split(',');
@@ -1136,7 +1135,7 @@ namespace Evsanor.IIEditor.Components
 				{
 					if(source.ListItems.Count>0)
 					{
-						foreach(ListOption item in dList.ListItems)
+						foreach(ListOption item in source.ListItems)
 						{
 							if(item.ID == responseID)
 							{
@@ -1160,8 +1159,6 @@ namespace Evsanor.IIEditor.Components
 
 			string CorrectAnswer = this.GetCorrectResponse();
 
-			DragDropList dList = source;
-
 			if(CorrectAnswer != null)
 			{
 				string[] responses = CorrectAnswer.Split(',');
@@ -1172,7 +1169,7 @@ namespace Evsanor.IIEditor.Components
 				{
 					if(source.ListItems.Count>0)
 					{
-						foreach(ListOption item in dList.ListItems)
+						foreach(ListOption item in source.ListItems)
 						{
 							if(item.ID == responseID)
 							{
