@@ -469,23 +469,23 @@ namespace Evsanor.IIEditor.Components
             // build token list
             foreach (string item in _tokens.Items)
             {
-                TokenLabel temp = CreateToken(item);
+                TokenLabel token = CreateToken(item);
 
-                temp.Left = left;
-                temp.Top = top;
-                temp.Width = (int)stringSize.Width;
-                temp.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
+                token.Left = left;
+                token.Top = top;
+                token.Width = (int)stringSize.Width;
+                token.Height = (int)stringSize.Height + 2; // room for the border: Mono draws no text in a label lower than a line
 
-                if (temp.Left + temp.Width > panelTokens.Width)
+                if (token.Left + token.Width > panelTokens.Width)
                 {
-                    temp.Left = left = 10;
-                    temp.Top = top = top + (temp.Height + 10);
+                    token.Left = left = 10;
+                    token.Top = top = top + (token.Height + 10);
                 }
 
-                left = left + temp.Width + 5;
-                temp.SetOriginalLocation();
+                left = left + token.Width + 5;
+                token.SetOriginalLocation();
 
-                panelTokens.Controls.Add(temp);
+                panelTokens.Controls.Add(token);
             }
         }
 
@@ -758,17 +758,17 @@ namespace Evsanor.IIEditor.Components
             Hashtable ht = GetValuesFromString(stateXml);
             foreach (Control c in panelText.Controls)
             {
-                TargetLabel temp = c as TargetLabel;
-                if (temp != null && ht.ContainsKey(temp.Name))
+                TargetLabel gap = c as TargetLabel;
+                if (gap != null && ht.ContainsKey(gap.Name))
                 {
                     // the value is the ID of the gap's answer, or the text of a token that is none
-                    ResponseItem answer = temp.Item.CollectionAnswer.FindByID((string)ht[temp.Name]);
-                    string text = (answer != null ? answer.TextAnswer : (string)ht[temp.Name]).Trim();
+                    ResponseItem answer = gap.Item.CollectionAnswer.FindByID((string)ht[gap.Name]);
+                    string text = (answer != null ? answer.TextAnswer : (string)ht[gap.Name]).Trim();
                     foreach (Control token in panelTokens.Controls)
                     {
                         if (text != string.Empty && token.Text.Trim() == text)
                         {
-                            temp.Controls.Add(token);
+                            gap.Controls.Add(token);
                             token.Top = token.Left = 0;
                             _numberRepsonses++;
                             _status = DisplayStatus.Answered;
@@ -842,15 +842,15 @@ namespace Evsanor.IIEditor.Components
 
         private void dropTarget_DragDrop(object sender, DragEventArgs e)
         {
-            Control tempControl = (Control)sender;
+            Control gap = (Control)sender;
             bool fromGap = mDragItem.Parent is TargetLabel;
 
-            if (tempControl.Controls.Count > 0)
+            if (gap.Controls.Count > 0)
             {
-                Label drag = tempControl.Controls[0] as Label;
-                tempControl.Controls.Remove(drag);
-                ReturnTokenToPanel(drag);
-                if (drag != mDragItem)
+                Label previous = gap.Controls[0] as Label;
+                gap.Controls.Remove(previous);
+                ReturnTokenToPanel(previous);
+                if (previous != mDragItem)
                     _numberRepsonses--;
             }
             if (!fromGap)
