@@ -40,7 +40,7 @@ namespace Evsanor.IIEditor.Components
 			IDesignerHost host = (IDesignerHost)GetService(typeof(IDesignerHost));
 
 			IComponent component = e.Component;
-			DragTokenGraphicComponent button = (DragTokenGraphicComponent)MyControl;
+			DragTokenGraphicComponent graphic = MyControl;
 
 		}
 

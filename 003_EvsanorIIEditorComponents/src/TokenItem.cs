@@ -142,20 +142,20 @@ namespace Evsanor.IIEditor.Components
 		public virtual TokenItem Copy()
 		{
 			//Create a copy
-			TokenItem ObjResponse = new TokenItem( this._Answer );
-			ObjResponse.ID	= this.ID;
-			ObjResponse.Name = this.Name;
-			ObjResponse.Alignment = this.Alignment;
-			ObjResponse.Left = this.Left;
-			ObjResponse.Top = this.Top;
-			ObjResponse.Height = this.Height;
-			ObjResponse.Width = this.Width;
-			ObjResponse.Enabled = this.Enabled;
-			ObjResponse.MultipleTargets = this.MultipleTargets;
-			ObjResponse.TokenColor = this.TokenColor;
+			TokenItem copy = new TokenItem( this._Answer );
+			copy.ID	= this.ID;
+			copy.Name = this.Name;
+			copy.Alignment = this.Alignment;
+			copy.Left = this.Left;
+			copy.Top = this.Top;
+			copy.Height = this.Height;
+			copy.Width = this.Width;
+			copy.Enabled = this.Enabled;
+			copy.MultipleTargets = this.MultipleTargets;
+			copy.TokenColor = this.TokenColor;
 
 			//Return the copy
-			return ObjResponse;
+			return copy;
 			
 		}
 
