@@ -630,7 +630,7 @@ namespace Evsanor.IIEditor.Components
 				_media = new MediaControl(this.Handle);
 				string fileloc = MediaControl.FindMediaFile(_fileLocation, Environment.SystemDirectory, "IIE");
 				_mediaLength = _media.GetLength(fileloc);
-				_fmediaLength = (double)((double)_mediaLength/(double)1000);
+				_fmediaLength = (double)_mediaLength/1000;
 			}
 			
 			if(_fileLocation == string.Empty)
@@ -639,7 +639,7 @@ namespace Evsanor.IIEditor.Components
 
 		protected override void WndProc(ref Message m)
 		{
-			if(m.Msg == 0x3B9)		// Native media notification (end of media)
+			if(m.Msg == MediaControl.MM_MCINOTIFY)		// Native media notification (end of media)
 			{
 				if(m.WParam.ToInt32() == 1)
 				{

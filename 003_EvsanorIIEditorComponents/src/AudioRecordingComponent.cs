@@ -28,7 +28,6 @@ namespace Evsanor.IIEditor.Components
         private const int micMuteControl = 0x20010002;
         private const int spkrMuteControl = 0x20010002;
         private const int waveMuteControl = 0x20010002;
-        private const int WM_UNSCHEDULED_BREAK = 953;
         private string accession = "unknown";
         private string regID = "person";
         private int increment;
@@ -768,7 +767,7 @@ namespace Evsanor.IIEditor.Components
 
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
-			if (m.Msg == WM_UNSCHEDULED_BREAK)
+			if (m.Msg == MediaControl.MM_MCINOTIFY)
 			{
 				if (_playing)
 					StopPlayback(false);
