@@ -1016,8 +1016,8 @@ namespace Evsanor.IIEditor.Components
 		private void Record()
 		{
             object[] objArgs;
-            string mic, wave;
-            object[] strOut;
+            string activeNote, standbyNote;
+            object[] errorArgs;
 			try
 			{
 				btnRecord.Enabled = btnPlayback.Enabled = false;
@@ -1053,10 +1053,10 @@ namespace Evsanor.IIEditor.Components
 				if (this._Parent != null)
 				{
 					objArgs = new object[0];
-					mic = "Sidetone Active Volume=" + this._sidetoneVolActive;
-					wave = "Sidetone Standby Volume=" + this._sidetoneVolStandBy;
-					this._Parent.LogNote("IIE:Audio Recording Component", mic, ref objArgs);
-					this._Parent.LogNote("IIE:Audio Recording Component", wave, ref objArgs);
+					activeNote = "Sidetone Active Volume=" + this._sidetoneVolActive;
+					standbyNote = "Sidetone Standby Volume=" + this._sidetoneVolStandBy;
+					this._Parent.LogNote("IIE:Audio Recording Component", activeNote, ref objArgs);
+					this._Parent.LogNote("IIE:Audio Recording Component", standbyNote, ref objArgs);
 				}
 
 				_results = new OrdinateAudioRecorderResults();
@@ -1067,8 +1067,8 @@ namespace Evsanor.IIEditor.Components
 			catch (Exception ex)
 			{
 				label_StatusDescription.Text = "An error occured during recording.";
-				strOut = new object[0];
-				this._Parent.LogError(0, "Record: " + ex.Message, this._fileLocation, "", "", 0, ref strOut);
+				errorArgs = new object[0];
+				this._Parent.LogError(0, "Record: " + ex.Message, this._fileLocation, "", "", 0, ref errorArgs);
 			}
 		}
 
@@ -1080,20 +1080,20 @@ namespace Evsanor.IIEditor.Components
 		{
 			callID = this.regID;
 			string answerParams = accessionLabel.Substring(1);
-			string[] xyz = answerParams.Split('.');
+			string[] parts = answerParams.Split('.');
 			try
 			{
-				groupID = int.Parse(xyz[0]);
+				groupID = int.Parse(parts[0]);
 			}
 			catch
 			{
 				groupID = 0;
 			}
-			if (xyz.Length > 1)
+			if (parts.Length > 1)
 			{ 
 				try
 				{
-					itemID = int.Parse(xyz[1]);
+					itemID = int.Parse(parts[1]);
 				}
 				catch
 				{
@@ -1129,21 +1129,21 @@ namespace Evsanor.IIEditor.Components
                 int mCallID;
                 Int32.TryParse(callID, out mCallID);
                 
-                OrdinateAudioRecorderParams param3 = OrdinateAudioRecorder.createParamStruct(
+                OrdinateAudioRecorderParams parameters = OrdinateAudioRecorder.createParamStruct(
                     this._fileLocation, this.audioheader_satid, mCallID, groupID, itemID,
                     this.endpoint_inittimeoutsec, this.endpoint_endtimeoutsec,
                    this._mediaLength, calibrate);
 
-				param3.soundlevel_clipthreshold = 0.8;
+				parameters.soundlevel_clipthreshold = 0.8;
 
-				OrdinateAudioRecorder.start(ref param3, ref _results);
+				OrdinateAudioRecorder.start(ref parameters, ref _results);
 			}
 			catch (ThreadAbortException) {}
 			catch (Exception ex)
 			{
 				this.BeginInvoke(new MethodInvoker(delegate { label_StatusDescription.Text = "An error occured during recording."; }));
-                object[] strOut = new object[0];
-                this._Parent.LogError(0, "Start Thread: " + ex.Message, this._fileLocation, "", "", 0, ref strOut);
+                object[] errorArgs = new object[0];
+                this._Parent.LogError(0, "Start Thread: " + ex.Message, this._fileLocation, "", "", 0, ref errorArgs);
 				OrdinateAudioRecorder.stop();
 			}
 			finally
