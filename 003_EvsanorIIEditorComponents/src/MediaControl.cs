@@ -193,11 +193,11 @@ namespace Evsanor.IIEditor.Components
             try 
             {
                 _fVolume = volumePercent;
-                StringBuilder sb = new StringBuilder(1000);
+                StringBuilder sb = new StringBuilder(_bufferSize);
                 IntPtr ptr = IntPtr.Zero;
 
-                int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, 1000, ptr);
-                retVal = mciSendString(String.Format("setaudio {1} volume to {0}", volumePercent, sb.ToString()), sb, 1000, ptr);
+                int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, _bufferSize, ptr);
+                retVal = mciSendString(String.Format("setaudio {1} volume to {0}", volumePercent, sb.ToString()), sb, _bufferSize, ptr);
 
                 return retVal;
             } catch(Exception e) {
@@ -213,11 +213,11 @@ namespace Evsanor.IIEditor.Components
         {
             try 
             {
-                StringBuilder sb = new StringBuilder(1000);
+                StringBuilder sb = new StringBuilder(_bufferSize);
                 IntPtr ptr = IntPtr.Zero;
 
-                int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, 1000, ptr);
-                retVal = mciSendString(String.Format("setaudio {1} volume to {0}", _fVolume, sb.ToString()), sb, 1000, ptr);
+                int retVal = mciSendString("sysinfo digitalvideo name 1 open", sb, _bufferSize, ptr);
+                retVal = mciSendString(String.Format("setaudio {1} volume to {0}", _fVolume, sb.ToString()), sb, _bufferSize, ptr);
 
                 return retVal;
             } catch(Exception e) {
