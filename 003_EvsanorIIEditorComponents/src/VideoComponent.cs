@@ -634,11 +634,11 @@ namespace Evsanor.IIEditor.Components
 			{
 				object oReceive = null;
 				object oSend = null;
-				string sMediaFile = string.Empty;
+				string sSeries = string.Empty;
 
 				//Get series folder
 				_Parent.InfoRequest(Request.CompletePathName, ref oSend, ref oReceive);
-				sMediaFile = oReceive as string;
+				sSeries = oReceive as string;
 
 				//Get <fileRef>/ path
 				_Parent.InfoRequest(Request.GamePath, ref oSend, ref oReceive);
@@ -647,12 +647,12 @@ namespace Evsanor.IIEditor.Components
 				{
 					try
 					{
-						return MediaControl.FindMediaFile(initialLocation, (string) oReceive, sMediaFile);
+						return MediaControl.FindMediaFile(initialLocation, (string) oReceive, sSeries);
 					}
 					catch(System.Exception ex)
 					{
 						object[] oRefList = new object[0];
-						_Parent.LogError(0, string.Format("Error with media file at this location for series: {0}", sMediaFile), this._fileLocation, ex.Message, string.Empty, 0, ref oRefList);
+						_Parent.LogError(0, string.Format("Error with media file at this location for series: {0}", sSeries), this._fileLocation, ex.Message, string.Empty, 0, ref oRefList);
 					}
 				}
 			}
