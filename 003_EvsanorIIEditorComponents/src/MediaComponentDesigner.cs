@@ -98,12 +98,12 @@ namespace Evsanor.IIEditor.Components
             protected override void OnClick(EventArgs e)
             {
 
-                AudioPlaybackComponent mobj = this.mOwner.Control as AudioPlaybackComponent;
-                if (mobj != null)
+                AudioPlaybackComponent audio = this.mOwner.Control as AudioPlaybackComponent;
+                if (audio != null)
                 {
                     if (Text == "Play")
                     {
-                        this.media.PlayAudioFile(mobj.FilePath);
+                        this.media.PlayAudioFile(audio.FilePath);
                         Text = "Stop";
                     }
                     else

@@ -127,7 +127,7 @@ namespace Evsanor.IIEditor.Components
 			this.BackColor = System.Drawing.SystemColors.Window;
 			this.Name = "TestVideoComponent";
 			this.Size = new System.Drawing.Size( 488,368 );
-			this.Load += new System.EventHandler(audioComponent_Load);
+			this.Load += new System.EventHandler(TestVideoComponent_Load);
 
 		}
 		#endregion
@@ -176,7 +176,7 @@ namespace Evsanor.IIEditor.Components
             }
 		}
 
-		private void audioComponent_Load(object sender, System.EventArgs e)
+		private void TestVideoComponent_Load(object sender, System.EventArgs e)
 		{
 			// Nothing is scheduled when no file has been chosen.
 			if (_fileLocation != string.Empty)
