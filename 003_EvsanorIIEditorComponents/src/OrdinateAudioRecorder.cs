@@ -130,9 +130,7 @@ namespace Evsanor.IIEditor.Components
 
 				public static OrdinateAudioRecorderResults createResultStruct()
 				{
-					OrdinateAudioRecorderResults result = new OrdinateAudioRecorderResults();
-
-					return result;
+					return new OrdinateAudioRecorderResults();
 				}
 
 				public static int getDefaultApplyTelephoneFilter()
