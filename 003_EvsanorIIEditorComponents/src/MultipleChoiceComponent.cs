@@ -68,7 +68,7 @@ namespace Evsanor.IIEditor.Components
             this.Controls.Add(this.panelOptions);
             this.Name = "MultipleChoiceComponent";
             this.Size = new System.Drawing.Size(415, 140);
-            this.Load += new System.EventHandler(this.SingleResponseComponent_Load);
+            this.Load += new System.EventHandler(this.MultipleChoiceComponent_Load);
             this.ResumeLayout(false);
         }
 
@@ -154,7 +154,7 @@ namespace Evsanor.IIEditor.Components
         {
             get { return this._status; }
         }
-        private void SingleResponseComponent_Load(object sender, EventArgs e)
+        private void MultipleChoiceComponent_Load(object sender, EventArgs e)
         {
             if (this.DesignMode)
             {
@@ -191,7 +191,7 @@ namespace Evsanor.IIEditor.Components
 
             System.ComponentModel.IComponent[] c = new System.ComponentModel.IComponent[1];
             c.SetValue(this, 0);
-            s.SetSelectedComponents((System.Collections.ICollection)c, System.ComponentModel.Design.SelectionTypes.Click);
+            s.SetSelectedComponents(c, System.ComponentModel.Design.SelectionTypes.Click);
         }
         public override bool Validate(ArrayList errors)
         {

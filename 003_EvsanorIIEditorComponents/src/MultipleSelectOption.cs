@@ -118,7 +118,7 @@ namespace Evsanor.IIEditor.Components
 				{
 					container._currentResponses+=1; 
 					this.Checked = false;
-					container.SendParentMessage( string.Format("You are allowed to select a maximum of {0} responses.", container.MaximumResponses),0,"Too many responses");
+					container.SendParentMessage( string.Format("You are allowed to select a maximum of {0} responses.", container.MaximumResponses),VTSExternalItem.vtsMsgBoxStyle.vtsMsgOK,"Too many responses");
 				}
 				else
 				{
