@@ -316,7 +316,7 @@ namespace Evsanor.IIEditor.Components
 			// Any instance disposing outside design mode removes the shared hook, even if another
 			// instance installed it.
 			if (!DesignMode)
-				UninstallJournalingHook();
+				UninstallHook();
 			if( disposing )
 			{
 				if (panel1 != null)
@@ -342,7 +342,7 @@ namespace Evsanor.IIEditor.Components
 					case Keys.Tab :   
 						if (!DesignMode)
 						{
-							if (((IntPtr)msg.paramH).ToInt32() == 0)
+							if (msg.paramH.ToInt32() == 0)
 							{
 								foreach (Control c in panel1.Controls)
 								{
@@ -390,7 +390,7 @@ namespace Evsanor.IIEditor.Components
 			return Marshal.PtrToStructure(lparam, cls);
 		}
 
-		private void UninstallJournalingHook()
+		private void UninstallHook()
 		{
 			// Resetting to zero lets a later CreateHandle install a fresh hook.
 			if (hhook != IntPtr.Zero)
@@ -578,10 +578,10 @@ namespace Evsanor.IIEditor.Components
 				{
 					if (ri.TextAnswer.StartsWith("{") && ri.TextAnswer.EndsWith("}"))
 					{
-						string str = ri.TextAnswer.Substring(1, ri.TextAnswer.Length-2);
-						string[] str1 = str.Split(',');
+						string answers = ri.TextAnswer.Substring(1, ri.TextAnswer.Length-2);
+						string[] alternatives = answers.Split(',');
 						ri.CollectionAnswer = new ResponseItemCollection();
-						ri.CollectionAnswer.AddRange(str1);
+						ri.CollectionAnswer.AddRange(alternatives);
 						ri.Correct = true;
 					}
 				}
@@ -610,9 +610,9 @@ namespace Evsanor.IIEditor.Components
 
 			foreach(Control t in panel1.Controls)
 			{
-				TextBox check = t as TextBox;
-				if (check != null)
-					strbuf.AppendFormat("{0}:{1}*", check.Name, check.Text);
+				TextBox box = t as TextBox;
+				if (box != null)
+					strbuf.AppendFormat("{0}:{1}*", box.Name, box.Text);
 			}
 			if (strbuf.Length > 0)
 				strbuf.Remove(strbuf.Length - 1, 1);
@@ -784,12 +784,12 @@ namespace Evsanor.IIEditor.Components
 			Hashtable ret = new Hashtable();
 			StringCollection mainSplit = new StringCollection();
 			mainSplit.AddRange(inputString.Split('*'));
-			foreach (string str in mainSplit)
+			foreach (string pair in mainSplit)
 			{
 				// Splits only on the first ':', so an answer containing a colon survives, while a
 				// '*' inside an answer splits it into another pair. Pieces without a colon are
 				// skipped, and a repeated ID makes Hashtable.Add throw.
-				toSplit = str.Split(new char[] {':'}, 2);
+				toSplit = pair.Split(new char[] {':'}, 2);
 				if (toSplit.Length < 2)
 					continue;
 				ret.Add(toSplit[0], toSplit[1]);
@@ -821,15 +821,15 @@ namespace Evsanor.IIEditor.Components
 		/// </summary>
 		private void tb_TextChanged(object sender, EventArgs e)
 		{
-			int check = 0;
+			int filled = 0;
 			foreach (Control c in this.panel1.Controls)
 			{
 				TextBox tb = c as TextBox;
 				if (tb != null)
 					if (tb.Text.Length > 0)
-						check++;
+						filled++;
 			}
-			if (check > 0)
+			if (filled > 0)
 				this._status = DisplayStatus.viewed;
 			else
 				this._status = DisplayStatus.notAttempted;
