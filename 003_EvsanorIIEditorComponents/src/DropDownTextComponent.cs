@@ -200,7 +200,7 @@ namespace Evsanor.IIEditor.Components
 				ProcessUpdate();
 		}
 
-		private void tb_SelectedIndexChanged(object sender, EventArgs e)
+		private void cb_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			// Counts the combos whose SelectedIndex is above 0, because index 0 is the blank
 			// entry.
@@ -335,7 +335,7 @@ namespace Evsanor.IIEditor.Components
 
 					// The handler is attached after any preselection, so the design-time
 					// preselection does not change the status.
-					cb.SelectedIndexChanged+=new EventHandler(this.tb_SelectedIndexChanged);
+					cb.SelectedIndexChanged+=new EventHandler(this.cb_SelectedIndexChanged);
 					panel1.Controls.Add( cb);
 
 					left += cb.Width + 2;
@@ -361,9 +361,9 @@ namespace Evsanor.IIEditor.Components
 				{
 					// For example, "{red,green,blue}" splits into "red", "green" and "blue";
 					// spaces are not trimmed, so "{a, b}" yields " b".
-					string[] splitter = ri.TextAnswer.Substring(1, ri.TextAnswer.Length-2).Split( new char[] { ',' } );
+					string[] alternatives = ri.TextAnswer.Substring(1, ri.TextAnswer.Length-2).Split( new char[] { ',' } );
 					ri.CollectionAnswer = new  ResponseItemCollection();
-					ri.CollectionAnswer.AddRange( splitter );
+					ri.CollectionAnswer.AddRange( alternatives );
 					ri.Correct = true;
 				}
 			}
@@ -441,7 +441,7 @@ namespace Evsanor.IIEditor.Components
 	   
 
 		/// <summary>
-		/// returns the itemid(s) of the item that is correct. Format is itemid1:responseid1|itemid2:responseid2|...
+		/// returns the itemid(s) of the item that is correct. Format is itemid1:responseid1*itemid2:responseid2*...
 		/// </summary>
 		public string GetCorrectResponse()
 		{
