@@ -180,8 +180,8 @@ public class TokenStore
 
 			private void Text_Changed(object sender, EventArgs e)
 			{
-				string[] check = tb.Text.Split(',');
-				int lastLength = check[check.GetLength(0)-1].Length;
+				string[] tokens = tb.Text.Split(',');
+				int lastLength = tokens[tokens.GetLength(0)-1].Length;
 				if (lastLength > 15)
 				{
 					tb.Text = tb.Text.Substring(0,tb.Text.Length -1);
