@@ -75,8 +75,7 @@ namespace Evsanor.IIEditor.Components
 						cs.ComponentChanging += new ComponentChangingEventHandler(OnComponentChanging);
 					}
 
-					DialogResult dig = editor.ShowEditorDialog(edSvc);
-					if (dig == DialogResult.OK)
+					if (editor.ShowEditorDialog(edSvc) == DialogResult.OK)
 					{
 						inputValue = editor.EditValue;
 						return inputValue;
