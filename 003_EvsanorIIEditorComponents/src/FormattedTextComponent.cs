@@ -82,7 +82,7 @@ namespace Evsanor.IIEditor.Components
                 }
                 base.Font = value;
 
-                ReviseGlassPAne();
+                ReviseGlassPane();
             }
         }
         public FormattedTextComponent()
@@ -134,14 +134,14 @@ namespace Evsanor.IIEditor.Components
         {
             base.OnResize(e);
             this.richTextBox1.Width = Width - 5;
-            ReviseGlassPAne();
+            ReviseGlassPane();
         }
         protected override void OnGotFocus(EventArgs e)
         {
             base.SelectNextControl(this, true, true, false, false);
         }
         public override void UpdateControl() { }
-        private void ReviseGlassPAne()
+        private void ReviseGlassPane()
         {
             if(richTextBox1 != null)
             {
