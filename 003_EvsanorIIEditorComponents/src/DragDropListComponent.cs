@@ -1247,10 +1247,10 @@ namespace Evsanor.IIEditor.Components
 			return this.GetCandidateResponse();
 		}
 
-		public void SetCurrentState(string stateXml) 
+		public void SetCurrentState(string state) 
 		{
-			this.SetResponse(stateXml);
-			if(stateXml.Length>0) // fix for Ajax displaystatus
+			this.SetResponse(state);
+			if(state.Length>0) // fix for Ajax displaystatus
 			_status = DisplayStatus.Answered;
 		}
 		#endregion DATML-Related Methods

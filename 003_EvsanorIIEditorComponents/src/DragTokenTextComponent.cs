@@ -752,10 +752,10 @@ namespace Evsanor.IIEditor.Components
             return GetCandidateResponse();
         }
 
-        public void SetCurrentState(string stateXml)
+        public void SetCurrentState(string state)
         {
             StringBuilder sb = new StringBuilder();
-            Hashtable ht = GetValuesFromString(stateXml);
+            Hashtable ht = GetValuesFromString(state);
             foreach (Control c in panelText.Controls)
             {
                 TargetLabel gap = c as TargetLabel;

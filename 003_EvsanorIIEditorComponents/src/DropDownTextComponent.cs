@@ -552,9 +552,9 @@ namespace Evsanor.IIEditor.Components
 			return htSetValues;
 		}
 
-		public void SetCurrentState(string stateXml)
+		public void SetCurrentState(string state)
 		{
-			Hashtable htSetValues = GetValuesFromString(stateXml);
+			Hashtable htSetValues = GetValuesFromString(state);
 
 			foreach(Control c in panel1.Controls)
 			{

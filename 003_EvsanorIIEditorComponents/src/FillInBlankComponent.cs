@@ -797,10 +797,10 @@ namespace Evsanor.IIEditor.Components
 			return ret;
 		}
 		//Restore the saved user state.
-		public void SetCurrentState(string stateXml)
+		public void SetCurrentState(string state)
 		{
 			TextBox tb;
-			Hashtable responseValues = this.GetValuesFromString(stateXml);
+			Hashtable responseValues = this.GetValuesFromString(state);
 			foreach (Control c in panel1.Controls)
 			{
 				// Boxes whose name is absent from the state keep their current text.

@@ -383,10 +383,10 @@ namespace Evsanor.IIEditor.Components
         {
             return GetCandidateResponse();
         }
-        public void SetCurrentState(string stateXml)
+        public void SetCurrentState(string state)
         {
             StringCollection strings = new StringCollection();
-            strings.AddRange(stateXml.Split('*'));
+            strings.AddRange(state.Split('*'));
 
             foreach (CheckBox cb in this.panelOptions.Controls)
             {

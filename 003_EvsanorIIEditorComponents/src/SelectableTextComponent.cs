@@ -870,10 +870,10 @@ namespace Evsanor.IIEditor.Components
 			return GetCandidateResponse();
 		}
 
-		public void SetCurrentState(string stateXml)
+		public void SetCurrentState(string state)
 		{
 			StringCollection sc = new StringCollection();
-			sc.AddRange(stateXml.Split('*'));
+			sc.AddRange(state.Split('*'));
 			_currentResponses = 0;
 			foreach (Control c in this.panel1.Controls)
 			{

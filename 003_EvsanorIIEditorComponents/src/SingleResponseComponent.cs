@@ -551,13 +551,13 @@ namespace Evsanor.IIEditor.Components
         /// <summary>
         /// takes a '*'-separated list of response ids and inits the output with this state.
         /// </summary>
-        /// <param name="stateXml"></param>
-        public void SetCurrentState(string stateXml)
+        /// <param name="state"></param>
+        public void SetCurrentState(string state)
         {
             // Checks only the first panel option whose Name is in the list and stops. Other
             // options are not unchecked, and IDs that match no option are ignored.
             StringCollection list = new StringCollection();
-            list.AddRange(stateXml.Split('*'));
+            list.AddRange(state.Split('*'));
             // The foreach casts each panel child to RadioButton.
             foreach (RadioButton rb in this.panelOptions.Controls)
                 if (list.Contains(rb.Name))
