@@ -57,7 +57,7 @@ namespace Evsanor.IIEditor.Framework
         /// The scoring control that will be used.
         /// </summary>
         private IScoringComponent _scoringComponent = null;
-        private bool _showIntestDriver = false;
+        private bool _showInTestDriver = false;
         /// <summary>
         /// The scoring model used to properly score the item.
         /// </summary>
@@ -218,8 +218,7 @@ namespace Evsanor.IIEditor.Framework
             {
                 if (_scoringModel == null)
                 {
-                    IScoringModel localScoringModel = _scoringModelBase as IScoringModel;
-                    _scoringModel = localScoringModel;
+                    _scoringModel = _scoringModelBase as IScoringModel;
                 }
                 return _scoringModel;
             }
@@ -295,7 +294,7 @@ namespace Evsanor.IIEditor.Framework
             contentComponent.BringToFront();           
             return true;
         }
-        public void ReplaceComponent(ComponentBase contentComponent, ComponentBase exisitngComponent,
+        public void ReplaceComponent(ComponentBase contentComponent, ComponentBase existingComponent,
             string[] preservedProps)
         {
             StringCollection arrProps = new StringCollection();
@@ -303,25 +302,25 @@ namespace Evsanor.IIEditor.Framework
 
             contentComponent.SetVTSParent(_Parent);
             _addedTemplate = true;
-            SerializablePropertiesAttribute exSerialProp = (SerializablePropertiesAttribute)System.Attribute.GetCustomAttribute(exisitngComponent.GetType(), typeof(SerializablePropertiesAttribute), true);
+            SerializablePropertiesAttribute exSerialProp = (SerializablePropertiesAttribute)System.Attribute.GetCustomAttribute(existingComponent.GetType(), typeof(SerializablePropertiesAttribute), true);
             SerializablePropertiesAttribute universalProp = (SerializablePropertiesAttribute)System.Attribute.GetCustomAttribute(typeof(ComponentBase), typeof(SerializablePropertiesAttribute), true);
 
             if (exSerialProp != null)
             {
                 // Now find any properties that should be preserved and copy them onto the new control.
-                foreach (PropertyDescriptor propD in TypeDescriptor.GetProperties(exisitngComponent))
+                foreach (PropertyDescriptor propD in TypeDescriptor.GetProperties(existingComponent))
                 {
                     if (universalProp.ShouldSerialize(propD.Name))
                     {
-                        contentComponent.GetType().GetProperty(propD.Name).SetValue(contentComponent, propD.GetValue(exisitngComponent), null);
+                        contentComponent.GetType().GetProperty(propD.Name).SetValue(contentComponent, propD.GetValue(existingComponent), null);
                     }
                     else if (exSerialProp.ShouldSerialize(propD.Name) && arrProps.Contains(propD.Name))
                     {
-                        contentComponent.GetType().GetProperty(propD.Name).SetValue(contentComponent, propD.GetValue(exisitngComponent), null);
+                        contentComponent.GetType().GetProperty(propD.Name).SetValue(contentComponent, propD.GetValue(existingComponent), null);
                     }
                 }
             }
-            Controls.Remove(exisitngComponent);
+            Controls.Remove(existingComponent);
             Controls.Add(contentComponent);
         }
         public string GetItemData(string exportFormat)
@@ -388,13 +387,13 @@ namespace Evsanor.IIEditor.Framework
             // Now validate every component on the form
             foreach (Control c in Controls)
             {
-                ComponentBase scriptComp = c as ComponentBase;
-                if (scriptComp != null)
+                ComponentBase component = c as ComponentBase;
+                if (component != null)
                 {
                     if (bRetVal)
-                        bRetVal = scriptComp.Validate(errors);
+                        bRetVal = component.Validate(errors);
                     else
-                        scriptComp.Validate(errors);
+                        component.Validate(errors);
                 }
             }
             return bRetVal;
@@ -470,8 +469,8 @@ namespace Evsanor.IIEditor.Framework
                     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(resultColor.ToString());
                     using (MemoryStream stream = new MemoryStream(bytes))
                     {
-                        XmlSerializer serializa = new XmlSerializer(typeof(ColorAccommodation));
-                        service.ColorAccommodation = (ColorAccommodation)serializa.Deserialize(stream);
+                        XmlSerializer serializer = new XmlSerializer(typeof(ColorAccommodation));
+                        service.ColorAccommodation = (ColorAccommodation)serializer.Deserialize(stream);
                     }
                 }
                 _Parent.InfoRequest(VTSExternalItem.Request.reqGetFontAccommodation, ref oNull, ref resultSize);
@@ -480,8 +479,8 @@ namespace Evsanor.IIEditor.Framework
                     byte[] bytes = System.Text.Encoding.UTF8.GetBytes(resultSize.ToString());
                     using (MemoryStream stream = new MemoryStream(bytes))
                     {
-                        XmlSerializer serializa = new XmlSerializer(typeof(FontAccommodation));
-                        service.FontAccommodation = (FontAccommodation)serializa.Deserialize(stream);
+                        XmlSerializer serializer = new XmlSerializer(typeof(FontAccommodation));
+                        service.FontAccommodation = (FontAccommodation)serializer.Deserialize(stream);
                     }
                 }
                 if (resultColor != null || resultSize != null)
@@ -508,15 +507,15 @@ namespace Evsanor.IIEditor.Framework
         /// <summary>
         /// Internal initialization of the external display.
         /// </summary>
-        /// <param name="m_data">The data used to initialize the control.</param>
+        /// <param name="itemXml">The data used to initialize the control.</param>
         /// <param name="options">The test driver options.</param>
         /// <returns></returns>
-        private bool InitExternalDisplayInternal(string m_data, ItemOptions options)
+        private bool InitExternalDisplayInternal(string itemXml, ItemOptions options)
         {
             object[] oErrs = new object[0];
             try
             {
-                if (LoadItem(m_data))
+                if (LoadItem(itemXml))
                 {
                     InitState(options, false);
                     this._InitialHeight = this.Height;
@@ -539,9 +538,7 @@ namespace Evsanor.IIEditor.Framework
                         IScoringComponent scoringCtrl = ctrl as IScoringComponent;
                         if (scoringCtrl != null)
                         {
-                            Type scoringCtrlType = ctrl.GetType( );
-                            
-                            if (scoringCtrlType.Name == "DragDropListComponent")
+                            if (ctrl.GetType().Name == "DragDropListComponent")
                             {
                                 _tmrState.Enabled = false;
                             }
@@ -578,7 +575,7 @@ namespace Evsanor.IIEditor.Framework
         {
             bool lockControls = (options & ItemOptions.DISPFLAG_LOCK_CONTROLS) ==
                 ItemOptions.DISPFLAG_LOCK_CONTROLS;
-            this._showIntestDriver = showInTestDriver;
+            this._showInTestDriver = showInTestDriver;
             if (options != this._Options)
             {
                 this._Options = options;
@@ -586,7 +583,7 @@ namespace Evsanor.IIEditor.Framework
             if (ScoringComponent != null)
             {
                 ((ComponentBase)_scoringComponent).Focus();
-                ScoringComponent.InitState(this._Options, this._showIntestDriver);
+                ScoringComponent.InitState(this._Options, this._showInTestDriver);
             }
             if (lockControls)
             {
@@ -607,8 +604,7 @@ namespace Evsanor.IIEditor.Framework
             object[] oErrs = new object[0];
             try
             {
-                string datafile = ArrayToString(arInit, false);
-                return InitExternalDisplayInternal(datafile, (ItemOptions)Math.Max(lOptions, 0));
+                return InitExternalDisplayInternal(ArrayToString(arInit, false), (ItemOptions)Math.Max(lOptions, 0));
             }
             catch (Exception ex)
             {
@@ -898,12 +894,12 @@ namespace Evsanor.IIEditor.Framework
         /// <returns>True</returns>
         public bool RescoreExternalDisplay(ref byte[] arResponse, int lRespBytes, ref short nCorrect, ref short nIncorrect, ref short nNotAttempted, ref short nNotScored, ref float fRawScore)
         {
-        	String 	m_state;
+        	String 	state;
         	
-            m_state = ComponentBase.ArrayToString(arResponse, true);
+            state = ComponentBase.ArrayToString(arResponse, true);
             if (ScoringComponent != null)
             {
-                ScoringComponent.SetCurrentState(m_state);
+                ScoringComponent.SetCurrentState(state);
             }
             return ScoreExternalDisplay(ref nCorrect, ref nIncorrect,
                 ref nNotAttempted, ref nNotScored, ref fRawScore);
@@ -1110,8 +1106,8 @@ namespace Evsanor.IIEditor.Framework
             else
             {
                 nItems = 0;
-                fMaxScore = (float)0;
-                fMinScore = (float)0;
+                fMaxScore = 0;
+                fMinScore = 0;
             }
 			return true;
 		}
