@@ -236,8 +236,8 @@ namespace Evsanor.IIEditor.Framework
                     ColorScheme scheme = serv.ColorAccommodation.SelectedScheme;
                     if (scheme != null && scheme.BackColor != scheme.ForeColor)
                     {
-                        backColor = (scheme.BackColor >= 0 ? ColorTranslator.FromOle((int)scheme.BackColor) : Color.Empty);
-                        foreColor = (scheme.ForeColor >= 0 ? ColorTranslator.FromOle((int)scheme.ForeColor) : Color.Empty);
+                        backColor = (scheme.BackColor >= 0 ? ColorTranslator.FromOle(scheme.BackColor) : Color.Empty);
+                        foreColor = (scheme.ForeColor >= 0 ? ColorTranslator.FromOle(scheme.ForeColor) : Color.Empty);
                     }
                 }
                 if (serv.FontAccommodation != null)
