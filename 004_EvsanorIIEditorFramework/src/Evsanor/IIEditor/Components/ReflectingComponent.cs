@@ -338,18 +338,18 @@ namespace Evsanor.IIEditor.Components
 
         public string GetResponse()
         {
-            int correct = 0;
-            byte[] brarResponse = null;
+            int responseType = (int)ResponseType.CorrectResponse;
+            byte[] responseBytes = null;
             int lRespBytes = 0;
             string resp = "Failed";
 
-            if (mItem.GetResponse(correct, ref brarResponse, lRespBytes))
+            if (mItem.GetResponse(responseType, ref responseBytes, lRespBytes))
             {
-                resp = string.Format("Correct: {0}", System.Text.UnicodeEncoding.Unicode.GetString(brarResponse));
-                correct = 1;
-                if (mItem.GetResponse(correct, ref brarResponse, lRespBytes))
+                resp = string.Format("Correct: {0}", System.Text.UnicodeEncoding.Unicode.GetString(responseBytes));
+                responseType = (int)ResponseType.CandidateResponse;
+                if (mItem.GetResponse(responseType, ref responseBytes, lRespBytes))
                 {
-                    resp += string.Format("Candidate: {0}", System.Text.UnicodeEncoding.Unicode.GetString(brarResponse));
+                    resp += string.Format("Candidate: {0}", System.Text.UnicodeEncoding.Unicode.GetString(responseBytes));
                 }
             }
             return resp;
@@ -377,19 +377,18 @@ namespace Evsanor.IIEditor.Components
             return mItem.GetResponseBytes(lRespType, ref bIsASCII);
         }
 
-        public void SetExternalStateArray(string arState)
+        public void SetExternalStateArray(string state)
         {
-            byte[] arStb = System.Text.UnicodeEncoding.Unicode.GetBytes(arState);
-            mItem.SetExternalStateArray(ref arStb, arStb.Length);
+            byte[] stateBytes = System.Text.UnicodeEncoding.Unicode.GetBytes(state);
+            mItem.SetExternalStateArray(ref stateBytes, stateBytes.Length);
         }
 
         public string GetExternalStateArray()
         {
-            byte[] stb = null;
-            int stbLength = 0;
-            mItem.GetExternalStateArray(ref stb, stbLength);
-            string result = System.Text.UnicodeEncoding.Unicode.GetString(stb);
-            return result;
+            byte[] stateBytes = null;
+            int stateLength = 0;
+            mItem.GetExternalStateArray(ref stateBytes, stateLength);
+            return System.Text.UnicodeEncoding.Unicode.GetString(stateBytes);
         }
 
         public bool GetScoreInfo(ref short nItems, ref float fMaxScore, ref float fMinScore)
@@ -435,9 +434,9 @@ namespace Evsanor.IIEditor.Components
 
         private void btnResize_Click(object sender, System.EventArgs e)
         {
-            int left = (int)Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsX(mItem.Left);
+            int left = Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsX(mItem.Left);
             int width = (int)(Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsX(mItem.Width) * 1.25);
-            int top = (int)Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsY(mItem.Top);
+            int top = Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsY(mItem.Top);
             int height = (int)(Evsanor.IIEditor.Framework.Utility.Gdi32.PixelToTwipsY(mItem.Height) * 1.25);
             txtResult.Text = String.Format("Resized: {0}", mItem.ResizeExternalDisplay(0, 0, width, height));
         }
