@@ -20,22 +20,22 @@ namespace Evsanor.IIEditor.Framework.Scoring
 		/// </summary>
 		public decimal Evaluate(ScoreInfo scoreInfo, string response, string correct)
 		{
-			StringCollection foundCollection = new StringCollection();
-			StringCollection actual = new StringCollection();
+			StringCollection responseWords = new StringCollection();
+			StringCollection correctEntries = new StringCollection();
 			decimal score = 0;
 
 			//remove punctuation
 			string processedString = RemovePunctuation(response);
 
-			string actualS = correct;
+			string correctText = correct;
 
 			//convert to lower case
 			processedString = processedString.ToLower();
-			actualS = actualS.ToLower();
+			correctText = correctText.ToLower();
 
 			//split the string
-			foundCollection.AddRange(processedString.Split(' '));
-			actual.AddRange(actualS.Split('*'));
+			responseWords.AddRange(processedString.Split(' '));
+			correctEntries.AddRange(correctText.Split('*'));
 			
 			bool found;
 			string phrase;
@@ -43,20 +43,20 @@ namespace Evsanor.IIEditor.Framework.Scoring
 			
 			// Each response word is tried against the entries still unmatched, in order, and stops
 			// at the first match.
-			foreach(string original in foundCollection)
+			foreach(string word in responseWords)
 			{
 				//ignore blank lines
-				if(original.Length < 1)
+				if(word.Length < 1)
 					continue;
 
-				foreach(string oTemp in actual)
+				foreach(string entry in correctEntries)
 				{
 					found = false;
-					phrase = oTemp;
+					phrase = entry;
 					//remove any blank spaces from the ends
 					phrase = phrase.Trim();
 
-					if(original == phrase)
+					if(word == phrase)
 					{	
 						//we found an exact match
 						currWeight = 1;
@@ -79,22 +79,22 @@ namespace Evsanor.IIEditor.Framework.Scoring
 						//add to score
 						score += currWeight;
 
-						//remove from actual?
+						//remove from the correct entries?
 						found = true;
 						// Breaking right after Remove matters: removing from the collection
 						// invalidates its enumerator, so continuing the loop would throw.
-						actual.Remove(oTemp);
+						correctEntries.Remove(entry);
 						break;
 					}
-					else if(oTemp.Contains("["))
+					else if(entry.Contains("["))
 					{
 						// Text before '[' is the main word; a match on it takes its weight from
 						// the sub-item of the same text inside that main response's
 						// CollectionAnswer.
-						int index = oTemp.IndexOf('[');
-						string temp = oTemp.Substring(0, index);
-						temp = temp.Trim();
-						if (original == temp)
+						int index = entry.IndexOf('[');
+						string mainWord = entry.Substring(0, index);
+						mainWord = mainWord.Trim();
+						if (word == mainWord)
 						{
 							//We found the main phrase, now get the weight
 							currWeight = 1;
@@ -102,22 +102,22 @@ namespace Evsanor.IIEditor.Framework.Scoring
 							//get the weight
 							if(scoreInfo.IsWeighted)
 							{
-								bool found2 = false;
+								bool weightFound = false;
 								foreach (ResponseItem item in scoreInfo.Responses)
 								{
-									if(temp == item.TextAnswer.ToLower())
+									if(mainWord == item.TextAnswer.ToLower())
 									{
 										foreach (ResponseItem subItem in item.CollectionAnswer)
 										{
-											if(temp == subItem.TextAnswer.ToLower())
+											if(mainWord == subItem.TextAnswer.ToLower())
 											{
 												currWeight = subItem.Weight;
-                                                found2 = true;
+                                                weightFound = true;
 												break;
 											}
 										}
 									}
-                                    if (found2)
+                                    if (weightFound)
                                         break;
 								}
 							}
@@ -125,9 +125,9 @@ namespace Evsanor.IIEditor.Framework.Scoring
 							//add to the score
 							score += currWeight;
 
-							//remove from actual
+							//remove from the correct entries
 							found = true;
-							actual.Remove(oTemp);
+							correctEntries.Remove(entry);
 							break;
 						}
 						else
@@ -136,15 +136,15 @@ namespace Evsanor.IIEditor.Framework.Scoring
 							// response "England." and entry london[uk,england], the word england
 							// matches the second alternative, scores 1 unweighted, and removes the
 							// entry.
-							StringCollection temporary = new StringCollection();
-							string tempString = oTemp.Substring(index);
-							tempString = tempString.Replace("[", " ");
-							tempString = tempString.Replace("]", " ");
-							temporary.AddRange(tempString.Split(','));
-							foreach (string testString in temporary)
+							StringCollection alternatives = new StringCollection();
+							string bracketText = entry.Substring(index);
+							bracketText = bracketText.Replace("[", " ");
+							bracketText = bracketText.Replace("]", " ");
+							alternatives.AddRange(bracketText.Split(','));
+							foreach (string alternative in alternatives)
 							{
-								string testString1 = testString.Trim();
-								if (original == testString1)
+								string trimmedAlternative = alternative.Trim();
+								if (word == trimmedAlternative)
 								{
 									//We found a match, now get the weight
 									currWeight = 1;
@@ -152,24 +152,24 @@ namespace Evsanor.IIEditor.Framework.Scoring
 									//get the weight
 									if(scoreInfo.IsWeighted)
 									{
-										bool found2 = false;
+										bool weightFound = false;
 										foreach (ResponseItem item in scoreInfo.Responses)
 										{
 											// Weighted alternatives are looked up as a sub-item of
 											// the response whose text is the main word.
-											if(temp == item.TextAnswer.ToLower())
+											if(mainWord == item.TextAnswer.ToLower())
 											{
 												foreach (ResponseItem subItem in item.CollectionAnswer)
 												{
-													if(testString1 == subItem.TextAnswer.ToLower())
+													if(trimmedAlternative == subItem.TextAnswer.ToLower())
 													{
 														currWeight = subItem.Weight;
-														found2 = true;
+														weightFound = true;
 														break;
 													}
 												}
 											}
-											if (found2)
+											if (weightFound)
 												break;
 										}
 									}
@@ -177,9 +177,9 @@ namespace Evsanor.IIEditor.Framework.Scoring
 									//add to the score
 									score += currWeight;
 
-									//remove from the actual
+									//remove from the correct entries
 									found = true;
-									actual.Remove(oTemp);
+									correctEntries.Remove(entry);
 									break;
 								}
 							}
