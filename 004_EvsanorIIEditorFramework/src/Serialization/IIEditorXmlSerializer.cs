@@ -143,9 +143,9 @@ namespace Evsanor.IIEditor.Framework.Serialization
             IList list = pd.GetValue(instance) as IList;
             if (list != null)
             {
-                foreach (XmlNode child2 in node.ChildNodes)
+                foreach (XmlNode itemNode in node.ChildNodes)
                 {
-                    list.Add(Deserialize(child2, errors));
+                    list.Add(Deserialize(itemNode, errors));
                 }
 
                 return;
@@ -204,10 +204,9 @@ namespace Evsanor.IIEditor.Framework.Serialization
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     value = pd.PropertyType.Assembly.CreateInstance(pd.PropertyType.FullName);
-                    string msg = e.Message;
                 }     
             }
 
@@ -225,8 +224,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
             XmlAttribute attrib = doc.CreateAttribute("type");
 
             Type t = value.GetType();
-            string Q = t.Assembly.GetName().Name;
-            attrib.Value = t.FullName + ", " + Q;
+            attrib.Value = t.FullName + ", " + t.Assembly.GetName().Name;
             node.Attributes.Append(attrib);
 
             Control control = value as Control;
@@ -250,8 +248,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
                 }
             }
 
-            PropertyDescriptorCollection propsCollection = TypeDescriptor.GetProperties(value, propertyAttributes);
-            WriteProperties(propsCollection, node, value);
+            WriteProperties(TypeDescriptor.GetProperties(value, propertyAttributes), node, value);
 
             if (createChild)
                 parent.AppendChild(node);
