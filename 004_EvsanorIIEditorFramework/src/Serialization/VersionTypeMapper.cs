@@ -34,7 +34,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
 
 			bool           checkRead    = false;
 			bool           emptyElement = false;
-			string         nameSpace    = string.Empty;
+			string         attrName     = string.Empty;
 			string         newValue     = string.Empty;
 
 			//This won't work on the 1.0 version items because they did not have a
@@ -82,8 +82,8 @@ namespace Evsanor.IIEditor.Framework.Serialization
 							xmlReader.MoveToAttribute(i);
 							// Attribute names pass through unchanged; only a type attribute whose
 							// value is a key in the map gets the mapped value.
-							ResolveAttribute(map, xmlReader.Name, xmlReader.Value, out nameSpace, out newValue);
-							xmlWriter.WriteAttributeString(nameSpace, newValue);
+							ResolveAttribute(map, xmlReader.Name, xmlReader.Value, out attrName, out newValue);
+							xmlWriter.WriteAttributeString(attrName, newValue);
 						}
 
 						break;
