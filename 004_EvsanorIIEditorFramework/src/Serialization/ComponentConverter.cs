@@ -29,25 +29,25 @@ namespace Evsanor.IIEditor.Framework.Serialization
 			if (valueType != null)
 			{
 				AttributeCollection attributes = TypeDescriptor.GetAttributes(valueType);
-				BrowsablePropertiesAttribute prop = (BrowsablePropertiesAttribute)attributes[typeof(BrowsablePropertiesAttribute)];
-				if (prop != null)
+				BrowsablePropertiesAttribute browsable = (BrowsablePropertiesAttribute)attributes[typeof(BrowsablePropertiesAttribute)];
+				if (browsable != null)
 				{
-					PropertyDescriptorCollection em = TypeDescriptor.GetProperties(valueType); 
-					foreach (PropertyDescriptor entryMethodPD in em)
+					PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(valueType); 
+					foreach (PropertyDescriptor property in properties)
 					{
-						IsBrowsableAttribute attr = (IsBrowsableAttribute)entryMethodPD.Attributes[typeof(IsBrowsableAttribute)];
-						if (((prop != null) && prop.IsBrowsable(entryMethodPD.Name)) || (attr != null))
+						IsBrowsableAttribute attr = (IsBrowsableAttribute)property.Attributes[typeof(IsBrowsableAttribute)];
+						if (((browsable != null) && browsable.IsBrowsable(property.Name)) || (attr != null))
 						{
 							PropertyDescriptor pd;
 							// Does this property have a display name assigned?
-							System.Attribute attrib = (System.Attribute)entryMethodPD.Attributes[typeof(DisplayNameAttribute)];
+							System.Attribute attrib = property.Attributes[typeof(DisplayNameAttribute)];
 							if (attrib != null)
 							{
-								pd = new DisplayNamePropertyDescriptor(entryMethodPD);
+								pd = new DisplayNamePropertyDescriptor(property);
 							}
 							else
 							{
-								pd = entryMethodPD;
+								pd = property;
 							}
 							derivedProps.Add(pd);
 						}
@@ -79,7 +79,7 @@ namespace Evsanor.IIEditor.Framework.Serialization
 		{
 			protected PropertyDescriptor pd;
 
-			public DisplayNamePropertyDescriptor(PropertyDescriptor pd) : base((MemberDescriptor)pd) 
+			public DisplayNamePropertyDescriptor(PropertyDescriptor pd) : base(pd) 
 			{
 				this.pd = pd;
 			}
