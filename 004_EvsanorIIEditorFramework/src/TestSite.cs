@@ -11,9 +11,9 @@ namespace Evsanor.IIEditor.Framework
 	{
 		private string mName = string.Empty;
 
-		internal TestSite(string mName)
+		internal TestSite(string name)
 		{
-			this.mName = mName;
+			this.mName = name;
 		}
 
 
