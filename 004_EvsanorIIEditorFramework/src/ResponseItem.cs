@@ -213,12 +213,12 @@ namespace Evsanor.IIEditor.Framework
             // The type is derived again from the answer object by the constructor rather than
             // copied, the answer object itself is shared by both items, and Font is not carried
             // over.
-            ResponseItem newb = new ResponseItem(this._Answer);
-            newb.Correct = this.Correct;
-            newb.ID = this.ID;
-            newb.Weight = this.Weight;
+            ResponseItem copy = new ResponseItem(this._Answer);
+            copy.Correct = this.Correct;
+            copy.ID = this.ID;
+            copy.Weight = this.Weight;
 
-            return newb;
+            return copy;
         }
     }
 }
