@@ -155,20 +155,20 @@ namespace Evsanor.IIEditor.Framework
         /// <param name="e"></param>
 		protected void OnFontClick(object sender, EventArgs e)
 		{
-			FontDialog nDlgFont = new FontDialog();
+			FontDialog fontDialog = new FontDialog();
 
             // The dialog starts from the selection's current font and color, and its values are
             // applied back to the selection only when the dialog returns OK.
-            nDlgFont.Font = this.edtText.SelectionFont;
-            nDlgFont.Color = this.edtText.SelectionColor;
+            fontDialog.Font = this.edtText.SelectionFont;
+            fontDialog.Color = this.edtText.SelectionColor;
 
-            nDlgFont.ShowColor = true;
-            nDlgFont.ShowEffects = true;
+            fontDialog.ShowColor = true;
+            fontDialog.ShowEffects = true;
             
-            if (nDlgFont.ShowDialog() == DialogResult.OK)
+            if (fontDialog.ShowDialog() == DialogResult.OK)
             {
-                this.edtText.SelectionFont = nDlgFont.Font;
-                this.edtText.SelectionColor = nDlgFont.Color;
+                this.edtText.SelectionFont = fontDialog.Font;
+                this.edtText.SelectionColor = fontDialog.Color;
             }
 		}
         /// <summary>

@@ -19,16 +19,16 @@ namespace Evsanor.IIEditor.Framework
 			//Checked to ensure service is available
 			if(svc == null)
 				return value;
-			using (TextEditorForm txtTool = new TextEditorForm((string)value))
+			using (TextEditorForm editorForm = new TextEditorForm((string)value))
 			{
-				if(svc.ShowDialog(txtTool) == DialogResult.OK)
+				if(svc.ShowDialog(editorForm) == DialogResult.OK)
 				{
 					//Setting the value to new value in form
-					return txtTool.TextString; 
+					return editorForm.TextString; 
 				}
 			}
 			//If cancelled returned old value
-			return (string) value; 
+			return value; 
 		} 
 		
 		//Indicating that this Editor does not support painting
