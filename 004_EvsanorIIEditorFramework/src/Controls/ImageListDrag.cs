@@ -24,13 +24,13 @@ namespace Evsanor.IIEditor.Framework.Controls
 		private static extern IntPtr ImageList_Create( int cx, int cy, int flags, int cInitial, int cGrow);
   
 		[DllInvoke.DllImportAttribute("comctl32", EntryPoint="ImageList_Destroy")]   
-		private static extern int ImageList_Destroy(IntPtr m_hIml);
+		private static extern int ImageList_Destroy(IntPtr himl);
 
 		[DllInvoke.DllImportAttribute("comctl32", EntryPoint="ImageList_AddMasked")]   
-		private static extern int ImageList_AddMasked(IntPtr m_hIml, IntPtr hbmImage, int crMask);
+		private static extern int ImageList_AddMasked(IntPtr himl, IntPtr hbmImage, int crMask);
 
 		[DllInvoke.DllImportAttribute("comctl32", EntryPoint="ImageList_SetBkColor" )]   
-		private static extern int ImageList_SetBkColor(IntPtr m_hIml, int clrBk);
+		private static extern int ImageList_SetBkColor(IntPtr himl, int clrBk);
 
 		[DllInvoke.DllImportAttribute("comctl32", EntryPoint="ImageList_BeginDrag")]   
 		private static extern int ImageList_BeginDrag(IntPtr himlTrack, int iTrack, int dxHotspot, int dyHotspot);

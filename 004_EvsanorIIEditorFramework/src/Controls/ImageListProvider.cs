@@ -22,7 +22,7 @@ namespace Evsanor.IIEditor.Framework.Controls
         private Hashtable m_attachedComponents;
         private string m_resourceName = "ToolImages";
         private string[] m_imageListProps = new string[] { "SmallImageList", "ImageListSmall", "ImageList" };
-        private string m_assesmblyName = Assembly.GetAssembly(typeof(ImageListProvider)).GetName().Name;
+        private string m_assemblyName = Assembly.GetAssembly(typeof(ImageListProvider)).GetName().Name;
 
         public ImageListProvider(IContainer container): this()
         {
@@ -114,8 +114,7 @@ namespace Evsanor.IIEditor.Framework.Controls
 		#region IExtenderProvider members
 		bool IExtenderProvider.CanExtend(Object comp)
 		{
-            string[] possibleImageListProps = m_imageListProps;
-            foreach (string propName in possibleImageListProps)
+            foreach (string propName in m_imageListProps)
             {
                 PropertyInfo pi = comp.GetType().GetProperty(propName);
                 if (pi != null)
@@ -149,8 +148,7 @@ namespace Evsanor.IIEditor.Framework.Controls
 
 		private void SetComponentImageList (Component comp, bool use)
 		{
-            string[] possibleImageListProps = m_imageListProps;
-            foreach (string propName in possibleImageListProps)
+            foreach (string propName in m_imageListProps)
             {
                 PropertyInfo pi = comp.GetType().GetProperty(propName);
 
@@ -234,8 +232,8 @@ namespace Evsanor.IIEditor.Framework.Controls
         }
         public string AssemblyName
         {
-            get { return m_assesmblyName; }
-            set { m_assesmblyName = value; }
+            get { return m_assemblyName; }
+            set { m_assemblyName = value; }
         }
         #endregion
 
