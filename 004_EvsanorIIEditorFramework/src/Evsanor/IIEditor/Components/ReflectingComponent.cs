@@ -242,18 +242,18 @@ namespace Evsanor.IIEditor.Components
         {
         }
 
-        ArrayList GetEnum()
+        ArrayList GetRequestNames()
         {
-            ArrayList a = new ArrayList();
+            ArrayList names = new ArrayList();
             try
             {
                 foreach (VTSExternalItem.Request req in Enum.GetValues(typeof(VTSExternalItem.Request)))
                 {
-                    a.Add(req.ToString());
+                    names.Add(req.ToString());
                 }
             }
             catch { }
-            return a;
+            return names;
         }
 
         private void btnShow_Click(object sender, System.EventArgs e)
@@ -270,7 +270,7 @@ namespace Evsanor.IIEditor.Components
 
         private void ReflectingComponent_Load(object sender, System.EventArgs e)
         {
-            cmbInfoRequest.DataSource = this.GetEnum();
+            cmbInfoRequest.DataSource = this.GetRequestNames();
             mItem = this.Parent as TestQuestion;
         }
 
