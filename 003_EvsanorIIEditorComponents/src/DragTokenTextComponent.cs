@@ -727,10 +727,7 @@ namespace Evsanor.IIEditor.Components
                 if (item.Type == RESPONSE_TYPE.Target)
                 {
                     // "gapID:answerID", as GetCorrectResponse gives it
-                    foreach (ResponseItem answer in item.CollectionAnswer)
-                    {
-                        answer.Correct = correctResponses.Contains(item.ID + ":" + answer.ID);
-                    }
+                    item.CollectionAnswer.SetCorrect(correctResponses, item.ID + ":");
                 }
             }
 

@@ -486,8 +486,7 @@ namespace Evsanor.IIEditor.Components
 			foreach( ResponseItem ri in _responses.ResponseItems )
 			{
 				if (ri.Type == RESPONSE_TYPE.ANSWER)
-					foreach(ResponseItem i in ri.CollectionAnswer)
-						i.Correct = responses.Contains(ri.ID + ":" + i.ID);
+					ri.CollectionAnswer.SetCorrect(responses, ri.ID + ":");
 			}
 			ProcessUpdate();
 		}

@@ -330,10 +330,7 @@ namespace Evsanor.IIEditor.Components
             StringCollection strings = new StringCollection();
             strings.AddRange(responseString.Split('*'));
 
-            foreach (ResponseItem ri in this._responses)
-            {
-                ri.Correct = strings.Contains(ri.ID);
-            }
+            this._responses.SetCorrect(strings, "");
             
             this.DrawControl();
         }

@@ -473,8 +473,7 @@ namespace Evsanor.IIEditor.Components
             // then redraws them.
             StringCollection list = new StringCollection();
             list.AddRange(responseString.Split('*'));
-            foreach (ResponseItem r in _responses)
-                r.Correct = list.Contains(r.ID);
+            _responses.SetCorrect(list, "");
             DrawControl();
         }
 

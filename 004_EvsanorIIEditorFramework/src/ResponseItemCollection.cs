@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
@@ -75,6 +76,18 @@ namespace Evsanor.IIEditor.Framework
 					maxWeight = Math.Max(item.Weight, maxWeight);
 			}
 			return maxWeight;
+		}
+
+		/// <summary>
+		/// Marks correct the items whose ID, after the prefix, is one of the IDs given, and the
+		/// others not.
+		/// </summary>
+		public void SetCorrect(StringCollection ids, string prefix)
+		{
+			foreach (ResponseItem item in List)
+			{
+				item.Correct = ids.Contains(prefix + item.ID);
+			}
 		}
 
 		/// <summary>
